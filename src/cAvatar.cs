@@ -1,0 +1,157 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the sprite slots for one character, indexed by eBodyPart and eGearPart, and copies art
+/// between characters. When mbCard is set, gear goes to the UI images instead of the sprite
+/// renderers.
+/// </summary>
+public class cAvatar : MonoBehaviour 
+{
+	public SpriteRenderer[] mBodySprite;
+	public SpriteRenderer[] mGearSprite;
+	public UnityEngine.UI.Image[] mGearImage;
+	public bool mbCard;
+
+	/// <summary>
+	/// The order of these values must match the order of mBodySprite in the inspector, because they
+	/// are used directly as array indexes.
+	/// </summary>
+	public enum eBodyPart { upperLegL, lowerLegL, upperLegR, lowerLegR, upperArmL, lowerArmL,
+		upperArmR, lowerArmR, torso, head, smile, brows, eyesClosed, eyesOpen, hitFace,
+		hairAltFrontL, hairAltFrontR, hairLongBack, hairFrontL, fringe, hairBack, hairFrontR, frownMouth, eyesBack,
+		eyeLeft, eyeRight, lashes, hairTailL, hairTailR, numBodyParts };
+
+	/// <summary>
+	/// The order of these values must match mGearSprite and mGearImage, and the numbers written in
+	/// the Equip methods depend on it: staff is 9, offHand is 5, helmFront is 14, helmBack is 15,
+	/// helmSideR is 22 and helmSideL is 23.
+	/// </summary>
+	public enum eGearPart { skirt, bootL, skirtSideL, bootR, skirtSideR, offHand, bracerL, armSleeveL, bracerR,
+		staff, armSleeveR, top, cape, neck, helmFront, helmBack, neckMid, neckL, neckR, capeMid, capeSideL, capeSideR,
+		helmSideR, helmSideL, bootUpperL, bootUpperR, skirtMidL, skirtMidR, pants, numGearParts };
+
+	// Use this for initialization
+	void Start () 
+	{
+	}
+	
+	// Update is called once per frame
+	void Update () 
+	{
+	
+	}
+
+	public void SetBodySprite(eBodyPart zBody, Sprite zSprite)
+	{
+		mBodySprite[(int)zBody].sprite = zSprite;
+	}
+
+
+	public void SetGearSprite(eGearPart zGear, Sprite zSprite)
+	{
+		mGearSprite[(int)zGear].sprite = zSprite;
+	}
+
+	/// <summary>
+	/// This copies only the body parts, never the gear, and zTarget needs at least as many body
+	/// slots as this avatar has.
+	/// </summary>
+	public void CopyAvatar(cAvatar zTarget)
+	{
+		// Body Sprites
+		for (int i=0;i<mBodySprite.Length;i++)
+		{
+			mBodySprite[i].sprite = zTarget.mBodySprite[i].sprite;
+		}
+	}
+
+	/// <summary>
+	/// This copies every gear slot except the staff, the off hand and the four helm pieces, so each
+	/// of those can be equipped on its own.
+	/// </summary>
+	public void EquipRobes(cAvatar zTarget)
+	{
+		// don't print weapons
+		for (int i=0;i<mGearSprite.Length;i++)
+		{
+			// 9 = staff, 5 = offhand, 15,14,23,22 = helm
+			if (i != 9 && i != 5 && i != 15 && i != 14 && i != 23 && i != 22)
+			{
+				if (mbCard)
+				{
+					// Card avatars read from the target's sprite renderers but write into their
+					// own UI images, so mGearImage must be as long as mGearSprite.
+					mGearImage[i].sprite = zTarget.mGearSprite[i].sprite;
+				}
+				else
+				{
+					mGearSprite[i].sprite = zTarget.mGearSprite[i].sprite;
+				}
+			}
+		}
+	}
+		
+	public void EquipStaff(cAvatar zTarget)
+	{
+		if (mbCard)
+		{
+			mGearImage[9].sprite = zTarget.mGearSprite[9].sprite;	// staff
+		}
+		else
+		{
+			mGearSprite[9].sprite = zTarget.mGearSprite[9].sprite;	// staff
+		}
+	}
+
+	public void EquipOffhand(cAvatar zTarget)
+	{
+		if (mbCard)
+		{
+			mGearImage[5].sprite = zTarget.mGearSprite[5].sprite;	// off hand
+		}
+		else
+		{
+			mGearSprite[5].sprite = zTarget.mGearSprite[5].sprite;	// off hand
+		}
+	}
+
+	public void EquipHelm(cAvatar zTarget)
+	{
+		// 15 helm back, 14 helm front, 23 helm side L, 22 helm side R
+		if (mbCard)
+		{	
+			mGearImage[15].sprite = zTarget.mGearSprite[15].sprite;	// helm back
+			mGearImage[14].sprite = zTarget.mGearSprite[14].sprite;	// helm front
+			mGearImage[23].sprite = zTarget.mGearSprite[23].sprite;	// helm side L
+			mGearImage[22].sprite = zTarget.mGearSprite[22].sprite;	// helm side R
+		}
+		else
+		{
+			mGearSprite[15].sprite = zTarget.mGearSprite[15].sprite;	// helm back
+			mGearSprite[14].sprite = zTarget.mGearSprite[14].sprite;	// helm front
+			mGearSprite[23].sprite = zTarget.mGearSprite[23].sprite;	// helm side L
+			mGearSprite[22].sprite = zTarget.mGearSprite[22].sprite;	// helm side R
+		}
+	}
+
+	/// <summary>
+	/// This clears only the sprite renderers, so the UI images on a card keep their sprites.
+	/// </summary>
+	public void HideGear()
+	{
+		foreach (SpriteRenderer lSprite in mGearSprite)
+		{
+			lSprite.sprite = null;
+		}
+	}
+
+	public void HideAll()
+	{
+		foreach (SpriteRenderer lSprite in mBodySprite)
+		{
+			lSprite.sprite = null;
+		}
+
+		HideGear();
+	}
+}

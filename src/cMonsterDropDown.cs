@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+
+public class cMonsterDropDown : MonoBehaviour 
+{
+
+	public Dropdown mDropdown;
+	List<Dropdown.OptionData> mMonsterName;
+	void Start () 
+	{
+	}
+
+	void Update () {
+	
+	}
+
+	/// <summary>
+	/// Adds one translated option per monster in list order, so option indices match the manual's
+	/// list. AddOptions appends, so a second call duplicates entries.
+	/// </summary>
+	void GenerateMonsterList()
+	{
+		mMonsterName = new List<Dropdown.OptionData>();
+
+		foreach (cDude dude in cMonsterManual.Instance.mMonsterList)
+		{
+			Dropdown.OptionData op = new Dropdown.OptionData(cText.Instance.Translate(dude.mName));
+			mMonsterName.Add(op);
+		}
+
+		mDropdown.AddOptions(mMonsterName);
+	}
+}
