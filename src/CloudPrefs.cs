@@ -1,4 +1,3 @@
-using Manager.Services;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -282,8 +282,8 @@ public class cBoard : MonoBehaviour {
 			// first glyph copies it.
 			Vector3 dir = zGlyphList [0].transform.position - zGlyphList [1].transform.position;
 			targetGlyph = GetGlyphAtPos (zGlyphList [0].transform.position + dir);
-			// Special glyphs (order and above) that are invalidated are not copied.
-			if (targetGlyph != null && targetGlyph.mType >= cGlyph.eType.order && targetGlyph.mInvalid > 0) {
+			// Special glyphs (numElementTypes and above) that are invalidated are not copied.
+			if (targetGlyph != null && targetGlyph.mType >= cGlyph.eType.numElementTypes && targetGlyph.mInvalid > 0) {
 				targetGlyph = null;
 			}
 		}
@@ -301,7 +301,7 @@ public class cBoard : MonoBehaviour {
 			for (int n = 0; n < zGlyphList.Count; n++) {
 				int linkIndex = Random.Range (0, replaceGlyphRoot.mLinks.Count);
 				for (int m = 0; m < replaceGlyphRoot.mLinks.Count; m++) {
-					if (!zGlyphList.Contains (replaceGlyphRoot.mLinks [linkIndex]) && replaceGlyphRoot.mLinks [linkIndex].mType < cGlyph.eType.order && !replaceGlyphRoot.mbBlind) {
+					if (!zGlyphList.Contains (replaceGlyphRoot.mLinks [linkIndex]) && replaceGlyphRoot.mLinks [linkIndex].mType < cGlyph.eType.numElementTypes && !replaceGlyphRoot.mbBlind) {
 						newGlyph = replaceGlyphRoot.mLinks [linkIndex];
 						break;
 					}

@@ -426,7 +426,7 @@ public class cCharSelect : MonoBehaviour
         }
 
         cGear cGear = cGearManager.Instance.GetGear(cGear.eType.helm, iIndex);
-        for (int i = 0; i < cGear.mMaterials.Count; i++)
+        for (int i = 0; i < cGear.mMaterials.Length; i++)
         {
             cPlayer.Instance.mMaterials[(int)cGear.mMaterials[i].mMaterial] += cGear.mMaterials[i].mAmount;
         }

@@ -132,5 +132,20 @@ public static class cConstants
 	public static int FullInterstitialGap = 5;
 
 	public static int CardFullGems = 2;
+
+	/// <summary>
+	/// The heroes between cAvatarManager.eType.none and numAvatars.
+	/// </summary>
+	public static int MaxCharacters = (int)cAvatarManager.eType.numAvatars - 1;
+	public static int NumGlyphs = (int)cGlyph.eType.numElementTypes;
+
+	/// <summary>
+	/// Indexes into cItemManager.mCurrencySprite.
+	/// </summary>
+	public enum eCurrency
+	{
+		gold = 4,
+		gems = 5
+	}
 	public static float MessageDelay = 0.1f;
 }

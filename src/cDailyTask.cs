@@ -1,5 +1,4 @@
 using UnityEngine;
-using Manager.Services;
 
 /// <summary>
 /// A daily goal: progress in mValue counts toward mTarget. mElement is set only for

@@ -1140,15 +1140,12 @@ public class cDude : MonoBehaviour
         mStatusEffects[(int)cStatusEffect.eType.constrict] = 0;
         mStatusEffects[(int)cStatusEffect.eType.burn] = 0;
         mStatusEffects[(int)cStatusEffect.eType.countdown] = 0;
-        mStatusEffects[(int)cStatusEffect.eType.drown] = 0;
         mStatusEffects[(int)cStatusEffect.eType.poison] = 0;
         mStatusEffects[(int)cStatusEffect.eType.infect] = 0;
         mStatusEffects[(int)cStatusEffect.eType.petrify] = 0;
         mStatusEffects[(int)cStatusEffect.eType.confuse] = 0;
-        mStatusEffects[(int)cStatusEffect.eType.magicPull] = 0;
         mStatusEffects[(int)cStatusEffect.eType.sleep] = 0;
         mStatusEffects[(int)cStatusEffect.eType.stun] = 0;
-        mStatusEffects[(int)cStatusEffect.eType.vampire] = 0;
     }
 
     public void DisplayName()

@@ -23,7 +23,7 @@ public class cInfo : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
-		mTerrainText = new Text[(int)cMonsterManual.eMonsterEnvironment.COUNT];
+		mTerrainText = new Text[(int)cMonsterManual.eMonsterEnvironment.numEnvironments];
 
 		// The first header cell sits over the row-label column, so each terrain name lines up with
 		// its column below.
@@ -32,7 +32,7 @@ public class cInfo : MonoBehaviour {
 		zText.text = "Terrain";
 		zObj.transform.SetParent(mTerrainHeader, false);
 
-		for(int i = 0; i < (int)cMonsterManual.eMonsterEnvironment.COUNT; i++)
+		for(int i = 0; i < (int)cMonsterManual.eMonsterEnvironment.numEnvironments; i++)
 		{
 			zObj = GameObject.Instantiate(mHeaderTextObj) as GameObject;
 			zObj.transform.SetParent(mTerrainHeader, false);
@@ -40,7 +40,7 @@ public class cInfo : MonoBehaviour {
 			mTerrainText[i].text = ((cMonsterManual.eMonsterEnvironment)i).ToString();
 		}
 
-		// Rows 1 to 49. Each row adds one label cell then one cell per terrain, COUNT + 1 cells
+		// Rows 1 to 49. Each row adds one label cell then one cell per terrain, numEnvironments + 1 cells
 		// per row.
 		for(int i = 1; i < 50; i++)
 		{
@@ -51,7 +51,7 @@ public class cInfo : MonoBehaviour {
 			zText.text = i.ToString();
 			cText.Instance.SetTextColour(zText, Color.yellow);
 
-			for(int j = 0; j < (int)cMonsterManual.eMonsterEnvironment.COUNT; j++)
+			for(int j = 0; j < (int)cMonsterManual.eMonsterEnvironment.numEnvironments; j++)
 			{
 				zObj = GameObject.Instantiate(mInfoGridObj) as GameObject;
 				zText = zObj.GetComponent<Text>();

@@ -103,10 +103,10 @@ public class cInventory : MonoBehaviour
 
 		// Add the healthpotions to a list.
 		mHealthPotions = new System.Collections.Generic.List<cItem>();
-		mHealthPotions.Add(cItemManager.Instance.mItem[(int)cItem.eType.eHealthPotionLesser]);
-		mHealthPotions.Add(cItemManager.Instance.mItem[(int)cItem.eType.eHealthPotion]);
-		mHealthPotions.Add(cItemManager.Instance.mItem[(int)cItem.eType.eHealthPotionMedium]);
-		mHealthPotions.Add(cItemManager.Instance.mItem[(int)cItem.eType.eHealthPotionLarge]);
+		mHealthPotions.Add(cItemManager.Instance.mItem[(int)cItem.eType.healthVial]);
+		mHealthPotions.Add(cItemManager.Instance.mItem[(int)cItem.eType.healthPotion]);
+		mHealthPotions.Add(cItemManager.Instance.mItem[(int)cItem.eType.healthPotionLarge]);
+		mHealthPotions.Add(cItemManager.Instance.mItem[(int)cItem.eType.healthPotionHuge]);
 	}
 
 	void Update ()

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Facebook.Unity;
 using TMPro;
-using Facebook.MiniJSON;
 
 
 public class cLeaderboard : MonoBehaviour

@@ -273,7 +273,7 @@ public class cObvitix : MonoBehaviour
         {
             cPlayer.Instance.mbLostQuest = false;
 
-            if (cPlayer.Instance.mLastDeathType == cQuestManager.eQuestType.normal) // death
+            if (cPlayer.Instance.mLastDeathType == cPlayer.eDeathType.damage) // death
             {
                 cTutorial.Instance.AddTutorial(cTutorial.eType.Defeat);
 
@@ -301,7 +301,7 @@ public class cObvitix : MonoBehaviour
             cTutorial.Instance.AddTutorial(cTutorial.eType.Obvitix01);
             cTutorial.Instance.AddTutorial(cTutorial.eType.Obvitix02);
 
-            if (cTutorial.Instance.mbViewed[(int)cTutorial.eType.Questing02])
+            if (cTutorial.Instance.mbViewed[(int)cTutorial.eType.Intro04])
             {
                 cTutorial.Instance.AddTutorial(cTutorial.eType.Obvitix03);
             }

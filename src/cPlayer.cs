@@ -124,16 +124,16 @@ public class cPlayer : MonoBehaviour {
         mResistance = new float[(int)cDamage.eType.numDamageTypes];
         mInventory = new int[cItemManager.Instance.mItem.Length];
         mGearIndex = new int[(int)cGear.eType.numGearTypes];
-        mbMonsterDiscovery = new bool[(int)cMonsterManual.eMonsterType.numMonsters];
+        mbMonsterDiscovery = new bool[(int)cMonsterManual.eMonsterType.numMonsterTypes];
         mbNewMonster = new bool[mbMonsterDiscovery.Length];
         mbSpellDiscovery = new bool[cSpellBook.Instance.mSingleSpell.Length + cSpellBook.Instance.mComboSpell.Length];
         mbNewSpell = new bool[mbSpellDiscovery.Length];
         mElementList = new List<cGlyph.eType>();
         mQuestMaterials = new List<cMaterial.eType>();
-        mMaterials = new int[(int)cMaterial.eType.numTypes];
+        mMaterials = new int[(int)cMaterial.eType.numMaterials];
         // One row per gear item, one column per gear attribute. This is the grid saved as offset
         // strings.
-        mEquipUpgradeState = new int[cGearManager.Instance.mTotalGear, (int)cGear.eAttribute.numAttributes];
+        mEquipUpgradeState = new int[cGearManager.Instance.mTotalGear, (int)cPlayer.eAttribute.numAttributes];
         mFamiliarLevel = new int[(int)cFamiliar.eType.numFamiliars];
         mFamiliarName = new string[mFamiliarLevel.Length];
         mFamiliarBreak = new float[mFamiliarLevel.Length];
@@ -432,7 +432,7 @@ public class cPlayer : MonoBehaviour {
             mGold = 500;
             mbComboSpells = false;
             mInventory = new int[cItemManager.Instance.mItem.Length];
-            mMaterials = new int[(int)cMaterial.eType.numTypes];
+            mMaterials = new int[(int)cMaterial.eType.numMaterials];
             if (mbDemo)
             {
                 mLevel = 6;
@@ -616,7 +616,7 @@ public class cPlayer : MonoBehaviour {
                 string EUS = CloudPrefs.GetString("playerEquipUpgradeState" + i.ToString("D3"));
                 if (EUS.Length > 0)
                 {
-                    for (int k = 0; k < (int)cGear.eAttribute.numAttributes; k++)
+                    for (int k = 0; k < (int)cPlayer.eAttribute.numAttributes; k++)
                     {
                         // Each character holds one upgrade value offset by 32, so the stored '#'
                         // (code 35) reads back as 3. The string must hold at least numAttributes
@@ -676,7 +676,7 @@ public class cPlayer : MonoBehaviour {
         { // first time user has played, start time
             // Back-dating by a full DailyQuestTime (in seconds) makes the daily quest ready at
             // once.
-            mDailyQuestTime = System.DateTime.Now.ToFileTime() / 10000000 - cConstants.DailyQuestTime;
+            mDailyQuestTime = System.DateTime.Now.ToFileTime() / 10000000 - (long)cConstants.DailyQuestTime;
             mDailyQuestRatio = 1.0f;            // ready at first time playing
         }
         UpdateDailyQuestTime();
@@ -690,7 +690,7 @@ public class cPlayer : MonoBehaviour {
         else
         {
             // Back-dated by AdManaTime so the mana ad is available on first play.
-            mManaAdTime = System.DateTime.Now.ToFileTime() / 10000000 - cConstants.AdManaTime;
+            mManaAdTime = System.DateTime.Now.ToFileTime() / 10000000 - (long)cConstants.AdManaTime;
         }
 
         /*** BAG OF HOLDING ***/
@@ -702,7 +702,7 @@ public class cPlayer : MonoBehaviour {
         else
         { // first time user has played, start time
             // Back-dated by a full BOHTime so the bag of holding is ready on first play.
-            mBOHTime = System.DateTime.Now.ToFileTime() / 10000000 - cConstants.BOHTime;
+            mBOHTime = System.DateTime.Now.ToFileTime() / 10000000 - (long)cConstants.BOHTime;
             mBOHRatio = 1.0f;           // ready at first time playing
 
         }
@@ -829,7 +829,7 @@ public class cPlayer : MonoBehaviour {
         for (int i = 0, j = mEquipUpgradeState.GetLength(0); i < j; i++)
         {
             string EUS = string.Empty;
-            for (int k = 0; k < (int)cGear.eAttribute.numAttributes; k++)
+            for (int k = 0; k < (int)cPlayer.eAttribute.numAttributes; k++)
             {
                 // Adding 32 keeps each value a printable character: 0 becomes a space (32) and 3
                 // becomes '#' (35). LoadPlayerData and OnDownloaded subtract the same 32, so the
@@ -1618,7 +1618,7 @@ public class cPlayer : MonoBehaviour {
         for (int i = 0, j = mEquipUpgradeState.GetLength(0); i < j; i++)
         {
             string EUS = string.Empty;
-            for (int k = 0; k < (int)cGear.eAttribute.numAttributes; k++)
+            for (int k = 0; k < (int)cPlayer.eAttribute.numAttributes; k++)
             {
                 EUS += (char)(mEquipUpgradeState[i, k] + 32);
             }
@@ -1820,7 +1820,7 @@ public class cPlayer : MonoBehaviour {
                 string EUS = zProfile.mPrivateProfile["playerEquipUpgradeState" + i.ToString("D3")];
                 if (EUS.Length > 0)
                 {
-                    for (int k = 0; k < (int)cGear.eAttribute.numAttributes; k++)
+                    for (int k = 0; k < (int)cPlayer.eAttribute.numAttributes; k++)
                     {
                         mEquipUpgradeState[i, k] = EUS[k] - 32;
                     }

@@ -115,7 +115,7 @@ public class cPlayerScreen : MonoBehaviour
 			mGearStatIconList = new List<Image>();
 			mTotalAttack = new int[cConstants.NumGlyphs];
 			mTotalDefence = new int[cConstants.NumGlyphs];
-			mTotalResist = new int[(int)cStatusEffect.eType.numEffects];
+			mTotalResist = new int[(int)cStatusEffect.eType.numStatusEffects];
 			mFamiliarResist = new int[mTotalResist.Length];
 
 			mCraftingButtonText = mCraftingButton.GetComponentInChildren<TextMeshProUGUI>();

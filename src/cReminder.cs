@@ -39,7 +39,7 @@ public class cReminder : MonoBehaviour {
         {
             string sText = string.Format(cText.Instance.Translate("reminderLoyaltyCard"), cPlayer.Instance.mName);
             DialogueData = new cDialogueData(sText, cText.Instance.Translate("shopkeeperMikkel"), 
-                cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacters.Mikkel], cTutorial.eType.numTutorials);
+                cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.shopkeeperMikkel], cTutorial.eType.numTutorials);
             mReminderCount[(int)cReminder.eReminderType.UpgradeLoyalty] = 0;
         }
         // A later match overwrites DialogueData, so at most one reminder is queued per call; a
@@ -48,7 +48,7 @@ public class cReminder : MonoBehaviour {
             && cMapScreen.Instance != null)
         {
             DialogueData = new cDialogueData(cText.Instance.Translate("reminderDailyQuest"), cText.Instance.Translate("adventurerMike"), 
-                cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacters.Mike], cTutorial.eType.numTutorials);
+                cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.adventurerMike], cTutorial.eType.numTutorials);
             mReminderCount[(int)cReminder.eReminderType.DailyDungeon] = 0;
         }
         // Only the first counter in this else-if chain that passes its threshold fires and resets;
@@ -58,21 +58,21 @@ public class cReminder : MonoBehaviour {
             if (mReminderCount[(int)cReminder.eReminderType.Workshop] > 3)
             {
                 string sText = string.Format(cText.Instance.Translate("reminderWorkshop01"), cPlayer.Instance.mName);
-                DialogueData = new cDialogueData(sText, cText.Instance.Translate("crafterParker"), cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacters.Parker],
+                DialogueData = new cDialogueData(sText, cText.Instance.Translate("crafterParker"), cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.crafterParker],
                     cTutorial.eType.numTutorials);
                 mReminderCount[(int)cReminder.eReminderType.Workshop] = 0;
             }
             else if (mReminderCount[(int)cReminder.eReminderType.Shop] > 3)
             {
                 string sText = string.Format(cText.Instance.Translate("reminderShoppe01"), cPlayer.Instance.mName);
-                DialogueData = new cDialogueData(sText, cText.Instance.Translate("shopkeeperMikkel"), cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacters.Mikkel],
+                DialogueData = new cDialogueData(sText, cText.Instance.Translate("shopkeeperMikkel"), cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.shopkeeperMikkel],
                     cTutorial.eType.numTutorials);
                 mReminderCount[(int)cReminder.eReminderType.Shop] = 0;
             }
             else if (mReminderCount[(int)cReminder.eReminderType.MageTower] > 3)
             {
                 DialogueData = new cDialogueData(cText.Instance.Translate("reminderSpellScreen01"), cText.Instance.Translate("sorcererGabrianna"),
-                    cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacters.Gabrielle], cTutorial.eType.numTutorials);
+                    cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.sorcererGabrianna], cTutorial.eType.numTutorials);
                 mReminderCount[(int)cReminder.eReminderType.MageTower] = 0;
             }
             else if (mReminderCount[(int)cReminder.eReminderType.Menagerie] > 3)
@@ -87,12 +87,12 @@ public class cReminder : MonoBehaviour {
                 if (hasPet)
                 {
                    DialogueData = new cDialogueData(cText.Instance.Translate("reminderMenageriePet01"), cText.Instance.Translate("beastkeeperOli"),
-                       cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacters.Oli], cTutorial.eType.numTutorials);
+                       cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.beastkeeperOli], cTutorial.eType.numTutorials);
                 }
                 else
                 {
                     string sText = string.Format(cText.Instance.Translate("reminderMenagerieNoPet01"), cPlayer.Instance.mName);
-                    DialogueData = new cDialogueData(sText, cText.Instance.Translate("beastkeeperOli"), cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacters.Oli],                      
+                    DialogueData = new cDialogueData(sText, cText.Instance.Translate("beastkeeperOli"), cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.beastkeeperOli],                      
                         cTutorial.eType.numTutorials);
                 }
 
@@ -102,7 +102,7 @@ public class cReminder : MonoBehaviour {
             else if (mReminderCount[(int)cReminder.eReminderType.Achievements] > 3 && cProgressManager.Instance.UnclaimedAchievements() > 5)
             {
                 DialogueData = new cDialogueData(cText.Instance.Translate("reminderAchievements01"), cText.Instance.Translate("adventurerMike"),
-                    cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacters.Mike], cTutorial.eType.numTutorials); ;
+                    cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.adventurerMike], cTutorial.eType.numTutorials); ;
                 mReminderCount[(int)cReminder.eReminderType.Achievements] = 0;
             }
             // The dialogue is queued only while the player is below level 15, so a loyalty or

@@ -65,7 +65,7 @@ public class cShopButton : MonoBehaviour
 			if( zItem.mbPremium == true )
 			{
 				mCostIcon.enabled = false;
-				if( zItem.mPremiumType == cItem.ePremiumType.alchemist )
+				if( zItem.mPremiumType == cItem.ePremiumType.coinDoubler )
 				{
 					if( cPlayer.Instance.mbCoinDoubler == false )
 					{

@@ -566,7 +566,7 @@ public class cStore : MonoBehaviour
 			parameters.Add("Item", mCurrentItem.mName);
 			Analytics.CustomEvent(customEventName, parameters);
 		}
-        else if (mCurrentItem.mPremiumType == cItem.ePremiumType.none)
+        else if (mCurrentItem.mPremiumType == cItem.ePremiumType.coinDoubler)
         {
 			// For the coin doubler and the loyalty card, the first attempt below the level limit
 			// shows the starter pack offer instead. Retrying after that goes to the store. The

@@ -107,7 +107,7 @@ public class cTitleScreen : MonoBehaviour
 	public void ProfileLoaded ()
 	{
 		// A player with no character yet goes to character select.
-		if (cPlayer.Instance.mCharacterType == cPlayer.eCharacterType.none)
+		if (cPlayer.Instance.mCharacterType == cAvatarManager.eType.none)
 		{
 			cTransitionManager.Instance.LoadLevel("Character Select");
 		}

@@ -247,14 +247,14 @@ public class cTutorial : MonoBehaviour
 			} else if (zType == eType.Shop01  || zType == eType.Shop02 || zType == eType.Shop03 || zType == eType.Shop04
 				|| zType == eType.BagOfHolding01 || zType == eType.BagOfHolding02 || zType == eType.BagOfHolding03) {
 
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.Shopkeeper];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.shopkeeperMikkel];
 				string name = cText.Instance.Translate("shopkeeperMikkel");
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), name, character, zType));
 
 			} else if (zType == eType.StarterPackReminder) {
 
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.Shopkeeper];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.shopkeeperMikkel];
 				string name = cText.Instance.Translate("shopkeeperMikkel");
 
 				// The translated text takes the level cap as {0}.
@@ -264,7 +264,7 @@ public class cTutorial : MonoBehaviour
 
 			} else if (zType == eType.Menagerie01 || zType == eType.Menagerie02 || zType == eType.Menagerie03) {
 
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.Beastkeeper];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.beastkeeperOli];
 				string name = cText.Instance.Translate("beastkeeperOli");
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), name, character, zType));
@@ -278,10 +278,10 @@ public class cTutorial : MonoBehaviour
 				// Starts at 1 so ShopUnlock, which has no case of its own, uses icon 1.
 				int obviTixIndex = 1;
 				switch (zType) {
-					case eType.BestiaryUnlock: obviTixIndex = (int)cObvitix.eMenu.Bestiary;		break;
-					case eType.CraftingUnlock: obviTixIndex = (int)cObvitix.eMenu.Crafting;		break;
-					case eType.MenagerieUnlock: obviTixIndex = (int)cObvitix.eMenu.Menagerie;	break;
-					case eType.SpellUnlock: obviTixIndex = (int)cObvitix.eMenu.Spells;			break;
+					case eType.BestiaryUnlock: obviTixIndex = (int)cObvitix.eIconType.bestiary;		break;
+					case eType.CraftingUnlock: obviTixIndex = (int)cObvitix.eIconType.crafting;		break;
+					case eType.MenagerieUnlock: obviTixIndex = (int)cObvitix.eIconType.menagerie;	break;
+					case eType.SpellUnlock: obviTixIndex = (int)cObvitix.eIconType.spells;			break;
 				}
 
 				Sprite icon = cObvitix.Instance.mIconSprite[obviTixIndex];
@@ -292,7 +292,7 @@ public class cTutorial : MonoBehaviour
 				|| zType == eType.MonsterAttacks01 || zType == eType.MonsterAttacks02 || zType == eType.MonsterResist01 || zType == eType.MonsterResist02  || zType == eType.GoodAttack
 				|| zType == eType.BadAttack || zType == eType.CheckBestiary)
 			{
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.Librarian];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.librarianStacey];
 				string name = cText.Instance.Translate("librarianStacey");
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), name, character, zType));
@@ -303,7 +303,7 @@ public class cTutorial : MonoBehaviour
 				|| zType == eType.Helm || zType == eType.Staff || zType == eType.Robes || zType == eType.Trinket || zType == eType.StatusEffectInfect || zType == eType.DailyDungeon01
 				|| zType == eType.DailyQuest01)
 			{
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.Adventurer];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.adventurerMike];
 				string name = cText.Instance.Translate("adventurerMike");
 
 				if (zType == eType.Obvitix01) {
@@ -344,7 +344,7 @@ public class cTutorial : MonoBehaviour
 			} else if (zType == eType.Crafting01  || zType == eType.Crafting02 || zType == eType.Crafting03 || zType == eType.Crafting05
 				|| zType == eType.Crafting06 || zType == eType.Alchemy01 || zType == eType.Alchemy02)
 			{
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.Crafter];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.crafterParker];
 				string name = cText.Instance.Translate("crafterParker");
 
 				if (zType == eType.Crafting01) {
@@ -368,7 +368,7 @@ public class cTutorial : MonoBehaviour
 				|| zType == eType.SpellLengthCombo01 || zType == eType.SpellLengthCombo02 || zType == eType.SpellLength601 || zType == eType.SpellLength602
 				|| zType == eType.SpellDetail01 || zType == eType.SpellDetail02 || zType == eType.SpellComboDetail || zType == eType.StatusBreak)
 			{
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.Sorcerer];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.sorcererGabrianna];
 				string name = cText.Instance.Translate("sorcererGabrianna");
 
 				if (zType == eType.Spell01) {
@@ -383,7 +383,7 @@ public class cTutorial : MonoBehaviour
 				|| zType == eType.Stamp02 || zType == eType.FullCard || zType == eType.FullCardPatron01 || zType == eType.FullCardPatron02 || zType == eType.ManaRestore01 || zType == eType.ManaRestore02
 				|| zType == eType.Purchase01 || zType == eType.Purchase02 || zType == eType.PatronMode01 || zType == eType.PatronMode02)
 			{
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.WeHeartDragons];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.weHeartDragons];
 				string name = cText.Instance.Translate("weHeartDragons");
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), name, character, zType));
@@ -423,7 +423,7 @@ public class cTutorial : MonoBehaviour
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), icon, zType));
 			} else if (zType == eType.Delivery01 || zType == eType.Delivery02) {
 
-				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacter.Amazon];
+				GameObject character = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.amazonSafia];
 				string name = cText.Instance.Translate("amazonSafia");
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), name, character, zType));

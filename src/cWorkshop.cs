@@ -207,7 +207,7 @@ public class cWorkshop : MonoBehaviour
     {
         // The crafting tutorials are queued at most once per scene load, and only while the intro
         // epilogue tutorial is unviewed.
-        if (!cTutorial.Instance.mbViewed[(int)cTutorial.eType.IntroEpilogue] && mbFirstWorkshop)
+        if (!cTutorial.Instance.mbViewed[(int)cTutorial.eType.Crafting04] && mbFirstWorkshop)
         {
             cTutorial.Instance.AddTutorial(cTutorial.eType.Crafting01);
             cTutorial.Instance.AddTutorial(cTutorial.eType.Crafting02);

@@ -1,0 +1,78 @@
+// The start: plays the engine's part. It registers the scene table, loads "_Bootstrap", runs frames and
+// reads typed commands from standard input (see README). With no input left it exits.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using TMPro;
+using UnityEngine;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		Scenes.Register();
+		Host.Boot("_Bootstrap");
+		Host.Frames(240);
+		string lLine;
+		while (!Host.QuitRequested && (lLine = Console.ReadLine()) != null)
+		{
+			string[] w = lLine.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0 || w[0].StartsWith("#")) continue;
+			Console.WriteLine("> " + lLine.Trim());
+			if (!Run(w)) Console.WriteLine("? " + lLine.Trim());
+		}
+	}
+
+	static bool Run(string[] w)
+	{
+		string lRest = string.Join(" ", w, 1, w.Length - 1);
+		switch (w[0])
+		{
+			case "frames": Host.Frames(int.Parse(w[1])); return true;
+			case "press":
+				string[] p = w[1].Split('.');
+				if (!Host.Press(p[0], p[1], w.Length > 2 ? w[2] : null)) return false;
+				Host.Frames(60);
+				return true;
+			case "gui": Host.GuiClick = lRest; Host.Frames(60); return true;
+			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); Host.Frames(60); return true;
+			case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(lRest); Host.Frames(60); return true;
+			case "tap": return Drag(new[] { lRest });
+			case "drag": return Drag(lRest.Split(','));
+			case "show": Show(); return true;
+			case "quit": Host.QuitRequested = true; return true;
+		}
+		return false;
+	}
+
+	/// <summary>Presses on the first object, moves over the others and releases, through Input.</summary>
+	public static bool Drag(string[] zNames)
+	{
+		List<Vector3> lPoints = new List<Vector3>();
+		foreach (string n in zNames)
+		{
+			GameObject o = Find(n.Trim());
+			if (o == null || Camera.main == null) return false;
+			lPoints.Add(Camera.main.WorldToScreenPoint(o.transform.position));
+		}
+		foreach (Vector3 p in lPoints) { Input.SetMouse(p, true); Host.Frames(4); }
+		Input.SetMouse(lPoints[lPoints.Count - 1], false);
+		Host.Frames(60);
+		return true;
+	}
+
+	/// <summary>An active object by name: the one nearest the camera's view centre when several share it.</summary>
+	public static GameObject Find(string zName)
+	{
+		foreach (Collider c in Host.FindAll<Collider>()) if (c.gameObject.name == zName && c.gameObject.activeInHierarchy) return c.gameObject;
+		return GameObject.Find(zName);
+	}
+
+	public static void Show()
+	{
+		Console.WriteLine("scene: " + Host.SceneName);
+		foreach (TMP_Text t in Host.FindAll<TMP_Text>()) if (t.text.Length > 0) Console.WriteLine("text: " + t.text.Replace("\n", " | "));
+		foreach (UnityEngine.UI.Text t in Host.FindAll<UnityEngine.UI.Text>()) if (t.text.Length > 0) Console.WriteLine("text: " + t.text.Replace("\n", " | "));
+		foreach (string l in Host.GuiLabels) Console.WriteLine("gui: " + l);
+	}
+}

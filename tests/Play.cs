@@ -1,0 +1,70 @@
+// Test helper: boots the game through the host's scene table in a fresh save folder, as the player
+// starts it, and drives it with frames, presses and taps.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play
+{
+	public static string SaveDir;
+
+	/// <summary>A new run of the player: statics the process keeps are forgotten, the save folder is kept unless zbFresh.</summary>
+	public static void Start(bool zbFresh = true)
+	{
+		if (zbFresh || SaveDir == null)
+		{
+			SaveDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(SaveDir);
+		}
+		Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
+		Host.LogWriter = null;
+		Type lPrefs = typeof(CloudPrefs);
+		lPrefs.GetField("isLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		lPrefs.GetField("profileChanged", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		PlayerPrefs.Reload();
+		typeof(Facebook.Unity.FB).GetProperty("IsInitialized").SetValue(null, false);
+		typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
+		Scenes.Register();
+		Host.Exceptions.Clear();
+		Host.Log.Clear();
+		Host.Boot("_Bootstrap");
+		Until(() => Host.SceneName == "Title", 120);
+		Frames(180);
+	}
+
+	public static void Frames(int zCount) { Host.Frames(zCount); }
+
+	/// <summary>Runs frames until the condition holds; fails the test after zMax frames.</summary>
+	public static void Until(Func<bool> zCondition, int zMax = 3000)
+	{
+		for (int i = 0; i < zMax; i++)
+		{
+			if (zCondition()) return;
+			Host.Frame();
+		}
+		Assert.Fail("Condition not met after " + zMax + " frames in scene " + Host.SceneName + "; last log: " + string.Join("\n", Host.Log.GetRange(Math.Max(0, Host.Log.Count - 15), Math.Min(15, Host.Log.Count))));
+	}
+
+	public static void Press(string zHandler, object zArg = null)
+	{
+		string[] p = zHandler.Split('.');
+		Assert.True(Host.Press(p[0], p[1], zArg), "No active " + zHandler);
+		Frames(30);
+	}
+
+	public static void Load(string zScene)
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene(zScene);
+		Until(() => Host.SceneName == zScene, 10);
+		Frames(60);
+	}
+
+	public static void NoExceptions()
+	{
+		Assert.True(Host.Exceptions.Count == 0, Host.Exceptions.Count == 0 ? "" : Host.Exceptions[0].ToString());
+	}
+}
