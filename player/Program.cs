@@ -30,8 +30,8 @@ public static class Program
 		{
 			case "frames": Host.Frames(int.Parse(w[1])); return true;
 			case "press":
-				string[] p = w[1].Split('.');
-				if (!Host.Press(p[0], p[1], w.Length > 2 ? w[2] : null)) return false;
+				string[] p = w[1].Split('.', '#');
+				if (!Host.Press(p[0], p[1], w.Length > 2 ? w[2] : null, p.Length > 2 ? int.Parse(p[2]) : 0)) return false;
 				Host.Frames(60);
 				return true;
 			case "gui": Host.GuiClick = lRest; Host.Frames(60); return true;

@@ -289,19 +289,27 @@ namespace UnityEngine
 			return l;
 		}
 
-		/// <summary>Calls a public method of a live component by type and method name, as a wired UI button does.</summary>
-		public static bool Press(string zType, string zMethod, object zArg = null)
+		/// <summary>Calls a public method of a live component by type and method name, as a wired UI button does;
+		/// the argument, when given, is converted to the handler's parameter type. zIndex picks among several live ones.</summary>
+		public static bool Press(string zType, string zMethod, object zArg = null, int zIndex = 0)
 		{
 			foreach (MonoBehaviour b in Behaviours())
 			{
-				if (b.GetType().Name != zType || !b.mGameObject.activeInHierarchy) continue;
-				MethodInfo m = Find(b.GetType(), zMethod);
+				if (b.GetType().Name != zType || !b.mGameObject.activeInHierarchy || zIndex-- > 0) continue;
+				MethodInfo m = null;
+				foreach (MethodInfo mi in b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+				{
+					int n = mi.GetParameters().Length;
+					if (mi.Name != zMethod || n > 1) continue;
+					if (m == null || (zArg != null) == (n == 1)) m = mi;
+				}
 				if (m == null) continue;
 				object[] lArgs = null;
 				if (m.GetParameters().Length == 1)
 				{
-					Type p = m.GetParameters()[0].ParameterType;
-					lArgs = new object[] { p.IsEnum ? Enum.Parse(p, zArg.ToString()) : Convert.ChangeType(zArg, p) };
+					ParameterInfo p = m.GetParameters()[0];
+					Type t = p.ParameterType;
+					lArgs = new object[] { zArg == null ? p.DefaultValue : t.IsEnum ? Enum.Parse(t, zArg.ToString()) : Convert.ChangeType(zArg, t, System.Globalization.CultureInfo.InvariantCulture) };
 				}
 				Guard(() => m.Invoke(b, lArgs));
 				return true;
