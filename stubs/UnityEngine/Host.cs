@@ -220,8 +220,8 @@ namespace UnityEngine
 			if (lObj != null)
 			{
 				foreach (Transform t in lObj.transform.mChildren.ToArray()) DestroyNow(t.gameObject, zbMessages);
-				foreach (Component c in lObj.mComponents.ToArray()) DestroyNow(c, zbMessages);
-				lObj.mDestroyed = true;
+				foreach (Component c in lObj.mComponents.ToArray()) if (!(c is Transform)) DestroyNow(c, zbMessages);
+				lObj.mDestroyed = lObj.transform.mDestroyed = true;
 				if (lObj.transform.mParent != null) lObj.transform.mParent.mChildren.Remove(lObj.transform);
 				sObjects.Remove(lObj);
 				return;
