@@ -55,5 +55,8 @@ public static class Scenes
 		Host.RegisterScene("Gear Upgrade Demo", Canvas, Camera(), Root(typeof(cGearUpgradeDemo)));
 		Host.RegisterScene("Monster Info", Canvas, Camera(), Root(typeof(cMonsterDropDown)), Root(typeof(cMonsterInfo)), Root(typeof(cMonsterFileName)));
 		Host.RegisterScene("FPS", Canvas, Camera(), Root(typeof(cFPS)));
+		Host.RegisterScene("Server Debug", Canvas, Camera(), Root(typeof(cServerManager)));
+		Host.RegisterScene("Facebook Example", Canvas, Camera(), Root(typeof(Facebook.Unity.Example.AccessTokenMenu)),
+			Root(typeof(Facebook.Unity.Example.AppEvents)), Root(typeof(Facebook.Unity.Example.AppLinks)));
 	}
 }

@@ -38,7 +38,7 @@ public class cShopButton : MonoBehaviour
 
 	void Start()
 	{
-		mSoldText = mSoldBanner.GetComponentInChildren<TextMeshProUGUI>();
+		mSoldText = mSoldBanner.GetComponentInChildren<TextMeshProUGUI>(true);
 		cText.Instance.SetString( mSoldText, cText.Instance.Translate("uiSold") );
 	}
 

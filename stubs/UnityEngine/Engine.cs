@@ -195,7 +195,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>Keeps its parameters and plays nothing. A clip's event that moves a job on is named in
-	/// data (events: trigger or state name → method, "Method@seconds" for a delay) and sent when set.</summary>
+	/// data (events: trigger or state name → method, "Method@seconds" for a delay; "Entry" for the default
+	/// state's clip, played when the object becomes active) and sent when set.</summary>
 	public class Animator : Behaviour
 	{
 		static readonly Dictionary<int, string> sNames = new Dictionary<int, string>();
@@ -215,8 +216,15 @@ namespace UnityEngine
 
 		void Fire(int zHash)
 		{
-			string lName, lEvent;
-			if (events == null || !sNames.TryGetValue(zHash, out lName) || !events.TryGetValue(lName, out lEvent)) return;
+			string lName;
+			if (sNames.TryGetValue(zHash, out lName)) Fire(lName);
+		}
+
+		/// <summary>The default state's clip plays when the object becomes active: its events are named "Entry".</summary>
+		internal void Fire(string zName)
+		{
+			string lEvent;
+			if (events == null || !events.TryGetValue(zName, out lEvent)) return;
 			foreach (string e in lEvent.Split(','))
 			{
 				string[] p = e.Trim().Split('@');

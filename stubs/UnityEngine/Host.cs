@@ -162,6 +162,7 @@ namespace UnityEngine
 			if (!zObj.Live || !zObj.activeInHierarchy) return;
 			foreach (Component c in zObj.mComponents.ToArray())
 			{
+				if (c is Animator && ((Animator)c).enabled) ((Animator)c).Fire("Entry");
 				MonoBehaviour b = c as MonoBehaviour;
 				if (b == null || b.mDestroyed) continue;
 				if (!b.mAwoken) { b.mAwoken = true; Call(b, "Awake"); }
