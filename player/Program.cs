@@ -35,6 +35,7 @@ public static class Program
 				Host.Frames(60);
 				return true;
 			case "gui": Host.GuiClick = lRest; Host.Frames(60); return true;
+			case "type": Host.Type(lRest); return true;
 			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); Host.Frames(60); return true;
 			case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(lRest); Host.Frames(60); return true;
 			case "tap": return Drag(new[] { lRest });

@@ -447,8 +447,7 @@ public class cCharSelect : MonoBehaviour
 
     public void ConfirmCharacter()
     {
-        
-        EnterNameComplete();
+        SetMode(eMode.enterName);
     }
 
     public void CancelConfirmCharacter()

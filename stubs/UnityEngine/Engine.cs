@@ -195,7 +195,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Keeps its parameters and plays nothing. A clip's event that moves a job on is named in
-	/// data (events: trigger or state name → method, "Method@seconds" for a delay; "Entry" for the default
+	/// data (events: trigger, bool or int parameter (set above 0) or state name → method, "Method@seconds" for a delay; "Entry" for the default
 	/// state's clip, played when the object becomes active) and sent when set.</summary>
 	public class Animator : Behaviour
 	{
@@ -209,7 +209,7 @@ namespace UnityEngine
 		public void SetTrigger(string zName) { SetTrigger(StringToHash(zName)); }
 		public void ResetTrigger(int zHash) { mParams.Remove(zHash); }
 		public void SetBool(int zHash, bool zValue) { mParams[zHash] = zValue; if (zValue) Fire(zHash); }
-		public void SetInteger(int zHash, int zValue) { mParams[zHash] = zValue; }
+		public void SetInteger(int zHash, int zValue) { mParams[zHash] = zValue; if (zValue > 0) Fire(zHash); }
 		public bool GetBool(int zHash) { object v; return mParams.TryGetValue(zHash, out v) && (bool)v; }
 		public void Play(string zState) { Fire(StringToHash(zState)); }
 		public void Play(string zState, int zLayer, float zTime) { Play(zState); }

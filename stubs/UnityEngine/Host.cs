@@ -318,6 +318,18 @@ namespace UnityEngine
 			return false;
 		}
 
+		/// <summary>Types into the first active input field, as a keyboard would, up to its character limit.</summary>
+		public static bool Type(string zText)
+		{
+			foreach (UI.InputField f in FindAll<UI.InputField>())
+			{
+				f.text = f.characterLimit > 0 && zText.Length > f.characterLimit ? zText.Substring(0, f.characterLimit) : zText;
+				if (f.textComponent != null) f.textComponent.text = f.text;
+				return true;
+			}
+			return false;
+		}
+
 		// ---------------------------------------------------------------- coroutines
 		internal static Coroutine StartCoroutine(MonoBehaviour zOwner, IEnumerator zRoutine)
 		{
