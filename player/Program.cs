@@ -35,7 +35,8 @@ public static class Program
 				Host.Frames(60);
 				return true;
 			case "gui": Host.GuiClick = lRest; Host.Frames(60); return true;
-			case "type": Host.Type(lRest); return true;
+			case "type": return Host.Type(lRest);
+			case "slide": return Host.Slide(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
 			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); Host.Frames(60); return true;
 			case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(lRest); Host.Frames(60); return true;
 			case "tap": return Drag(new[] { lRest });
@@ -62,11 +63,19 @@ public static class Program
 		return true;
 	}
 
-	/// <summary>An active object by name: the one nearest the camera's view centre when several share it.</summary>
+	/// <summary>An active object by name: of several, the one with an enabled collider nearest the view's centre.</summary>
 	public static GameObject Find(string zName)
 	{
-		foreach (Collider c in Host.FindAll<Collider>()) if (c.gameObject.name == zName && c.gameObject.activeInHierarchy) return c.gameObject;
-		return GameObject.Find(zName);
+		GameObject lBest = null;
+		float lDist = float.MaxValue;
+		foreach (Collider c in Host.FindAll<Collider>())
+		{
+			if (c.gameObject.name != zName || !c.enabled || Camera.main == null) continue;
+			Vector3 p = Camera.main.WorldToViewportPoint(c.transform.position);
+			float d = (p.x - 0.5f) * (p.x - 0.5f) + (p.y - 0.5f) * (p.y - 0.5f);
+			if (d < lDist) { lDist = d; lBest = c.gameObject; }
+		}
+		return lBest ?? GameObject.Find(zName);
 	}
 
 	public static void Show()

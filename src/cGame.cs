@@ -1544,12 +1544,13 @@ public class cGame : MonoBehaviour
     public void HighlightGlyphs(List<cGlyph> zGlyphs, bool zbSequence)
     {
         // Copies the list into a new one, so the caller's list can change without affecting the
-        // highlight. The sequence index is not reset here.
+        // highlight. The sequence starts again from its first glyph.
         mHighlightGlyphList = new List<cGlyph>();
         foreach (cGlyph glyph in zGlyphs)
         {
             mHighlightGlyphList.Add(glyph);
         }
         mbHighlightSequence = zbSequence;
+        mHighlightIndex = 0;
     }
 }

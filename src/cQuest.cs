@@ -117,7 +117,7 @@ public class cQuest
 			for( int i = 0; i < (int)cMonsterManual.eMonsterEnvironment.numEnvironments ; i++ )
 			{
 				// Make sure environment has monsters at this level
-				if( cMonsterManual.Instance.mMonsterFrequency[vEnv,mLevel] == 0 )
+				if( cMonsterManual.Instance.mMonsterFrequency[vEnv,mLevel - 1] == 0 )
 				{
 					vEnv++;
 					if( vEnv == (int)cMonsterManual.eMonsterEnvironment.numEnvironments )

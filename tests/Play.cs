@@ -63,6 +63,27 @@ public static class Play
 		Frames(60);
 	}
 
+	/// <summary>Closes the dialogues on screen, as the player taps them away.</summary>
+	public static void CloseDialogues()
+	{
+		for (int i = 0; i < 20 && cMessageDisplay.Instance != null && cMessageDisplay.Instance.mbDialogue; i++) Press("cMessageDisplay.CloseDialogue");
+	}
+
+	/// <summary>A new player picks hero zIndex and a name at character select and sets off on the tutorial quest.</summary>
+	public static void NewHero(int zIndex, string zName)
+	{
+		Press("cTitleScreen.StartGame");
+		Until(() => Host.SceneName == "Character Select");
+		Frames(60);
+		CloseDialogues();
+		Press("cCharSelect.SelectChar", zIndex);
+		Press("cCharSelect.Next");
+		Press("cMessageDisplay.RequesterYes");
+		Host.Type(zName);
+		Press("cMessageDisplay.EnterName");
+		Until(() => Host.SceneName == "Game");
+	}
+
 	public static void NoExceptions()
 	{
 		Assert.True(Host.Exceptions.Count == 0, Host.Exceptions.Count == 0 ? "" : Host.Exceptions[0].ToString());

@@ -195,7 +195,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Keeps its parameters and plays nothing. A clip's event that moves a job on is named in
-	/// data (events: trigger, bool or int parameter (set above 0) or state name → method, "Method@seconds" for a delay; "Entry" for the default
+	/// data (events: trigger, bool or int parameter (set above 0) or state name → method, "Method:arg" with an argument, "Method@seconds" for a delay; "Entry" for the default
 	/// state's clip, played when the object becomes active) and sent when set.</summary>
 	public class Animator : Behaviour
 	{
@@ -229,7 +229,11 @@ namespace UnityEngine
 			{
 				string[] p = e.Trim().Split('@');
 				GameObject lObj = gameObject;
-				Host.After(p.Length > 1 ? float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture) : 0f, () => { if (lObj != null && lObj.activeInHierarchy) lObj.SendMessage(p[0]); });
+				string[] m = p[0].Split(':');
+				object lArg = null;
+				int i;
+				if (m.Length > 1) lArg = int.TryParse(m[1], out i) ? (object)i : m[1];
+				Host.After(p.Length > 1 ? float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture) : 0f, () => { if (lObj != null && lObj.activeInHierarchy) lObj.SendMessage(m[0], lArg); });
 			}
 		}
 	}

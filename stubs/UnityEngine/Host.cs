@@ -330,6 +330,13 @@ namespace UnityEngine
 			return false;
 		}
 
+		/// <summary>Drags the slider on the named active object to a value, as a finger would.</summary>
+		public static bool Slide(string zName, float zValue)
+		{
+			foreach (UI.Slider l in FindAll<UI.Slider>()) if (l.name == zName) { l.value = zValue; return true; }
+			return false;
+		}
+
 		// ---------------------------------------------------------------- coroutines
 		internal static Coroutine StartCoroutine(MonoBehaviour zOwner, IEnumerator zRoutine)
 		{
