@@ -224,6 +224,11 @@ namespace UnityEngine
 		public void SetParent(Transform zParent) { SetParent(zParent, true); }
 		public void SetParent(Transform zParent, bool zbWorldPositionStays)
 		{
+			if (zParent != null && zParent.gameObject.mAsset && gameObject.Live)
+			{
+				Debug.LogError("Setting the parent of a transform which resides in a Prefab Asset is disabled to prevent data corruption (" + name + ")");
+				return;
+			}
 			Vector3 lPos = position; Quaternion lRot = rotation; Vector3 lScale = lossyScale;
 			bool lbWas = gameObject.activeInHierarchy;
 			if (mParent != null) mParent.mChildren.Remove(this);
