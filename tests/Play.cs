@@ -1,6 +1,7 @@
 // Test helper: boots the game through the host's scene table in a fresh save folder, as the player
 // starts it, and drives it with frames, presses and taps.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -82,6 +83,47 @@ public static class Play
 		Host.Type(zName);
 		Press("cMessageDisplay.EnterName");
 		Until(() => Host.SceneName == "Game");
+	}
+
+	/// <summary>Presses on the first object, moves over the others and lets go, through Input, the camera and Physics.</summary>
+	public static void Drag(params Component[] zPath)
+	{
+		foreach (Component c in zPath) { Input.SetMouse(Camera.main.WorldToScreenPoint(c.transform.position), true); Frames(3); }
+		Input.SetMouse(Camera.main.WorldToScreenPoint(zPath[zPath.Length - 1].transform.position), false);
+		Frames(3);
+	}
+
+	/// <summary>The longest run of linked glyphs of one element the player may cast, as a player looks for one.</summary>
+	public static List<cGlyph> BestChain()
+	{
+		List<cGlyph> lBest = new List<cGlyph>();
+		foreach (cGlyph g in Host.FindAll<cGlyph>()) Extend(new List<cGlyph> { g }, lBest);
+		return lBest;
+	}
+	static bool Castable(cGlyph g) { return g.mInvalid == 0 && g.mState == cGlyph.eState.idle && g.mType < cGlyph.eType.numElementTypes && g.GetComponent<Collider>().enabled; }
+	static void Extend(List<cGlyph> zPath, List<cGlyph> zBest)
+	{
+		cGlyph lLast = zPath[zPath.Count - 1];
+		if (!Castable(lLast)) return;
+		if (zPath.Count > zBest.Count) { zBest.Clear(); zBest.AddRange(zPath); }
+		if (zPath.Count >= cPlayer.Instance.mSpellLength) return;
+		foreach (cGlyph n in lLast.mLinks)
+			if (!zPath.Contains(n) && n.mType == lLast.mType) { zPath.Add(n); Extend(zPath, zBest); zPath.RemoveAt(zPath.Count - 1); }
+	}
+
+	/// <summary>Plays the battle to its end: each turn the dialogues are closed and the best chain is cast.</summary>
+	public static void Battle(int zMaxTurns = 60)
+	{
+		for (int t = 0; t < zMaxTurns && Host.SceneName == "Game"; t++)
+		{
+			Until(() => Host.SceneName != "Game" || cMessageDisplay.Instance.mbDialogue || (cGame.Instance.mPhase == cGame.ePhase.playerInput && !cMessageDisplay.Instance.mbBlockInput && cGame.Instance.AllClear()), 6000);
+			if (Host.SceneName != "Game") return;
+			if (cMessageDisplay.Instance.mbDialogue) { CloseDialogues(); t--; continue; }
+			List<cGlyph> lChain = BestChain();
+			if (lChain.Count < 2) lChain.Add(lChain[0].mLinks.Find(Castable));
+			Drag(lChain.ToArray());
+			Until(() => Host.SceneName != "Game" || cGame.Instance.mPhase != cGame.ePhase.playerInput, 600);
+		}
 	}
 
 	public static void NoExceptions()
