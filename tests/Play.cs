@@ -126,6 +126,39 @@ public static class Play
 		}
 	}
 
+	/// <summary>A tap on the middle of the screen.</summary>
+	public static void Tap()
+	{
+		Input.SetMouse(new Vector3(540, 960, 0), true);
+		Frames(2);
+		Input.SetMouse(new Vector3(540, 960, 0), false);
+		Frames(2);
+	}
+
+	/// <summary>Taps through the results screen, closing its dialogues, until the hub opens.</summary>
+	public static void ThroughResults()
+	{
+		Until(() => Host.SceneName == "Results Screen");
+		for (int i = 0; i < 400 && Host.SceneName != "Obvitix"; i++)
+		{
+			CloseDialogues();
+			Tap();
+			Frames(20);
+		}
+		Until(() => Host.SceneName == "Obvitix");
+		Frames(60);
+	}
+
+	/// <summary>A new player who has won the tutorial quest and stands in the hub.</summary>
+	public static void Veteran(string zName = "Vet")
+	{
+		Start();
+		NewHero(0, zName);
+		Battle();
+		ThroughResults();
+		CloseDialogues();
+	}
+
 	public static void NoExceptions()
 	{
 		Assert.True(Host.Exceptions.Count == 0, Host.Exceptions.Count == 0 ? "" : Host.Exceptions[0].ToString());
