@@ -38,4 +38,86 @@ public class BattleTests
 		Assert.Equal(new[] { "rat", "rat,rat", "goblin!" }, lWaves);
 		Assert.False(q.SpawnWave());
 	}
+
+	static List<cGlyph> Glyphs(params cGlyph.eType[] zTypes)
+	{
+		List<cGlyph> lBoard = Host.FindAll<cGlyph>(), l = new List<cGlyph>();
+		for (int i = 0; i < zTypes.Length; i++) { lBoard[i].mType = zTypes[i]; l.Add(lBoard[i]); }
+		return l;
+	}
+
+	[Fact]
+	public void SpellsParseFromRunsAndCombosThenChainReverseAndOppositesBackfire()
+	{
+		Play.Start();
+		Play.NewHero(0, "Spells");
+		Play.Frames(120);
+		cSpellBook b = cSpellBook.Instance;
+		b.StartGame();
+		const cGlyph.eType sun = cGlyph.eType.sun, air = cGlyph.eType.air, moon = cGlyph.eType.moon;
+		Assert.Equal("spellSun3", b.ParseSpell(Glyphs(sun, sun, sun, air)).name);
+		Assert.Equal(1, b.mAftertouch);
+		Assert.Equal("spellSun2", b.ParseSpell(Glyphs(sun, sun)).name);
+		Assert.Equal(1, b.mChain);
+		Assert.Equal(1 + cConstants.ChainDamageMultiplierBase, b.mMultiplier, 3);
+		Assert.Equal("spellMoon2", b.ParseSpell(Glyphs(moon, moon)).name);
+		Assert.Equal((1 + cConstants.ChainDamageMultiplierBase) * cConstants.ReversalDamageMultiplierBase, b.mMultiplier, 3);
+		Assert.Equal(0, b.mChain);
+		Assert.Null(b.ParseSpell(Glyphs(sun, air, moon)));
+		Assert.True(b.mbBackfire);
+		cPlayer.Instance.mbComboSpells = true;
+		Assert.Equal("spellSunAir", b.ParseSpell(Glyphs(air, sun, air, sun)).name);
+		Assert.Null(b.ParseSpell(Glyphs(sun)));
+	}
+
+	[Fact]
+	public void DamageFollowsStrengthsWeaknessesAndProtectionAndStatusEffectsLandUnlessResisted()
+	{
+		Play.Start();
+		Play.NewHero(0, "Damage");
+		Play.Until(() => cMonsterManual.Instance.mMonsterList.Count > 0 && cMonsterManual.Instance.AllMonstersReady());
+		cDude d = cMonsterManual.Instance.mMonsterList[0];
+		d.mStrong = new List<cDamage.eType> { cDamage.eType.fire };
+		d.mWeak = new List<cDamage.eType> { cDamage.eType.water };
+		d.mMaxHealth = d.mHealth = 100;
+		d.Damage(new cDamage(cDamage.eType.fire, 4));
+		Assert.Equal(100 - 4 * cConstants.ElementalResistance, d.mHealth, 3);
+		d.Damage(new cDamage(cDamage.eType.water, 4));
+		Assert.Equal(99 - 4 * cConstants.ElementalWeakness, d.mHealth, 3);
+		d.mStatusEffects[(int)cStatusEffect.eType.protection] = 1;
+		d.Damage(new cDamage(cDamage.eType.sun, 10));
+		Assert.Equal(91 - 10 * (1 - cConstants.DamageProtection), d.mHealth, 3);
+		d.AddStatusEffect(new cStatusEffect { mType = cStatusEffect.eType.burn, mDuration = 2 });
+		Assert.Equal(2, d.GetStatusDuration(cStatusEffect.eType.burn));
+		d.mStatusResist = new List<cStatusEffect> { new cStatusEffect { mType = cStatusEffect.eType.stun, mStrength = 999 } };
+		d.AddStatusEffect(new cStatusEffect { mType = cStatusEffect.eType.stun, mDuration = 1, mStrength = 999 });
+		Assert.Equal(0, d.GetStatusDuration(cStatusEffect.eType.stun));
+		float lHealth = d.mHealth;
+		Assert.False(cStatusEffect.Process(cStatusEffect.eType.burn, d));
+		Assert.Equal(lHealth - 2 * cConstants.DamageBurn * (1 - cConstants.DamageProtection) * cConstants.ElementalResistance, d.mHealth, 3);
+	}
+
+	[Fact]
+	public void AQuestIsLostWhenThePlayersHealthRunsOutAndTheHubShowsTheDefeat()
+	{
+		Play.Veteran("Loser");
+		Play.Press("cObvitix.ToMap");
+		Play.Reach("Map");
+		Play.Press("cMapScreen.SelectAdventure", 0);
+		Play.CloseDialogues();
+		Play.Press("cMapScreen.SelectQuest", 0);
+		Play.Press("cMapScreen.SelectQuest", 0);
+		Play.Until(() => Host.SceneName == "Game" && cGame.Instance.mPhase == cGame.ePhase.playerInput);
+		while (Host.SceneName == "Game" && cGame.Instance.mPhase != cGame.ePhase.defeat)
+		{
+			cPlayer.Instance.mDude.mHealth = 0.01f;
+			Play.Battle(1);
+		}
+		Play.Until(() => Host.SceneName == "Obvitix");
+		Play.Frames(60);
+		Assert.Equal(cPlayer.eDeathType.damage, cPlayer.Instance.mLastDeathType);
+		Assert.Equal(1, cProgressManager.Instance.mQuestsFailed);
+		Assert.Equal(0, cPlayer.Instance.mQuestXP);
+		Assert.Equal(cText.Instance.Translate("tutorialDefeat"), cMessageDisplay.Instance.mDialogueText.text);
+	}
 }

@@ -50,6 +50,13 @@ public static class Play
 		Assert.Fail("Condition not met after " + zMax + " frames in scene " + Host.SceneName + "; last log: " + string.Join("\n", Host.Log.GetRange(Math.Max(0, Host.Log.Count - 15), Math.Min(15, Host.Log.Count))));
 	}
 
+	/// <summary>Waits for a scene to open and its objects to start.</summary>
+	public static void Reach(string zScene)
+	{
+		Until(() => Host.SceneName == zScene);
+		Frames(60);
+	}
+
 	public static void Press(string zHandler, object zArg = null)
 	{
 		string[] p = zHandler.Split('.');
@@ -156,7 +163,17 @@ public static class Play
 		NewHero(0, zName);
 		Battle();
 		ThroughResults();
+		// The first visit's dialogues end by sending the player to the inn.
 		CloseDialogues();
+		Frames(120);
+		CloseDialogues();
+		if (Host.SceneName == "Player Screen")
+		{
+			Press("cPlayerScreen.BackButton");
+			Until(() => Host.SceneName == "Obvitix");
+			Frames(60);
+			CloseDialogues();
+		}
 	}
 
 	public static void NoExceptions()
