@@ -136,6 +136,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		Debug.Log("Granting " + zType);
 		cItem lItem = GetItem(zType);
 		cPurchaseEffect lEffect = null;
+		int lNumMaterials = 0;
 		switch (zType)
 		{
 			case eIAPType.alchemist:
@@ -166,13 +167,15 @@ public class Purchaser : MonoBehaviour, IStoreListener
 				cMessageDisplay.Instance.PatronMode();
 				break;
 			case eIAPType.bagOfHolding:
+				// The bag pays its gems and gold here; its materials arrive through the effect.
+				lNumMaterials = cPlayer.Instance.mBOHMaterials;
 				cPlayer.Instance.AddBagOfHolding();
 				lEffect = cMessageDisplay.Instance.PurchaseEffect(cPurchaseEffect.eType.bagOfHolding);
 				break;
 		}
 		if (lEffect != null)
 		{
-			lEffect.SetInfo(lItem.mIcon, null, string.Empty, cText.Instance.Translate(lItem.mName) + " " + cText.Instance.Translate("uiGet"));
+			lEffect.SetInfo(lItem.mIcon, null, string.Empty, cText.Instance.Translate(lItem.mName) + " " + cText.Instance.Translate("uiGet"), lNumMaterials);
 		}
 		if (zType != eIAPType.patronPack)
 		{

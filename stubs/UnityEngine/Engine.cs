@@ -202,6 +202,7 @@ namespace UnityEngine
 		static readonly Dictionary<int, string> sNames = new Dictionary<int, string>();
 		public Dictionary<string, string> events;
 		readonly Dictionary<int, object> mParams = new Dictionary<int, object>();
+		readonly HashSet<int> mPlaying = new HashSet<int>();
 
 		public static int StringToHash(string zName) { int h = StableHash(zName); sNames[h] = zName; return h; }
 		static int StableHash(string s) { int h = 17; foreach (char c in s) h = h * 31 + c; return h; }
@@ -209,7 +210,13 @@ namespace UnityEngine
 		public void SetTrigger(string zName) { SetTrigger(StringToHash(zName)); }
 		public void ResetTrigger(int zHash) { mParams.Remove(zHash); }
 		public void SetBool(int zHash, bool zValue) { mParams[zHash] = zValue; if (zValue) Fire(zHash); }
-		public void SetInteger(int zHash, int zValue) { mParams[zHash] = zValue; if (zValue > 0) Fire(zHash); }
+		/// <summary>An int parameter above 0 plays its state's clip, which plays again while the parameter stays above 0.</summary>
+		public void SetInteger(int zHash, int zValue)
+		{
+			mParams[zHash] = zValue;
+			string lName;
+			if (zValue > 0 && !mPlaying.Contains(zHash) && sNames.TryGetValue(zHash, out lName) && Fire(lName, () => mPlaying.Remove(zHash))) mPlaying.Add(zHash);
+		}
 		public bool GetBool(int zHash) { object v; return mParams.TryGetValue(zHash, out v) && (bool)v; }
 		public void Play(string zState) { Fire(StringToHash(zState)); }
 		public void Play(string zState, int zLayer, float zTime) { Play(zState); }
@@ -221,20 +228,27 @@ namespace UnityEngine
 		}
 
 		/// <summary>The default state's clip plays when the object becomes active: its events are named "Entry".</summary>
-		internal void Fire(string zName)
+		internal bool Fire(string zName, Action zEnd = null)
 		{
 			string lEvent;
-			if (events == null || !events.TryGetValue(zName, out lEvent)) return;
-			foreach (string e in lEvent.Split(','))
+			if (events == null || !events.TryGetValue(zName, out lEvent)) return false;
+			string[] lEvents = lEvent.Split(',');
+			foreach (string e in lEvents)
 			{
+				bool lbLast = e == lEvents[lEvents.Length - 1];
 				string[] p = e.Trim().Split('@');
 				GameObject lObj = gameObject;
 				string[] m = p[0].Split(':');
 				object lArg = null;
 				int i;
 				if (m.Length > 1) lArg = int.TryParse(m[1], out i) ? (object)i : m[1];
-				Host.After(p.Length > 1 ? float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture) : 0f, () => { if (lObj != null && lObj.activeInHierarchy) lObj.SendMessage(m[0], lArg); });
+				Host.After(p.Length > 1 ? float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture) : 0f, () =>
+				{
+					if (lbLast && zEnd != null) zEnd();
+					if (lObj != null && lObj.activeInHierarchy) lObj.SendMessage(m[0], lArg);
+				});
 			}
+			return true;
 		}
 	}
 
