@@ -41,8 +41,8 @@ public static class Scenes
 		Host.RegisterScene("Menagerie", Canvas, Camera(), Root(typeof(cMenagerie)), lStatus, lBack);
 		Host.RegisterScene("SpellScreen", Canvas, Camera(), Root(typeof(cSpellScreen)), lStatus, lBack);
 		Host.RegisterScene("SpellBook", Canvas, Camera(), Root(typeof(cSpellScreen)), lStatus, lBack);
-		Host.RegisterScene("Bestiary", Canvas, Camera(), Root(typeof(cBestiary)), lBack);
-		Host.RegisterScene("Pedia", Canvas, Camera(), Root(typeof(cBestiary)), lBack);
+		Host.RegisterScene("Bestiary", Canvas, Camera(), Root(typeof(cBestiary)), Root(typeof(cMonsterInfo)), lBack);
+		Host.RegisterScene("Pedia", Canvas, Camera(), Root(typeof(cBestiary)), Root(typeof(cMonsterInfo)), lBack);
 		Host.RegisterScene("Player Screen", Canvas, Camera(), Root(typeof(cPlayerScreen)), lStatus, lBack);
 		Host.RegisterScene("Achievements", Canvas, Camera(), Root(typeof(cAcheivementScreen)), lStatus, lBack);
 		// Scenes only debug and test tools open.
@@ -53,7 +53,7 @@ public static class Scenes
 		Host.RegisterScene("Gacha", Canvas, Camera(), Root(typeof(cGacha)));
 		Host.RegisterScene("Familiar Demo", Canvas, Camera(), Root(typeof(cFamiliarDemo)));
 		Host.RegisterScene("Gear Upgrade Demo", Canvas, Camera(), Root(typeof(cGearUpgradeDemo)));
-		Host.RegisterScene("Monster Info", Canvas, Camera(), Root(typeof(cMonsterDropDown)), Root(typeof(cMonsterInfo)), Root(typeof(cMonsterFileName)));
+		Host.RegisterScene("Monster Info", Canvas, Camera(), Root(typeof(cMonsterDropDown)), Root(typeof(cMonsterFileName)));
 		Host.RegisterScene("FPS", Canvas, Camera(), Root(typeof(cFPS)));
 		Host.RegisterScene("Server Debug", Canvas, Camera(), Root(typeof(cServerManager)));
 		Host.RegisterScene("Facebook Example", Canvas, Camera(), Root(typeof(Facebook.Unity.Example.AccessTokenMenu)),

@@ -9,6 +9,7 @@ public class cMonsterDropDown : MonoBehaviour
 	List<Dropdown.OptionData> mMonsterName;
 	void Start () 
 	{
+		GenerateMonsterList();
 	}
 
 	void Update () {

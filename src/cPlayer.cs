@@ -1598,7 +1598,7 @@ public class cPlayer : MonoBehaviour {
         {
             privateData.Add("playerFamiliarLevel" + i.ToString("D2"), mFamiliarLevel[i].ToString());
             privateData.Add("playerFamiliarBreak" + i.ToString("D2"), mFamiliarBreak[i].ToString());
-            privateData.Add("playerFamiliarName" + i.ToString("D2"), mFamiliarName[i].ToString());
+            privateData.Add("playerFamiliarName" + i.ToString("D2"), mFamiliarName[i]);
         }
         // patron mode
         if (mbPatronMode)

@@ -1,0 +1,272 @@
+// Cloud save, sign-in and leaderboards against the game server stand-in, and the local save files.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+using S = cCloudStatus.eStatus;
+
+public class CloudTests
+{
+	static readonly string[] sEnv = { "GAME_SERVER_URL", "FB_USER_ID", "FB_USER_NAME", "FB_FRIENDS" };
+
+	/// <summary>The server stand-in on a free port, with the game pointed at it, and the local player "Ann" (id 100) to sign in.</summary>
+	static GameServer Server(string zFriends = null)
+	{
+		GameServer s = new GameServer(0);
+		s.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", s.Url);
+		Environment.SetEnvironmentVariable("FB_USER_ID", "100");
+		Environment.SetEnvironmentVariable("FB_USER_NAME", "Ann");
+		Environment.SetEnvironmentVariable("FB_FRIENDS", zFriends);
+		return s;
+	}
+	static void ClearEnv() { foreach (string n in sEnv) Environment.SetEnvironmentVariable(n, null); }
+
+	/// <summary>Frames until the condition holds, giving the real HTTP requests real time.</summary>
+	static void Wait(Func<bool> zCondition)
+	{
+		for (int i = 0; i < 5000 && !zCondition(); i++) { Host.Frame(); Thread.Sleep(1); }
+		Assert.True(zCondition(), "Timed out in " + Host.SceneName + ": " + string.Join("\n", Host.Log.Skip(Math.Max(0, Host.Log.Count - 10))));
+	}
+	static S Status { get { return cCloudStatus.Instance.mStatus; } }
+	/// <summary>The cloud status once the request in flight has answered.</summary>
+	static S Settled() { Wait(() => Status != S.uploadStarted && Status != S.downloadStarted); return Status; }
+	/// <summary>What the cloud icon shows: hidden, started, success or fail.</summary>
+	static string Icon()
+	{
+		cMessageDisplay d = cMessageDisplay.Instance;
+		return !d.mCloud.gameObject.activeSelf ? "hidden" : d.mCloudFail.gameObject.activeSelf ? "fail" : d.mCloudSuccess.gameObject.activeSelf ? "success" : "started";
+	}
+
+	/// <summary>A player "Ann" who has won the tutorial quest, brought to zLevel with 3 XP and every hint seen, at the title of a new run.</summary>
+	static void Hero(int zLevel)
+	{
+		Play.Veteran("Ann");
+		CloudPrefs.SetInt("playerLevel", zLevel);
+		CloudPrefs.SetFloat("playerXP", 3);
+		for (int i = 0; i < (int)cTutorial.eType.numTutorials; i++) CloudPrefs.SetInt("tutorial" + i.ToString("D2"), 1);
+		Play.Frames(1);
+		Play.Start(false);
+	}
+	static void ToHub()
+	{
+		Play.Press("cTitleScreen.StartGame");
+		Wait(() => Host.SceneName == "Obvitix");
+		Play.Frames(30);
+		Play.CloseDialogues();
+	}
+	static Dictionary<string, string> SavedPrivate() { return cServerProfiles.DecompressProfile(File.ReadAllBytes(Path.Combine(Play.SaveDir, "PrivateProfile.bat"))); }
+	static List<string> Rows() { return Host.FindAll<cLeaderboardEntry>().Select(e => (e.mPositionText.text + " " + e.mNameText.text + " " + e.mScoreText.text).Trim()).ToList(); }
+
+	static void ToChallengeMode()
+	{
+		Play.Press("cObvitix.ToMap");
+		Play.Until(() => Host.SceneName == "Map");
+		Play.Frames(60);
+		Play.CloseDialogues();
+		Play.Press("cMapScreen.ChallengeMode");
+	}
+
+	[Fact]
+	public void ASignedInPlayersUploadIsDownloadedByAFreshInstallAtTheSameLevel()
+	{
+		using GameServer s = Server();
+		try
+		{
+			Hero(5);
+			Play.Press("cTitleScreen.FacebookButton");
+			Assert.True(FB.IsLoggedIn);
+			Assert.False(cTitleScreen.Instance.mFacebookButton.gameObject.activeSelf);
+			ToHub();
+			Assert.True(cObvitix.Instance.mCloudSaveButton.gameObject.activeSelf);
+			Play.Press("cObvitix.CloudSave");
+			Assert.Equal(S.uploadSuccess, Settled());
+			Assert.Equal("success", Icon());
+
+			Play.Start();
+			Assert.Equal(1, cPlayer.Instance.mLevel);
+			Play.Press("cTitleScreen.FacebookButton");
+			Play.Press("cTitleScreen.StartGame");
+			Assert.Equal(S.downloadSuccess, Settled());
+			Wait(() => Host.SceneName == "Obvitix");
+			Assert.Equal(5, cPlayer.Instance.mLevel);
+			Assert.Equal("Ann", cPlayer.Instance.mName);
+			Assert.Equal("5", SavedPrivate()["playerLevel"]);
+			Play.NoExceptions();
+		}
+		finally { ClearEnv(); }
+	}
+
+	[Fact]
+	public void TheCloudCopyReplacesLocalProgressOnlyWhenItIsAheadAndANullReplyChangesNothing()
+	{
+		using GameServer s = Server();
+		try
+		{
+			Hero(5);
+			ToHub();
+			Play.Press("cObvitix.FacebookButton");			// signing in at the hub downloads: the server answers `null` (no copy yet)
+			Assert.Equal(S.downloadFail, Settled());
+			Assert.Equal(5, cPlayer.Instance.mLevel);
+			Play.Press("cOptionsScreen.Toggle");
+			Assert.True(cOptionsScreen.Instance.mCloudSaveButton.gameObject.activeSelf);
+			Play.Press("cOptionsScreen.CloudSave");		// the cloud copy: level 5, 3 XP
+			Assert.Equal(S.uploadSuccess, Settled());
+			cPlayer p = cPlayer.Instance;
+			foreach ((int lLevel, float lXP, bool lbTaken) in new[] { (5, 3f, false), (5, 2.5f, true), (6, 0f, false), (4, 9f, true) })
+			{
+				Wait(() => Status == S.idle);
+				p.mLevel = lLevel;
+				p.mXP = lXP;
+				Play.Press("cOptionsScreen.FacebookButton");	// sign out
+				Play.Press("cOptionsScreen.FacebookButton");	// sign in again: the hub downloads
+				Assert.Equal(lbTaken ? S.downloadSuccess : S.downloadFail, Settled());
+				Assert.Equal(lbTaken ? 5 : lLevel, p.mLevel);
+				Assert.Equal(lbTaken ? 3f : lXP, p.mXP);
+			}
+			Play.NoExceptions();
+		}
+		finally { ClearEnv(); }
+	}
+
+	[Fact]
+	public void WithTheServerStoppedTheCloudIconShowsFailuresAndPlayGoesOn()
+	{
+		using GameServer s = Server();
+		try
+		{
+			s.Stop();
+			Hero(5);
+			Play.Press("cTitleScreen.FacebookButton");
+			Play.Press("cTitleScreen.StartGame");
+			Assert.Equal(S.downloadFail, Settled());
+			Assert.Equal("fail", Icon());
+			Wait(() => Host.SceneName == "Obvitix");
+			Assert.Equal(5, cPlayer.Instance.mLevel);
+			Play.CloseDialogues();
+			Assert.True(Host.Press("cObvitix", "CloudSave"));
+			Assert.Equal("started", Icon());
+			Assert.Equal(S.uploadFail, Settled());
+			Assert.Equal("fail", Icon());
+			Play.Frames(130);
+			Assert.Equal("hidden", Icon());
+		}
+		finally { ClearEnv(); }
+	}
+
+	[Fact]
+	public void TheSKeyUploadsASave()
+	{
+		using GameServer s = Server();
+		try
+		{
+			Hero(5);
+			Play.Press("cTitleScreen.FacebookButton");
+			ToHub();
+			Wait(() => Status == S.idle);
+			Input.PressKey(KeyCode.S);
+			Play.Frames(2);
+			Assert.Equal(S.uploadSuccess, Settled());
+		}
+		finally { ClearEnv(); }
+	}
+
+	[Fact]
+	public void ACancelledSignInChangesNothingASignInLoadsTheFriendsAndSignOutEndsIt()
+	{
+		using GameServer s = Server("200:Bob, 300:Cat");
+		try
+		{
+			Environment.SetEnvironmentVariable("FB_USER_ID", null);
+			Play.Start();
+			Play.Press("cTitleScreen.FacebookButton");
+			Assert.False(FB.IsLoggedIn);
+			Assert.True(cTitleScreen.Instance.mFacebookButton.gameObject.activeSelf);
+			Assert.Contains("User cancelled FB login", Host.Log);
+			Environment.SetEnvironmentVariable("FB_USER_ID", "100");
+			Play.Press("cTitleScreen.FacebookButton");
+			Assert.Equal("100", cServerManager.Instance.mFBID);
+			Assert.Equal(new[] { "200", "300" }, cServerManager.Instance.mFriendFBIDs);
+			Assert.False(cTitleScreen.Instance.mFacebookButton.gameObject.activeSelf);
+			Play.Press("cOptionsScreen.Toggle");
+			Assert.True(cOptionsScreen.Instance.mCloudSaveButton.gameObject.activeSelf);
+			Play.Press("cOptionsScreen.FacebookButton");
+			Assert.False(FB.IsLoggedIn);
+		}
+		finally { ClearEnv(); }
+	}
+
+	[Fact]
+	public void AChallengeScorePostedAtTheEndOfARunShowsOnTheBoardWithAFriendsScore()
+	{
+		using GameServer s = Server("200:Bob");
+		try
+		{
+			using (HttpClient c = new HttpClient())
+			{
+				string lBody = "{\"LBID\":\"Challenge\",\"FBID\":\"200\",\"AccessToken\":\"t\",\"Score\":1000000}";
+				Assert.Equal("{}", c.PostAsync(s.Url + "leaderboard/newScore", new StringContent(lBody, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
+			}
+			Hero(cConstants.ChallengeModeLevel);
+			Play.Press("cTitleScreen.FacebookButton");
+			ToHub();
+			ToChallengeMode();
+			Play.Press("cMapScreen.StartSpecialQuest");
+			Play.Until(() => Host.SceneName == "Game" && cGame.Instance.mPhase == cGame.ePhase.playerInput);
+			cPlayer.Instance.mDude.mHealth = 1;		// worn down by a long run
+			for (int t = 0; t < 50 && cGame.Instance.mPhase != cGame.ePhase.endlessResults; t++)
+			{
+				Play.Until(() => cMessageDisplay.Instance.mbDialogue || cGame.Instance.mPhase == cGame.ePhase.endlessResults || (cGame.Instance.mPhase == cGame.ePhase.playerInput && !cMessageDisplay.Instance.mbBlockInput && cGame.Instance.AllClear()), 6000);
+				if (cMessageDisplay.Instance.mbDialogue) Play.CloseDialogues();
+				else if (cGame.Instance.mPhase == cGame.ePhase.playerInput) { Play.Drag(Play.BestChain().Take(2).ToArray()); Play.Frames(30); }
+			}
+			Wait(() => Rows().Count == 2);
+			Assert.Equal(new[] { "Bob 1000000", "Ann " + cPlayer.Instance.mScore }, Rows());
+			cLeaderboardEntry[] lRows = Host.FindAll<cLeaderboardEntry>().ToArray();
+			Assert.True(lRows[0].mTopObj.activeSelf && !lRows[1].mTopObj.activeSelf);
+			Assert.Equal(Color.green, lRows[1].mNameText.color);
+			Assert.Contains("\"100\":" + cPlayer.Instance.mScore, s.Handle("leaderboard", "{\"FBIDs\":[\"100\"],\"LBIDs\":[\"Challenge\"]}").Reply);
+			Play.NoExceptions();
+		}
+		finally { ClearEnv(); }
+	}
+
+	[Fact]
+	public void TheChallengeBoardShowsTheLocalTopScoresWhenNotSignedIn()
+	{
+		try
+		{
+			Hero(cConstants.ChallengeModeLevel);
+			ToHub();
+			ToChallengeMode();
+			Play.Press("cMapScreen.ChallengeModeLeaderboard");
+			Assert.Equal(new[] { "1  25000", "2  20000", "3  15250", "4  10750", "5  6500", "6  2500" }, Rows());
+		}
+		finally { ClearEnv(); }
+	}
+
+	[Fact]
+	public void TheSaveFilesAreRewrittenOnlyAfterAChange()
+	{
+		Play.Start();
+		string lPublic = Path.Combine(Play.SaveDir, "PublicProfile.bat"), lPrivate = Path.Combine(Play.SaveDir, "PrivateProfile.bat");
+		File.Delete(lPublic);
+		File.Delete(lPrivate);
+		Play.Press("cOptionsScreen.Toggle");
+		Play.Press("cOptionsScreen.Toggle");		// closing saves the options, unchanged
+		Assert.False(File.Exists(lPrivate) || File.Exists(lPublic));
+		Play.Press("cOptionsScreen.Toggle");
+		Play.Press("cOptionsScreen.SFX");
+		Play.Press("cOptionsScreen.Toggle");
+		Assert.Equal("0", SavedPrivate()["optionsSFX"]);
+		Assert.Empty(cServerProfiles.DecompressProfile(File.ReadAllBytes(lPublic)));
+		Play.Start(false);
+		Assert.False(cOptions.Instance.mbSFX);
+	}
+}
