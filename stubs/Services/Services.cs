@@ -78,6 +78,7 @@ namespace UnityEngine.Experimental.Networking
 				lRequest.Content = new ByteArrayContent(uploadHandler.mData);
 				if (uploadHandler.contentType != null) lRequest.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
 			}
+			// The reply is awaited here, so the frame after Send sees it done, whatever the speed of the frames.
 			Task.Run(async () =>
 			{
 				try
@@ -89,7 +90,7 @@ namespace UnityEngine.Experimental.Networking
 				}
 				catch (Exception e) { isError = true; error = e.Message; }
 				lOp.mbDone = true;
-			});
+			}).Wait();
 			return lOp;
 		}
 
