@@ -301,7 +301,7 @@ public class cObvitix : MonoBehaviour
             cTutorial.Instance.AddTutorial(cTutorial.eType.Obvitix01);
             cTutorial.Instance.AddTutorial(cTutorial.eType.Obvitix02);
 
-            if (cTutorial.Instance.mbViewed[(int)cTutorial.eType.Intro04])
+            if (cTutorial.Instance.mbViewed[(int)cTutorial.eType.Map02])
             {
                 cTutorial.Instance.AddTutorial(cTutorial.eType.Obvitix03);
             }
