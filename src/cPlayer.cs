@@ -179,7 +179,7 @@ public class cPlayer : MonoBehaviour {
         // create dude
         if (zGround == null)
         {
-            zGround = cBoard.Instance.GetGround();
+            zGround = cBoard.Instance.GetGround(true);
         }
         GameObject obj = Instantiate(mPlayerObj);
         mDude = obj.GetComponent<cDude>();

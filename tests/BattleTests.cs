@@ -120,4 +120,20 @@ public class BattleTests
 		Assert.Equal(0, cPlayer.Instance.mQuestXP);
 		Assert.Equal(cText.Instance.Translate("tutorialDefeat"), cMessageDisplay.Instance.mDialogueText.text);
 	}
+
+	[Fact]
+	public void AMonsterThatSpawnsOnDeathLeavesItsSpawnOnTheBoard()
+	{
+		Play.Start();
+		Play.NewHero(0, "Slimes");
+		Play.Until(() => cMonsterManual.Instance.mMonsterList.Count == 1 && cMonsterManual.Instance.AllMonstersReady());
+		cMonsterManual.Instance.SpawnMonster(cMonsterManual.eMonsterType.darkSlime, 7, 20, true);
+		Play.Until(() => cMonsterManual.Instance.AllMonstersReady());
+		cDude lSlime = cMonsterManual.Instance.mMonsterList.Find(d => d.mMonsterType == cMonsterManual.eMonsterType.darkSlime);
+		lSlime.Damage(new cDamage(cDamage.eType.pure, 9999));
+		// Two are asked for, before the slime's own ground is freed: one fits beside the rat.
+		Play.Until(() => cMonsterManual.Instance.mMonsterList.FindAll(d => d.mMonsterType == cMonsterManual.eMonsterType.glowSlime).Count == 1);
+		Assert.True(cMonsterManual.Instance.mMonsterList.TrueForAll(d => d.mMonsterType != cMonsterManual.eMonsterType.glowSlime || d.mbSpawningOnDeath));
+		Assert.DoesNotContain(lSlime, cMonsterManual.Instance.mMonsterList);
+	}
 }
