@@ -26,7 +26,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, SceneObject[]> sScenes = new Dictionary<string, SceneObject[]>();
 		static readonly List<string> sSceneOrder = new List<string>();
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> sMessages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
-		internal static bool sBuildingAsset;
 		static string sPendingScene;
 
 		public static string SceneName { get; private set; }
@@ -117,8 +116,7 @@ namespace UnityEngine
 			Debug.Log("Scene loaded: " + zName);
 			List<GameObject> lRoots = new List<GameObject>();
 			List<Component> lComps = new List<Component>();
-			bool lbWas = sBuildingAsset;
-			sBuildingAsset = true;		// built whole before any message, as a scene file is read
+			// Built whole before any message, as a scene file is read: the objects come alive after.
 			foreach (SceneObject s in sScenes[zName])
 			{
 				GameObject lObj = new GameObject(s.Name, true);
@@ -127,7 +125,6 @@ namespace UnityEngine
 				lRoots.Add(lObj);
 			}
 			Data.FillScene(lRoots, lComps);
-			sBuildingAsset = lbWas;
 			foreach (GameObject o in lRoots) MakeLive(o);
 			foreach (GameObject o in lRoots) Activate(o);
 			if (zbLevelLoaded)

@@ -48,7 +48,7 @@ namespace UnityEngine
 		public int layer;
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string zName) : this(zName, Host.sBuildingAsset) { }
+		public GameObject(string zName) : this(zName, false) { }
 		internal GameObject(string zName, bool zbAsset)
 		{
 			name = zName;
@@ -220,6 +220,8 @@ namespace UnityEngine
 		public int childCount { get { return mChildren.Count; } }
 		public Transform GetChild(int zIndex) { return mChildren[zIndex]; }
 		public IEnumerator GetEnumerator() { return mChildren.ToArray().GetEnumerator(); }
+		/// <summary>Hangs an object under this one as it is built, before it has any life or place to keep.</summary>
+		internal void AddChild(Transform zChild) { zChild.mParent = this; mChildren.Add(zChild); }
 
 		public void SetParent(Transform zParent) { SetParent(zParent, true); }
 		public void SetParent(Transform zParent, bool zbWorldPositionStays)
