@@ -113,8 +113,7 @@ public class BattleTests
 			cPlayer.Instance.mDude.mHealth = 0.01f;
 			Play.Battle(1);
 		}
-		Play.Until(() => Host.SceneName == "Obvitix");
-		Play.Frames(60);
+		Play.Reach("Obvitix");
 		Assert.Equal(cPlayer.eDeathType.damage, cPlayer.Instance.mLastDeathType);
 		Assert.Equal(1, cProgressManager.Instance.mQuestsFailed);
 		Assert.Equal(0, cPlayer.Instance.mQuestXP);

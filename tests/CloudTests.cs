@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using Facebook.Unity;
 using UnityEngine;
 using Xunit;
@@ -28,15 +27,9 @@ public class CloudTests
 	}
 	static void ClearEnv() { foreach (string n in sEnv) Environment.SetEnvironmentVariable(n, null); }
 
-	/// <summary>Frames until the condition holds, giving the real HTTP requests real time.</summary>
-	static void Wait(Func<bool> zCondition)
-	{
-		for (int i = 0; i < 5000 && !zCondition(); i++) { Host.Frame(); Thread.Sleep(1); }
-		Assert.True(zCondition(), "Timed out in " + Host.SceneName + ": " + string.Join("\n", Host.Log.Skip(Math.Max(0, Host.Log.Count - 10))));
-	}
 	static S Status { get { return cCloudStatus.Instance.mStatus; } }
 	/// <summary>The cloud status once the request in flight has answered.</summary>
-	static S Settled() { Wait(() => Status != S.uploadStarted && Status != S.downloadStarted); return Status; }
+	static S Settled() { Play.Until(() => Status != S.uploadStarted && Status != S.downloadStarted); return Status; }
 	/// <summary>What the cloud icon shows: hidden, started, success or fail.</summary>
 	static string Icon()
 	{
@@ -47,17 +40,12 @@ public class CloudTests
 	/// <summary>A player "Ann" who has won the tutorial quest, brought to zLevel with 3 XP and every hint seen, at the title of a new run.</summary>
 	static void Hero(int zLevel)
 	{
-		Play.Veteran("Ann");
-		CloudPrefs.SetInt("playerLevel", zLevel);
-		CloudPrefs.SetFloat("playerXP", 3);
-		for (int i = 0; i < (int)cTutorial.eType.numTutorials; i++) CloudPrefs.SetInt("tutorial" + i.ToString("D2"), 1);
-		Play.Frames(1);
-		Play.Start(false);
+		Play.Returning("Ann", () => { cPlayer.Instance.mLevel = zLevel; cPlayer.Instance.mXP = 3; });
 	}
 	static void ToHub()
 	{
 		Play.Press("cTitleScreen.StartGame");
-		Wait(() => Host.SceneName == "Obvitix");
+		Play.Until(() => Host.SceneName == "Obvitix");
 		Play.Frames(30);
 		Play.CloseDialogues();
 	}
@@ -67,8 +55,7 @@ public class CloudTests
 	static void ToChallengeMode()
 	{
 		Play.Press("cObvitix.ToMap");
-		Play.Until(() => Host.SceneName == "Map");
-		Play.Frames(60);
+		Play.Reach("Map");
 		Play.CloseDialogues();
 		Play.Press("cMapScreen.ChallengeMode");
 	}
@@ -94,7 +81,7 @@ public class CloudTests
 			Play.Press("cTitleScreen.FacebookButton");
 			Play.Press("cTitleScreen.StartGame");
 			Assert.Equal(S.downloadSuccess, Settled());
-			Wait(() => Host.SceneName == "Obvitix");
+			Play.Until(() => Host.SceneName == "Obvitix");
 			Assert.Equal(5, cPlayer.Instance.mLevel);
 			Assert.Equal("Ann", cPlayer.Instance.mName);
 			Assert.Equal("5", SavedPrivate()["playerLevel"]);
@@ -121,7 +108,7 @@ public class CloudTests
 			cPlayer p = cPlayer.Instance;
 			foreach ((int lLevel, float lXP, bool lbTaken) in new[] { (5, 3f, false), (5, 2.5f, true), (6, 0f, false), (4, 9f, true) })
 			{
-				Wait(() => Status == S.idle);
+				Play.Until(() => Status == S.idle);
 				p.mLevel = lLevel;
 				p.mXP = lXP;
 				Play.Press("cOptionsScreen.FacebookButton");	// sign out
@@ -147,7 +134,7 @@ public class CloudTests
 			Play.Press("cTitleScreen.StartGame");
 			Assert.Equal(S.downloadFail, Settled());
 			Assert.Equal("fail", Icon());
-			Wait(() => Host.SceneName == "Obvitix");
+			Play.Until(() => Host.SceneName == "Obvitix");
 			Assert.Equal(5, cPlayer.Instance.mLevel);
 			Play.CloseDialogues();
 			Assert.True(Host.Press("cObvitix", "CloudSave"));
@@ -169,7 +156,7 @@ public class CloudTests
 			Hero(5);
 			Play.Press("cTitleScreen.FacebookButton");
 			ToHub();
-			Wait(() => Status == S.idle);
+			Play.Until(() => Status == S.idle);
 			Input.PressKey(KeyCode.S);
 			Play.Frames(2);
 			Assert.Equal(S.uploadSuccess, Settled());
@@ -226,7 +213,7 @@ public class CloudTests
 				if (cMessageDisplay.Instance.mbDialogue) Play.CloseDialogues();
 				else if (cGame.Instance.mPhase == cGame.ePhase.playerInput) { Play.Drag(Play.BestChain().Take(2).ToArray()); Play.Frames(30); }
 			}
-			Wait(() => Rows().Count == 2);
+			Play.Until(() => Rows().Count == 2);
 			Assert.Equal(new[] { "Bob 1000000", "Ann " + cPlayer.Instance.mScore }, Rows());
 			cLeaderboardEntry[] lRows = Host.FindAll<cLeaderboardEntry>().ToArray();
 			Assert.True(lRows[0].mTopObj.activeSelf && !lRows[1].mTopObj.activeSelf);

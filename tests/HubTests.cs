@@ -10,13 +10,7 @@ public class HubTests
 	/// <summary>A tutorial winner at zLevel (all tutorials viewed if zbSeen), set up, saved, back in town after a restart.</summary>
 	static void Hub(int zLevel, bool zbSeen = true, Action zSetup = null)
 	{
-		Play.Veteran();
-		cPlayer.Instance.mLevel = zLevel;
-		for (int i = 0; zbSeen && i < (int)cTutorial.eType.numTutorials; i++) CloudPrefs.SetInt("tutorial" + i.ToString("D2"), 1);
-		if (zSetup != null) zSetup();
-		cPlayer.Instance.SavePlayerData();
-		Play.Frames(1);
-		Play.Start(false);
+		Play.Returning("Vet", () => { cPlayer.Instance.mLevel = zLevel; if (zSetup != null) zSetup(); }, zbSeen);
 		Play.Press("cTitleScreen.StartGame");
 		Play.Until(() => Host.SceneName == "Obvitix");
 		Ready();
@@ -31,7 +25,7 @@ public class HubTests
 
 	static void Unseen(params cTutorial.eType[] zTypes) { foreach (cTutorial.eType t in zTypes) CloudPrefs.SetInt("tutorial" + ((int)t).ToString("D2"), 0); }
 
-	static void ToMap() { Play.Press("cObvitix.ToMap"); Play.Until(() => Host.SceneName == "Map"); Play.Frames(60); Play.CloseDialogues(); }
+	static void ToMap() { Play.Press("cObvitix.ToMap"); Play.Reach("Map"); Play.CloseDialogues(); }
 
 	/// <summary>Taps the first quest of the first adventure twice, into the battle.</summary>
 	static void FirstQuest()
@@ -42,22 +36,7 @@ public class HubTests
 		Play.Until(() => Host.SceneName == "Game");
 	}
 
-	/// <summary>Casts, the hero on his last breath, until the battle is lost.</summary>
-	static void Lose()
-	{
-		cGame g = cGame.Instance;
-		while (g.mPhase != cGame.ePhase.defeat && g.mPhase != cGame.ePhase.endlessResults)
-		{
-			Play.Until(() => g.mPhase == cGame.ePhase.defeat || cMessageDisplay.Instance.mbDialogue || (g.mPhase == cGame.ePhase.playerInput && !cMessageDisplay.Instance.mbBlockInput && g.AllClear()), 6000);
-			if (cMessageDisplay.Instance.mbDialogue) { Play.CloseDialogues(); continue; }
-			if (g.mPhase == cGame.ePhase.defeat) break;
-			cPlayer.Instance.mDude.mHealth = 0.01f;
-			Play.Drag(Play.BestChain().ToArray());
-			Play.Until(() => g.mPhase != cGame.ePhase.playerInput, 600);
-		}
-	}
-
-	static void LoseAQuest() { ToMap(); FirstQuest(); Lose(); Play.Until(() => Host.SceneName == "Obvitix"); Ready(); }
+	static void LoseAQuest() { ToMap(); FirstQuest(); Play.Lose(); Play.Until(() => Host.SceneName == "Obvitix"); Ready(); }
 
 	static int[] Reminders() { return (int[])typeof(cReminder).GetField("mReminderCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cReminder.Instance); }
 

@@ -10,20 +10,13 @@ public class MapTests
 	/// <summary>A tutorial winner at zLevel, all tutorials viewed, set up, saved, on the map after a restart.</summary>
 	static void Map(int zLevel, Action zSetup = null)
 	{
-		Play.Veteran();
-		cPlayer.Instance.mLevel = zLevel;
-		for (int i = 0; i < (int)cTutorial.eType.numTutorials; i++) CloudPrefs.SetInt("tutorial" + i.ToString("D2"), 1);
-		if (zSetup != null) zSetup();
-		cPlayer.Instance.SavePlayerData();
-		Play.Frames(1);
-		Play.Start(false);
+		Play.Returning("Vet", () => { cPlayer.Instance.mLevel = zLevel; if (zSetup != null) zSetup(); });
 		Play.Press("cTitleScreen.StartGame");
-		Play.Until(() => Host.SceneName == "Obvitix");
-		Play.Frames(60);
+		Play.Reach("Obvitix");
 		ToMap();
 	}
 
-	static void ToMap() { Play.Press("cObvitix.ToMap"); Play.Until(() => Host.SceneName == "Map"); Play.Frames(60); }
+	static void ToMap() { Play.Press("cObvitix.ToMap"); Play.Reach("Map"); }
 
 	/// <summary>Saved quest completion bits of an adventure, read again by the next map.</summary>
 	static void Completed(int zAdventure, int zBits) { CloudPrefs.SetInt("playerAdventure" + zAdventure.ToString("D3"), zBits); cPlayer.Instance.mbLoadedAdventures = false; }
@@ -287,21 +280,6 @@ public class MapTests
 		Play.NoExceptions();
 	}
 
-	/// <summary>Casts, the hero on his last breath, until the battle is lost.</summary>
-	static void Lose()
-	{
-		cGame g = cGame.Instance;
-		while (g.mPhase != cGame.ePhase.defeat && g.mPhase != cGame.ePhase.endlessResults)
-		{
-			Play.Until(() => g.mPhase == cGame.ePhase.defeat || cMessageDisplay.Instance.mbDialogue || (g.mPhase == cGame.ePhase.playerInput && !cMessageDisplay.Instance.mbBlockInput && g.AllClear()), 6000);
-			if (cMessageDisplay.Instance.mbDialogue) { Play.CloseDialogues(); continue; }
-			if (g.mPhase == cGame.ePhase.defeat) break;
-			cPlayer.Instance.mDude.mHealth = 0.01f;
-			Play.Drag(Play.BestChain().ToArray());
-			Play.Until(() => g.mPhase != cGame.ePhase.playerInput, 600);
-		}
-	}
-
 	[Fact]
 	public void ChallengeScoresKeepTheTenBestBestFirst()
 	{
@@ -391,6 +369,6 @@ public class MapTests
 		Play.Press("cMapScreen.StartSpecialQuest");
 		Play.Until(() => Host.SceneName == "Game");
 		Assert.True(cQuestManager.Instance.mQuest.mbEndless);
-		Lose();
+		Play.Lose();
 	}
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using Facebook.Unity;
 using Facebook.Unity.Example;
 using UnityEngine;
@@ -19,18 +18,10 @@ public class OptionsTests
 	/// <summary>A player who has won the tutorial quest and seen every hint, back in the hub on a new run.</summary>
 	static void Hub()
 	{
-		Play.Veteran("Ann");
-		for (int i = 0; i < (int)cTutorial.eType.numTutorials; i++) CloudPrefs.SetInt("tutorial" + i.ToString("D2"), 1);
-		Play.Frames(1);
-		Play.Start(false);
+		Play.Returning("Ann");
 		Play.Press("cTitleScreen.StartGame");
 		Play.Until(() => Host.SceneName == "Obvitix");
 		Play.Frames(30);
-	}
-	static void Wait(Func<bool> zCondition)
-	{
-		for (int i = 0; i < 5000 && !zCondition(); i++) { Host.Frame(); Thread.Sleep(1); }
-		Assert.True(zCondition(), "Timed out in " + Host.SceneName);
 	}
 	static string Post(GameServer s, string zPath, string zBody)
 	{
@@ -97,8 +88,7 @@ public class OptionsTests
 		Assert.False(FleeShown);
 		Play.Press("cOptionsScreen.Toggle");
 		Play.Press("cOptionsScreen.Next");
-		Play.Until(() => Host.SceneName == "Map");
-		Play.Frames(60);
+		Play.Reach("Map");
 		Play.CloseDialogues();
 		Play.Press("cMapScreen.SelectAdventure", 0);
 		Play.CloseDialogues();
@@ -194,16 +184,16 @@ public class OptionsTests
 			Click("FB Login", 30);
 			Assert.True(FB.IsLoggedIn);
 			Click("Upload Profile");
-			Wait(() => s.Handle("profiles", "{\"FBID\":\"100\"}").Reply != null);
+			Play.Until(() => s.Handle("profiles", "{\"FBID\":\"100\"}").Reply != null);
 			Click("Download Profile");
-			Wait(() => Host.Log.Contains("Public: hello"));
+			Play.Until(() => Host.Log.Contains("Public: hello"));
 			Assert.Contains("Private: private", Host.Log);
 			Click("Get Public Profiles");
-			Wait(() => Host.Log.Contains("200: level"));
+			Play.Until(() => Host.Log.Contains("200: level"));
 			Click("Post Score");
-			Wait(() => s.Handle("leaderboard", "{\"FBIDs\":[\"100\"],\"LBIDs\":[\"testlb\"]}").Reply.Contains("\"100\":0"));
+			Play.Until(() => s.Handle("leaderboard", "{\"FBIDs\":[\"100\"],\"LBIDs\":[\"testlb\"]}").Reply.Contains("\"100\":0"));
 			Click("Get Leaderboard");
-			Wait(() => Host.GuiLabels.Contains("Player: 0"));
+			Play.Until(() => Host.GuiLabels.Contains("Player: 0"));
 			Assert.Equal(new[] { "Bob: 50", "Player: 0" }, Host.GuiLabels.Where(l => l.Contains(": ")).ToArray());
 			Play.NoExceptions();
 		}

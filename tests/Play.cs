@@ -81,8 +81,7 @@ public static class Play
 	public static void NewHero(int zIndex, string zName)
 	{
 		Press("cTitleScreen.StartGame");
-		Until(() => Host.SceneName == "Character Select");
-		Frames(60);
+		Reach("Character Select");
 		CloseDialogues();
 		Press("cCharSelect.SelectChar", zIndex);
 		Press("cCharSelect.Next");
@@ -152,8 +151,7 @@ public static class Play
 			Tap();
 			Frames(20);
 		}
-		Until(() => Host.SceneName == "Obvitix");
-		Frames(60);
+		Reach("Obvitix");
 	}
 
 	/// <summary>A new player who has won the tutorial quest and stands in the hub.</summary>
@@ -170,9 +168,35 @@ public static class Play
 		if (Host.SceneName == "Player Screen")
 		{
 			Press("cPlayerScreen.BackButton");
-			Until(() => Host.SceneName == "Obvitix");
-			Frames(60);
+			Reach("Obvitix");
 			CloseDialogues();
+		}
+	}
+
+	/// <summary>A player who won the tutorial quest, every hint seen (unless told otherwise), set up, saved,
+	/// then a new run of the game at its title.</summary>
+	public static void Returning(string zName, Action zSetup = null, bool zbSeen = true)
+	{
+		Veteran(zName);
+		for (int i = 0; zbSeen && i < (int)cTutorial.eType.numTutorials; i++) CloudPrefs.SetInt("tutorial" + i.ToString("D2"), 1);
+		if (zSetup != null) zSetup();
+		cPlayer.Instance.SavePlayerData();
+		Frames(1);
+		Start(false);
+	}
+
+	/// <summary>Casts, the hero on his last breath, until the battle is lost.</summary>
+	public static void Lose()
+	{
+		cGame g = cGame.Instance;
+		while (g.mPhase != cGame.ePhase.defeat && g.mPhase != cGame.ePhase.endlessResults)
+		{
+			Until(() => g.mPhase == cGame.ePhase.defeat || cMessageDisplay.Instance.mbDialogue || (g.mPhase == cGame.ePhase.playerInput && !cMessageDisplay.Instance.mbBlockInput && g.AllClear()), 6000);
+			if (cMessageDisplay.Instance.mbDialogue) { CloseDialogues(); continue; }
+			if (g.mPhase == cGame.ePhase.defeat) break;
+			cPlayer.Instance.mDude.mHealth = 0.01f;
+			Drag(BestChain().ToArray());
+			Until(() => g.mPhase != cGame.ePhase.playerInput, 600);
 		}
 	}
 

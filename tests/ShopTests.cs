@@ -23,8 +23,7 @@ public class ShopTests
 	internal static void Go(string zHandler, string zScene)
 	{
 		Play.Press(zHandler);
-		Play.Until(() => Host.SceneName == zScene);
-		Play.Frames(60);
+		Play.Reach(zScene);
 	}
 
 	/// <summary>Presses a handler on the live component the predicate picks, as its wired button does.</summary>
