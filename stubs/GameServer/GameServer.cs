@@ -41,16 +41,13 @@ public class GameServer : IDisposable
     public void Start()
     {
         lock (mLock) if (mListener != null) throw new InvalidOperationException("GameServer already started");
-        // HttpListener cannot take port 0, so a free port is found first (and found again if taken in between).
-        for (int attempt = 0; ; attempt++)
-        {
-            Port = mRequestedPort != 0 ? mRequestedPort : FreePort();
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(Url);
-            listener.Prefixes.Add("http://localhost:" + Port + "/");   // same 127.0.0.1 socket; also accepts Host: localhost
-            try { listener.Start(); lock (mLock) mListener = listener; break; }
-            catch (HttpListenerException) { listener.Close(); if (mRequestedPort != 0 || attempt >= 4) throw; }
-        }
+        // HttpListener cannot take port 0, so a free port is found first.
+        Port = mRequestedPort != 0 ? mRequestedPort : FreePort();
+        HttpListener listener = new HttpListener();
+        listener.Prefixes.Add(Url);
+        listener.Prefixes.Add("http://localhost:" + Port + "/");   // same 127.0.0.1 socket; also accepts Host: localhost
+        listener.Start();
+        lock (mLock) mListener = listener;
         mThread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
         mThread.Start(mListener);
     }
@@ -192,32 +189,10 @@ public class GameServer : IDisposable
     private static bool IsBase64(string s) => Convert.TryFromBase64String(s, new byte[s.Length], out _);
     private static string Write(JsonNode node) => node.ToJsonString(WriteOptions);
 
-    // The client's writer escapes only backslashes, so raw control characters can appear inside strings: on a
-    // first failure they are escaped and the text parsed again. Unescaped quotes cannot be repaired (reply null).
     private static bool TryParse(string body, out JsonElement root)
     {
-        for (int pass = 0; pass < 2; pass++)
-        {
-            try { using (JsonDocument doc = JsonDocument.Parse(pass == 0 ? body : EscapeControlChars(body), ParseOptions)) { root = doc.RootElement.Clone(); return true; } }
-            catch (JsonException) { if (!body.Any(c => c < ' ')) break; }
-        }
-        root = default;
-        return false;
-    }
-
-    private static string EscapeControlChars(string text)
-    {
-        StringBuilder sb = new StringBuilder(text.Length + 16);
-        bool inString = false, escaped = false;
-        foreach (char c in text)
-        {
-            if (inString && c < ' ') { sb.Append("\\u").Append(((int)c).ToString("x4")); escaped = false; continue; }
-            sb.Append(c);
-            if (escaped) escaped = false;
-            else if (inString && c == '\\') escaped = true;
-            else if (c == '"') inString = !inString;
-        }
-        return sb.ToString();
+        try { using (JsonDocument doc = JsonDocument.Parse(body, ParseOptions)) { root = doc.RootElement.Clone(); return true; } }
+        catch (JsonException) { root = default; return false; }
     }
 
     public static void Main(string[] args)
