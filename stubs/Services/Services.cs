@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
-using System.Threading.Tasks;
 
 namespace UnityEngine.Analytics
 {
@@ -78,19 +77,15 @@ namespace UnityEngine.Experimental.Networking
 				lRequest.Content = new ByteArrayContent(uploadHandler.mData);
 				if (uploadHandler.contentType != null) lRequest.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
 			}
-			// The reply is awaited here, so the frame after Send sees it done, whatever the speed of the frames.
-			Task.Run(async () =>
+			// The reply is read here, so the frame after Send sees it done, whatever the speed of the frames.
+			try
 			{
-				try
-				{
-					HttpResponseMessage lReply = await sClient.SendAsync(lRequest);
-					responseCode = (long)lReply.StatusCode;
-					byte[] lBody = await lReply.Content.ReadAsByteArrayAsync();
-					if (downloadHandler != null) downloadHandler.mData = lBody;
-				}
-				catch (Exception e) { isError = true; error = e.Message; }
-				lOp.mbDone = true;
-			}).Wait();
+				HttpResponseMessage lReply = sClient.Send(lRequest);
+				responseCode = (long)lReply.StatusCode;
+				if (downloadHandler != null) downloadHandler.mData = lReply.Content.ReadAsByteArrayAsync().Result;
+			}
+			catch (Exception e) { isError = true; error = e.Message; }
+			lOp.mbDone = true;
 			return lOp;
 		}
 
