@@ -271,6 +271,7 @@ public class cInventory : MonoBehaviour
 		{
 			// Half the gold cost, rounded down, which matches the price shown in SelectItem.
 			cPlayer.Instance.AddGold(mItem[mItemIndex].mGoldCost / 2);
+			cPlayer.Instance.SavePlayerInventory();
 			cStore.Instance.UpdateButtons();
 		}
 

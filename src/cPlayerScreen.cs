@@ -568,6 +568,7 @@ public class cPlayerScreen : MonoBehaviour
 		// Stores the last card picked in SelectGear as this slot's gear; if no card was picked
 		// since the screen opened, index 0 is stored.
 		cPlayer.Instance.mGearIndex[mCurrentGearSlot] = mGearIndex;
+		cPlayer.Instance.SavePlayerData();
 		cText.Instance.SetString(mEquipButtonText, cText.Instance.Translate("playerEquipped"));
 		mEquipButton.interactable = false;
 		UpdateGearAffinity();

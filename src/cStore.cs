@@ -560,6 +560,7 @@ public class cStore : MonoBehaviour
 			purchaseEffect.mSFX = mCurrentItem.mAcquireSound;
 			cPlayer.Instance.mGems -= mCurrentItem.mGemCost;
 			cPlayer.Instance.mGold -= mCurrentItem.mGoldCost;
+			cPlayer.Instance.SavePlayerInventory();
 
 			string customEventName = "PurchaseItem";
 			Dictionary<string, object> parameters = new Dictionary<string, object>();

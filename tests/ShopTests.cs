@@ -159,6 +159,35 @@ public class ShopTests
 		Play.NoExceptions();
 	}
 
+	/// <summary>Quits and starts the game again on the same save folder; the title loads the saved player.</summary>
+	static void Restart() { Play.Frames(1); Play.Start(false); }
+
+	[Fact]
+	public void AnInnEquipAGoldPouchBoughtWithGemsAndASaleSurviveARestart()
+	{
+		Town(6, 0, 20, "gearHelmLevel01=2", "playerInventory00=1");
+		Go("cObvitix.ToPlayerScreen", "Player Screen");
+		Play.Press("cPlayerScreen.SelectGearSlot", 1);
+		PressOn<cGearCard>(c => c.mType == cGear.eType.helm && c.mIndex == 1, "Select");
+		Play.Press("cPlayerScreen.EquipButton");
+		Restart();
+		Assert.Equal(1, cPlayer.Instance.mGearIndex[(int)cGear.eType.helm]);
+		Go("cTitleScreen.StartGame", "Obvitix");
+		Go("cObvitix.ToShop", "Store");
+		Shop(cItem.ePremiumType.goldPouch);
+		Play.Press("cStore.Buy");
+		Restart();
+		Assert.Equal(new[] { 500, 10 }, new[] { cPlayer.Instance.mGold, cPlayer.Instance.mGems });
+		Go("cTitleScreen.StartGame", "Obvitix");
+		Go("cObvitix.ToShop", "Store");
+		Play.Press("cInventory.Enable", true);
+		Play.Press("cInventory.SelectItem", 0);
+		Play.Press("cInventory.UseItem");
+		Restart();
+		Assert.Equal(new[] { 512, 0 }, new[] { cPlayer.Instance.mGold, cPlayer.Instance.mInventory[0] });
+		Play.NoExceptions();
+	}
+
 	[Fact]
 	public void GemsBuyGoldAndMaterialsAndShortGemsAreRefused()
 	{
