@@ -193,8 +193,8 @@ public class cQuestManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Grants a won quest. A map quest is marked complete in its adventure; the tutorial and daily
-	/// quests count toward progress only.
+	/// Grants a won quest. A map quest is marked complete in its adventure and its score posted to
+	/// its board; the tutorial and daily quests count toward progress only.
 	/// </summary>
 	public void CompleteQuest()
 	{
@@ -206,6 +206,9 @@ public class cQuestManager : MonoBehaviour
 		{
 			cPlayer.Instance.mbCompletedNewQuest = !cPlayer.Instance.HasCompletedQuest(mAdventureIndex, mQuestIndex);
 			cPlayer.Instance.CompleteQuest(mAdventureIndex, mQuestIndex);
+			// The map's board for this quest, as cLeaderboard.Init names it from the adventure's
+			// number, which is this index plus one.
+			cServerManager.Instance.PostLeaderboardScore("A" + mAdventureIndex.ToString("D3") + "Q" + mQuestIndex.ToString(), cPlayer.Instance.mScore);
 		}
 	}
 

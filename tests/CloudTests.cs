@@ -225,6 +225,39 @@ public class CloudTests
 	}
 
 	[Fact]
+	public void AWonQuestPostsItsScoreToThatQuestsBoardOnTheMapBesideAFriendsScore()
+	{
+		using GameServer s = Server("200:Bob");
+		try
+		{
+			s.Handle("leaderboard/newScore", "{\"LBID\":\"A000Q0\",\"FBID\":\"200\",\"AccessToken\":\"t\",\"Score\":3}");
+			Hero(2);
+			Play.Press("cTitleScreen.FacebookButton");
+			ToHub();
+			ToMap(0);
+			for (int i = 0; i < 2; i++) Assert.True(Host.Press("cQuestButton", "Select", null, Host.FindAll<cQuestButton>().FindIndex(b => b.mIndex == 0)));
+			Play.Until(() => Host.SceneName == "Game");
+			Play.Battle();
+			int lScore = cPlayer.Instance.mScore;
+			Play.ThroughResults();
+			Play.CloseDialogues();
+			ToMap(0);
+			Play.Press("cMapScreen.DisplayLeaderboard", 0);
+			Play.Until(() => Rows().Count == 2);
+			Assert.Equal(new[] { "Ann " + lScore, "Bob 3" }, Rows());
+			Play.NoExceptions();
+		}
+		finally { ClearEnv(); }
+	}
+	static void ToMap(int zAdventure)
+	{
+		Play.Press("cObvitix.ToMap");
+		Play.Reach("Map");
+		Play.Press("cMapScreen.SelectAdventure", zAdventure);
+		Play.CloseDialogues();
+	}
+
+	[Fact]
 	public void TheChallengeBoardShowsTheLocalTopScoresWhenNotSignedIn()
 	{
 		try

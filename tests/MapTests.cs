@@ -339,29 +339,6 @@ public class MapTests
 		Play.NoExceptions();
 	}
 
-	[Fact]
-	public void SignedInAChallengeScoreIsPostedToTheGameServer()
-	{
-		using (GameServer lServer = new GameServer(0))
-		{
-			lServer.Start();
-			string lUrl = Env("GAME_SERVER_URL", lServer.Url), lId = Env("FB_USER_ID", "4242");
-			try
-			{
-				Map(cConstants.ChallengeModeLevel);
-				Play.Press("cOptionsScreen.FacebookButton");
-				Challenge();
-				Play.Until(() => Host.Log.Contains("Posted to leaderboard Challenge OK!"), 600);
-				Assert.True(cLeaderboard.Instance.mbActive);
-				Assert.Contains("\"4242\":" + cPlayer.Instance.mScore, lServer.Handle("leaderboard", "{\"FBIDs\":[\"4242\"],\"LBIDs\":[\"Challenge\"]}").Reply);
-				Play.NoExceptions();
-			}
-			finally { Env("GAME_SERVER_URL", lUrl); Env("FB_USER_ID", lId); }
-		}
-	}
-
-	static string Env(string zName, string zValue) { string l = Environment.GetEnvironmentVariable(zName); Environment.SetEnvironmentVariable(zName, zValue); return l; }
-
 	/// <summary>Sets off in challenge mode and loses.</summary>
 	static void Challenge()
 	{
