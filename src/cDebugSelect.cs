@@ -37,7 +37,8 @@ public class cDebugSelect : MonoBehaviour
     }
 
     /// <summary>
-    /// Any player level above 1 goes through the level-up scene first.
+    /// Any player level above 1 goes through the level-up scene first; otherwise a quest of the
+    /// chosen level, at least 1, and environment starts.
     /// </summary>
     public void StartGame()
     {
@@ -47,6 +48,8 @@ public class cDebugSelect : MonoBehaviour
         }
         else
         {
+            cQuestManager.Instance.CreateQuest(Mathf.Max(mLevel, 1), (cMonsterManual.eMonsterEnvironment)mEnvironmentSelect.value, false, false, false, cMonsterManual.eMonsterType.chimera);
+            cPlayer.Instance.SetGlyphPouch();
             UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
         }
     }

@@ -150,9 +150,9 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void DebugSelectKeepsItsLevelsInRangeAndStartsTheGame()
+	public void DebugSelectKeepsItsLevelsInRangeAndStartsAQuestOfTheChosenLevelAndEnvironment()
 	{
-		Play.Start();
+		ShopTests.Town(1, 0, 0);
 		Play.Load("Debug Select");
 		cDebugSelect d = Host.FindAll<cDebugSelect>()[0];
 		Play.Press("cDebugSelect.ChangeLevel", 60);
@@ -164,6 +164,16 @@ public class OptionsTests
 		Assert.Equal(14, d.mEnvironmentSelect.options.Count);
 		Play.Press("cDebugSelect.StartGame");
 		Play.Until(() => Host.SceneName == "Level Up Screen");
+		Play.Load("Debug Select");
+		Host.FindAll<cDebugSelect>()[0].mEnvironmentSelect.value = (int)cMonsterManual.eMonsterEnvironment.desert;
+		Play.Press("cDebugSelect.ChangeLevel", 5);
+		Play.Press("cDebugSelect.StartGame");
+		Play.Until(() => Host.SceneName == "Game" && cGame.Instance.mTargetMonster != null);
+		Assert.Equal(5, cQuestManager.Instance.mQuest.mLevel);
+		Assert.All(cMonsterManual.Instance.GetAllTargets(), m => Assert.Contains(cMonsterManual.eMonsterEnvironment.desert, m.mEnvironment));
+		Play.Battle();
+		Play.Until(() => Host.SceneName == "Results Screen");
+		Play.NoExceptions();
 	}
 
 	[Fact]

@@ -69,6 +69,13 @@ namespace UnityEngine.UI
 		}
 		public Text captionText;
 		public List<OptionData> options = new List<OptionData>();
+		int mValue;
+		/// <summary>The chosen option; the caption shows its text.</summary>
+		public int value
+		{
+			get { return mValue; }
+			set { mValue = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1)); if (captionText != null && mValue < options.Count) captionText.text = options[mValue].text; }
+		}
 		public void AddOptions(List<OptionData> zOptions) { options.AddRange(zOptions); }
 	}
 	public class ScrollRect : UIBehaviour
