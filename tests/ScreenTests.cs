@@ -238,7 +238,8 @@ public class ScreenTests
 		Assert.Equal(1, cProgressManager.Instance.mAchievement[lTransmute]);
 		Assert.True(cStatusPanel.Instance.mAchievementsPip.activeSelf);
 		Go("cStatusPanel.ToAchievements", "Achievements");
-		Assert.Single(Host.FindAll<cAchievementPanel>().FindAll(a => a.mClaimButton.gameObject.activeSelf));
+		Assert.Single(Host.FindAll<cAchievementPanel>().FindAll(a => a.mClaimButton.gameObject.activeSelf && a.mClaimText.gameObject.activeInHierarchy));
+		Assert.Single(Host.FindAll<cAchievementPanel>().FindAll(a => a.mClaimText.gameObject.activeInHierarchy));
 		ShopTests.PressOn<cAchievementPanel>(a => a.mType == (cProgressManager.eAchievementType)lTransmute, "Claim");
 		Assert.Equal(lGems, P.mGems);
 		Assert.Equal(2, CloudPrefs.GetInt("progressAchievements" + lTransmute.ToString("D2")));
@@ -249,7 +250,7 @@ public class ScreenTests
 		Press("cMaterialSelectButton", "Tap", 3);
 		Play.Press("cWorkshop.Transmute");
 		Go("cStatusPanel.ToAchievements", "Achievements");
-		Assert.Empty(Host.FindAll<cAchievementPanel>().FindAll(a => a.mClaimButton.gameObject.activeSelf));
+		Assert.Empty(Host.FindAll<cAchievementPanel>().FindAll(a => a.mClaimButton.gameObject.activeSelf || a.mClaimText.gameObject.activeInHierarchy));
 		Assert.Equal(lGems, P.mGems);
 		Play.NoExceptions();
 	}

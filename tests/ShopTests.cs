@@ -284,6 +284,22 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AShakeOfTheReadyBagAddsGemsGoldAndMaterialsThatSurviveARestart()
+	{
+		Town(cConstants.UnlockBagOfHolding, 0, 0, "playerBOHGems=3", "playerBOHGold=160", "playerBOHMaterials=14", "playerBOHTime=1");
+		Go("cObvitix.ToShop", "Store");
+		Play.Press("cBagOfHolding.Open");
+		Play.Press("cBagOfHolding.Shake");
+		int[] lBag = { cPlayer.Instance.mBOHGems, cPlayer.Instance.mBOHGold, cPlayer.Instance.mBOHMaterials };
+		Assert.Equal(4, lBag[0]);
+		Assert.InRange(lBag[1], 170, 184);
+		Assert.InRange(lBag[2], 15, 17);
+		Restart();
+		Assert.Equal(lBag, new[] { cPlayer.Instance.mBOHGems, cPlayer.Instance.mBOHGold, cPlayer.Instance.mBOHMaterials });
+		Play.NoExceptions();
+	}
+
+	[Fact]
 	public void TheBagOfHoldingOpensFromLevelFiveAndBuyingItKeepsWhatItCollected()
 	{
 		long lHourAgo = DateTime.Now.ToFileTime() / 10000000 - 3600;
