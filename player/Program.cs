@@ -3,8 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -42,6 +44,7 @@ public static class Program
 			case "tap": return Drag(new[] { lRest });
 			case "drag": return Drag(lRest.Split(','));
 			case "show": Show(); return true;
+			case "choose": return Choose(w[1], int.Parse(w[2]));
 			case "quit": Host.QuitRequested = true; return true;
 		}
 		return false;
@@ -81,8 +84,38 @@ public static class Program
 	public static void Show()
 	{
 		Console.WriteLine("scene: " + Host.SceneName);
-		foreach (TMP_Text t in Host.FindAll<TMP_Text>()) if (t.text.Length > 0) Console.WriteLine("text: " + t.text.Replace("\n", " | "));
-		foreach (UnityEngine.UI.Text t in Host.FindAll<UnityEngine.UI.Text>()) if (t.text.Length > 0) Console.WriteLine("text: " + t.text.Replace("\n", " | "));
+		foreach (TMP_Text t in Host.FindAll<TMP_Text>()) if (t.text.Length > 0 && OnScreen(t)) Console.WriteLine("text: " + t.text.Replace("\n", " | "));
+		foreach (UnityEngine.UI.Text t in Host.FindAll<UnityEngine.UI.Text>()) if (t.text.Length > 0 && OnScreen(t)) Console.WriteLine("text: " + t.text.Replace("\n", " | "));
+		foreach (Dropdown d in Host.FindAll<Dropdown>())
+			if (OnScreen(d)) Console.WriteLine("dropdown: " + d.name + " = " + (d.value < d.options.Count ? d.options[d.value].text : "") + " | " + string.Join(", ", d.options.Select((o, i) => i + " " + o.text)));
+		foreach (cDude d in Host.FindAll<cDude>()) Console.WriteLine("health: " + d.name + " " + Mathf.CeilToInt(d.mHealth) + "/" + Mathf.CeilToInt(d.mMaxHealth));
+		List<cGlyph> lBoard = Host.FindAll<cGlyph>();
+		lBoard.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		foreach (cGlyph g in lBoard)
+		{
+			// As drawn: a grey glyph (its collider off) or one shrunk by a stun takes no drag.
+			SpriteRenderer r = g.GetComponentInChildren<SpriteRenderer>();
+			bool lbLive = g.GetComponent<Collider>().enabled && r.color.r > 0.9f && r.transform.localScale.x > 0.3f;
+			IEnumerable<string> lNext = lBoard.Where(n => n != g && (n.transform.position - g.transform.position).sqrMagnitude < 1.1f).Select(n => n.name);
+			Console.WriteLine("glyph: " + g.name + " " + (r.sprite == null ? "none" : r.sprite.name) + (lbLive ? "" : " (greyed: can't cast)") + " next to " + string.Join(",", lNext));
+		}
 		foreach (string l in Host.GuiLabels) Console.WriteLine("gui: " + l);
+	}
+
+	/// <summary>No Animator above it has moved its panel out of view.</summary>
+	static bool OnScreen(Component zComp)
+	{
+		for (Transform t = zComp.transform; t != null; t = t.parent) { Animator a = t.GetComponent<Animator>(); if (a != null && !a.shown) return false; }
+		return true;
+	}
+
+	/// <summary>Picks option zIndex of the drop-down on the named object, as a user does.</summary>
+	static bool Choose(string zName, int zIndex)
+	{
+		Dropdown d = Host.FindAll<Dropdown>().Find(x => x.name == zName);
+		if (d == null || zIndex < 0 || zIndex >= d.options.Count) return false;
+		d.value = zIndex;
+		Host.Frames(60);
+		return true;
 	}
 }

@@ -24,7 +24,7 @@ public class cMonsterDropDown : MonoBehaviour
 	{
 		mMonsterName = new List<Dropdown.OptionData>();
 
-		foreach (cDude dude in cMonsterManual.Instance.mMonsterList)
+		foreach (cDudeInfo dude in cMonsterManual.Instance.mAllMonsters)
 		{
 			Dropdown.OptionData op = new Dropdown.OptionData(cText.Instance.Translate(dude.mName));
 			mMonsterName.Add(op);

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +19,68 @@ public class BattleTests
 		Assert.True(cPlayer.Instance.IsMonsterDiscovered(cMonsterManual.eMonsterType.rat));
 		Assert.True(cPlayer.Instance.IsSpellDiscovered(0) || cPlayer.Instance.IsSpellDiscovered(1));
 		Assert.True(cPlayer.Instance.mQuestXP > 0);
+		Play.NoExceptions();
+	}
+
+	/// <summary>What the host's show command prints.</summary>
+	static string[] Shown()
+	{
+		StringWriter w = new StringWriter();
+		TextWriter lOut = Console.Out;
+		Console.SetOut(w);
+		try { Program.Show(); } finally { Console.SetOut(lOut); }
+		return w.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+	}
+
+	/// <summary>The longest chain of three or fewer linked glyphs of one element, read from show's lines as a user reads them.</summary>
+	static string[] ReadChain(string[] zShown)
+	{
+		Dictionary<string, string[]> lGlyph = zShown.Where(l => l.StartsWith("glyph: ") && !l.Contains("can't cast")).Select(l => l.Split(' '))
+			.ToDictionary(w => w[1], w => new[] { w[2] }.Concat(w[5].Split(',')).ToArray());
+		List<string> lBest = new List<string>();
+		void Extend(List<string> zPath)
+		{
+			if (zPath.Count > lBest.Count) lBest = new List<string>(zPath);
+			if (zPath.Count == 3) return;
+			foreach (string n in lGlyph[zPath[^1]].Skip(1))
+				if (lGlyph.ContainsKey(n) && !zPath.Contains(n) && lGlyph[n][0] == lGlyph[zPath[0]][0]) { zPath.Add(n); Extend(zPath); zPath.RemoveAt(zPath.Count - 1); }
+		}
+		foreach (string g in lGlyph.Keys) Extend(new List<string> { g });
+		return lBest.ToArray();
+	}
+
+	[Fact]
+	public void ShowListsTheBoardAndHealthSoAReaderWinsAndClosedPanelsDoNotPrint()
+	{
+		Play.Start();
+		Play.NewHero(0, "Eye");
+		cGame g = cGame.Instance;
+		for (int t = 0; t < 30 && Host.SceneName == "Game"; t++)
+		{
+			Play.Until(() => Host.SceneName != "Game" || cMessageDisplay.Instance.mbDialogue || (g.mPhase == cGame.ePhase.playerInput && !cMessageDisplay.Instance.mbBlockInput && g.AllClear()), 6000);
+			if (Host.SceneName != "Game") break;
+			if (cMessageDisplay.Instance.mbDialogue) { Assert.All(Shown().Where(l => l.StartsWith("glyph: ")), l => Assert.EndsWith("can't cast)", l.Split(" next")[0])); Play.CloseDialogues(); continue; }
+			string[] lShown = Shown();
+			Assert.Equal(37, lShown.Count(l => l.StartsWith("glyph: ")));
+			Assert.Contains("health: Player(Clone) " + Mathf.CeilToInt(cPlayer.Instance.mDude.mHealth) + "/10", lShown);
+			if (t == 0)
+			{
+				Assert.Contains("health: rat0 3/3", lShown);
+				Assert.DoesNotContain("text: " + cText.Instance.Translate("uiFlee"), lShown);
+				Play.Press("cOptionsScreen.Toggle");
+				Assert.Contains("text: " + cText.Instance.Translate("uiOptions"), Shown());
+				Play.Press("cOptionsScreen.Toggle");
+				Assert.DoesNotContain("text: " + cText.Instance.Translate("uiOptions"), Shown());
+				cGlyph lStunned = Host.FindAll<cGlyph>().Find(x => x.name == "Glyph20");
+				lStunned.Invalidate(1);
+				Play.Frames(30);
+				Assert.Contains(Shown(), l => l.StartsWith("glyph: Glyph20 ") && l.Contains("(greyed: can't cast)"));
+				lShown = Shown();
+			}
+			Assert.True(Program.Drag(ReadChain(lShown)));
+			Play.Until(() => Host.SceneName != "Game" || g.mPhase != cGame.ePhase.playerInput, 600);
+		}
+		Play.Until(() => Host.SceneName == "Results Screen");
 		Play.NoExceptions();
 	}
 

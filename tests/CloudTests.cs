@@ -231,7 +231,7 @@ public class CloudTests
 		try
 		{
 			s.Handle("leaderboard/newScore", "{\"LBID\":\"A000Q0\",\"FBID\":\"200\",\"AccessToken\":\"t\",\"Score\":3}");
-			Hero(2);
+			Hero(10);
 			Play.Press("cTitleScreen.FacebookButton");
 			ToHub();
 			ToMap(0);

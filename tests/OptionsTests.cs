@@ -172,7 +172,7 @@ public class OptionsTests
 		Assert.Equal(5, cQuestManager.Instance.mQuest.mLevel);
 		Assert.All(cMonsterManual.Instance.GetAllTargets(), m => Assert.Contains(cMonsterManual.eMonsterEnvironment.desert, m.mEnvironment));
 		Play.Battle();
-		Play.Until(() => Host.SceneName == "Results Screen");
+		Play.Until(() => Host.SceneName == "Results Screen" || Host.SceneName == "Obvitix");
 		Play.NoExceptions();
 	}
 

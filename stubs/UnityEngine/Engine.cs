@@ -201,12 +201,21 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<int, string> sNames = new Dictionary<int, string>();
 		public Dictionary<string, string> events;
+		/// <summary>Whether the panel it moves is on screen, as the host's show reads it: "Appear" and "AppearMid" bring it in,
+		/// "Disappear" and "DisappearMid" take it out; data gives a panel that starts out of view false.</summary>
+		public bool shown = true;
 		readonly Dictionary<int, object> mParams = new Dictionary<int, object>();
 		readonly HashSet<int> mPlaying = new HashSet<int>();
 
 		public static int StringToHash(string zName) { int h = StableHash(zName); sNames[h] = zName; return h; }
 		static int StableHash(string s) { int h = 17; foreach (char c in s) h = h * 31 + c; return h; }
-		public void SetTrigger(int zHash) { mParams[zHash] = true; Fire(zHash); }
+		public void SetTrigger(int zHash)
+		{
+			mParams[zHash] = true;
+			string lName;
+			if (sNames.TryGetValue(zHash, out lName) && (lName == "Appear" || lName == "AppearMid" || lName == "Disappear" || lName == "DisappearMid")) shown = lName.StartsWith("Appear");
+			Fire(zHash);
+		}
 		public void SetTrigger(string zName) { SetTrigger(StringToHash(zName)); }
 		public void ResetTrigger(int zHash) { mParams.Remove(zHash); }
 		public void SetBool(int zHash, bool zValue) { mParams[zHash] = zValue; if (zValue) Fire(zHash); }
