@@ -96,8 +96,7 @@ public static class Program
 			// As drawn: a grey glyph (its collider off) or one shrunk by a stun takes no drag.
 			SpriteRenderer r = g.GetComponentInChildren<SpriteRenderer>();
 			bool lbLive = g.GetComponent<Collider>().enabled && r.color.r > 0.9f && r.transform.localScale.x > 0.3f;
-			IEnumerable<string> lNext = lBoard.Where(n => n != g && (n.transform.position - g.transform.position).sqrMagnitude < 1.1f).Select(n => n.name);
-			Console.WriteLine("glyph: " + g.name + " " + (r.sprite == null ? "none" : r.sprite.name) + (lbLive ? "" : " (greyed: can't cast)") + " next to " + string.Join(",", lNext));
+			Console.WriteLine("glyph: " + g.name + " " + (r.sprite == null ? "none" : r.sprite.name) + (lbLive ? "" : " (greyed: can't cast)") + " next to " + string.Join(",", g.mLinks.Select(n => n.name)));
 		}
 		foreach (string l in Host.GuiLabels) Console.WriteLine("gui: " + l);
 	}

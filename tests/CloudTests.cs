@@ -234,27 +234,21 @@ public class CloudTests
 			Hero(10);
 			Play.Press("cTitleScreen.FacebookButton");
 			ToHub();
-			ToMap(0);
-			for (int i = 0; i < 2; i++) Assert.True(Host.Press("cQuestButton", "Select", null, Host.FindAll<cQuestButton>().FindIndex(b => b.mIndex == 0)));
-			Play.Until(() => Host.SceneName == "Game");
+			HubTests.ToMap();
+			HubTests.FirstQuest();
 			Play.Battle();
 			int lScore = cPlayer.Instance.mScore;
 			Play.ThroughResults();
 			Play.CloseDialogues();
-			ToMap(0);
+			HubTests.ToMap();
+			Play.Press("cMapScreen.SelectAdventure", 0);
+			Play.CloseDialogues();
 			Play.Press("cMapScreen.DisplayLeaderboard", 0);
 			Play.Until(() => Rows().Count == 2);
 			Assert.Equal(new[] { "Ann " + lScore, "Bob 3" }, Rows());
 			Play.NoExceptions();
 		}
 		finally { ClearEnv(); }
-	}
-	static void ToMap(int zAdventure)
-	{
-		Play.Press("cObvitix.ToMap");
-		Play.Reach("Map");
-		Play.Press("cMapScreen.SelectAdventure", zAdventure);
-		Play.CloseDialogues();
 	}
 
 	[Fact]

@@ -25,10 +25,10 @@ public class HubTests
 
 	static void Unseen(params cTutorial.eType[] zTypes) { foreach (cTutorial.eType t in zTypes) CloudPrefs.SetInt("tutorial" + ((int)t).ToString("D2"), 0); }
 
-	static void ToMap() { Play.Press("cObvitix.ToMap"); Play.Reach("Map"); Play.CloseDialogues(); }
+	internal static void ToMap() { Play.Press("cObvitix.ToMap"); Play.Reach("Map"); Play.CloseDialogues(); }
 
 	/// <summary>Taps the first quest of the first adventure twice, into the battle.</summary>
-	static void FirstQuest()
+	internal static void FirstQuest()
 	{
 		Play.Press("cMapScreen.SelectAdventure", 0);
 		Play.CloseDialogues();
