@@ -399,9 +399,9 @@ public class cMonsterManual : MonoBehaviour
     }
 
     /// <summary>
-    /// Weighted random pick among eligible monsters, using each rarity as the weight. The total in
-    /// the first pass quarters the weight of a monster already spawned this game for environment
-    /// picks. The walk below halves it when not endless.
+    /// Weighted random pick among eligible monsters, using each rarity as the weight. Outside
+    /// endless, a monster already spawned this game counts at half weight, in the total and in the
+    /// walk alike. A unique monster is reserved once it is picked, so it appears once a game.
     /// </summary>
     public cDude GetRandomMonster(int zLevel, eMonsterEnvironment zEnvironment, bool zbEndless = false)
     {
@@ -415,11 +415,7 @@ public class cMonsterManual : MonoBehaviour
                 if (!mUniqueMonsters.Contains(lInfo.mMonsterType))
                 {
                     lList.Add(lInfo.LoadMonster());
-                    lRand += lInfo.mRarity;
-                    if(lInfo.mbUnique)
-                    {
-                        mUniqueMonsters.Add(lInfo.mMonsterType);
-                    }
+                    lRand += lInfo.mRarity * (mSpawnedList.Contains(lInfo.LoadMonster()) && !zbEndless ? .5f : 1f);
                 }
             }
             else if (lInfo.mMinLevel <= zLevel)
@@ -432,13 +428,7 @@ public class cMonsterManual : MonoBehaviour
                         if (zEnvironment == eMonsterEnvironment.test)
                         {
                             lList.Add(lInfo.LoadMonster());
-                            lRand += lInfo.mRarity;
-                            // In the test environment, uniques are not reserved during endless
-                            // runs.
-                            if (lInfo.mbUnique && !zbEndless)
-                            {
-                                mUniqueMonsters.Add(lInfo.mMonsterType);
-                            }
+                            lRand += lInfo.mRarity * (mSpawnedList.Contains(lInfo.LoadMonster()) && !zbEndless ? .5f : 1f);
                         }
                         else
                         {
@@ -449,15 +439,11 @@ public class cMonsterManual : MonoBehaviour
                                     cDude lDude = lInfo.LoadMonster();
                                     lList.Add(lDude);
                                     float lRarity = lInfo.mRarity;
-                                    if (mSpawnedList.Contains(lDude))
+                                    if (mSpawnedList.Contains(lDude) && !zbEndless)
                                     {
-                                        lRarity *= .25f;
+                                        lRarity *= .5f;
                                     }
                                     lRand += lRarity;
-                                    if (lInfo.mbUnique)
-                                    {
-                                        mUniqueMonsters.Add(lInfo.mMonsterType);
-                                    }
                                     // The break means a monster that lists the same environment
                                     // twice is added only once.
                                     break;
@@ -483,6 +469,11 @@ public class cMonsterManual : MonoBehaviour
             {
                 // Recorded so that later draws in this game lower this monster's weight.
                 mSpawnedList.Add(lList[i]);
+                // In the test environment, uniques are not reserved during endless runs.
+                if (lList[i].mbUnique && (lList[i].mbTest || !zbEndless || zEnvironment != eMonsterEnvironment.test))
+                {
+                    mUniqueMonsters.Add(lList[i].mMonsterType);
+                }
                 return lList[i];
             }
             lPick -= lRarity;

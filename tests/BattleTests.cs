@@ -163,6 +163,21 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void RandomDrawsNeverComeUpEmptyAndEachUniqueStillAppearsOnce()
+	{
+		Play.Start();
+		cMonsterManual m = cMonsterManual.Instance;
+		m.StartGame();
+		for (int i = 0; i < 100; i++) Assert.NotNull(m.GetRandomMonster(20, cMonsterManual.eMonsterEnvironment.test));
+		m.StartGame();
+		List<cDude> lDrawn = new List<cDude>();
+		for (int i = 0; i < 200; i++) lDrawn.Add(m.GetRandomMonster(40, cMonsterManual.eMonsterEnvironment.crypt));
+		// The crypt at level 40 holds four uniques among sixteen monsters.
+		Assert.Equal(4, lDrawn.Count(d => d.mbUnique));
+		Assert.Equal(4, lDrawn.Where(d => d.mbUnique).Distinct().Count());
+	}
+
+	[Fact]
 	public void AQuestIsLostWhenThePlayersHealthRunsOutAndTheHubShowsTheDefeat()
 	{
 		Play.Veteran("Loser");
