@@ -607,9 +607,9 @@ public class cDude : MonoBehaviour
                 }
             }
         }
-        // Each protection turn removes DamageProtection of the damage. Enough turns make the
-        // factor negative and turn the damage into healing.
-        damage *= 1f - (GetStatusDuration(cStatusEffect.eType.protection) * cConstants.DamageProtection);
+        // Each protection turn removes DamageProtection of the damage. Enough turns block it all,
+        // but never more, so a long protection cannot turn the damage into healing.
+        damage *= Mathf.Max(0f, 1f - (GetStatusDuration(cStatusEffect.eType.protection) * cConstants.DamageProtection));
         // Health is clamped to 0..max, so overkill damage and overhealing are both discarded.
         mHealth = Mathf.Clamp(mHealth - damage, 0f, mMaxHealth);
         Debug.Log(name + " damaged for " + damage);

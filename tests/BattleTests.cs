@@ -160,6 +160,11 @@ public class BattleTests
 		float lHealth = d.mHealth;
 		Assert.False(cStatusEffect.Process(cStatusEffect.eType.burn, d));
 		Assert.Equal(lHealth - 2 * cConstants.DamageBurn * (1 - cConstants.DamageProtection) * cConstants.ElementalResistance, d.mHealth, 3);
+		// A long protection, as a default one of 999 turns, blocks the hit but never heals.
+		d.mStatusEffects[(int)cStatusEffect.eType.protection] = 999;
+		lHealth = d.mHealth;
+		d.Damage(new cDamage(cDamage.eType.sun, 10));
+		Assert.Equal(lHealth, d.mHealth, 3);
 	}
 
 	[Fact]
