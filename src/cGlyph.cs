@@ -181,8 +181,8 @@ public class cGlyph : MonoBehaviour
 					mPowerUp = 2;
 				}
 
-				// This greys the tile and disables its collider each time a flip finishes.
-				Fade(true);
+				// A finished flip leaves the tile lit and its collider on, so it can be selected.
+				Fade(false);
 				SetState(eState.idle);
 			}
 

@@ -182,6 +182,29 @@ public class BattleTests
 		Assert.Equal(4, lDrawn.Where(d => d.mbUnique).Distinct().Count());
 	}
 
+	static cDude FirstMonster(string zName)
+	{
+		Play.Start();
+		Play.NewHero(0, zName);
+		Play.Until(() => cMonsterManual.Instance.mMonsterList.Count > 0 && cMonsterManual.Instance.AllMonstersReady());
+		return cMonsterManual.Instance.mMonsterList[0];
+	}
+
+	[Fact]
+	public void AGlyphFlippedAsTheTurnStartsCanBeCast()
+	{
+		FirstMonster("Flip");
+		cGame g = cGame.Instance;
+		Func<bool> lReady = () => g.mPhase == cGame.ePhase.playerInput && !cMessageDisplay.Instance.mbBlockInput && g.AllClear();
+		while (!lReady()) { Play.Until(() => cMessageDisplay.Instance.mbDialogue || lReady(), 6000); Play.CloseDialogues(); }
+		// As a monster's board influence or a flip still running does, two linked glyphs flip.
+		List<cGlyph> l = Host.FindAll<cGlyph>().GetRange(0, 2);
+		foreach (cGlyph x in l) x.SetType(l[0].mType);
+		Play.Until(() => cBoard.Instance.IsBoardReady());
+		Play.Drag(l.ToArray());
+		Play.Until(() => g.mPhase != cGame.ePhase.playerInput, 600);
+	}
+
 	[Fact]
 	public void AQuestIsLostWhenThePlayersHealthRunsOutAndTheHubShowsTheDefeat()
 	{
