@@ -79,8 +79,8 @@ public class cEffect : MonoBehaviour
         {
             
             mTimer += Time.deltaTime;
-            // End does not stop this frame's flight or audio below, which still run once after
-            // timing out.
+            // End does not stop this frame's audio below, which still runs once after timing out;
+            // the flight stops, so an arrival in the same frame does not end the effect again.
             if (mTimer >= mTimeout)
             {
                 Debug.Log("Effect " + this.name + " timed out");
@@ -93,7 +93,7 @@ public class cEffect : MonoBehaviour
                 Shake();
             }
 
-            if (mTarget != null && mRatio < 1)
+            if (mbActive && mTarget != null && mRatio < 1)
             {
                 // mSpeed is arcs per second: at 2 the flight takes half a second.
                 mRatio += Time.deltaTime * mSpeed;

@@ -206,6 +206,23 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AProjectileArrivingAsItTimesOutHitsOnce()
+	{
+		cDude d = FirstMonster("Bolt");
+		d.mStrong = new List<cDamage.eType>();
+		d.mWeak = new List<cDamage.eType>();
+		d.mMaxHealth = d.mHealth = 100;
+		cAttack a = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Attacks/Spells/Sun2")).GetComponent<cAttack>();
+		a.AddDefender(d);
+		cEffect e = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Effects/Bolt")).GetComponent<cEffect>();
+		e.mSpeed = e.mTimeout = 1;
+		e.mAttack = a;
+		e.SetTarget(d.gameObject, d);
+		Play.Frames(120);
+		Assert.Equal(97.5f, d.mHealth, 3);
+	}
+
+	[Fact]
 	public void AQuestIsLostWhenThePlayersHealthRunsOutAndTheHubShowsTheDefeat()
 	{
 		Play.Veteran("Loser");
