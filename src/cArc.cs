@@ -94,7 +94,7 @@ public class cArc : MonoBehaviour
                 {
                     // mSpine is filled by GenerateMesh, so this runs only after the delay has
                     // elapsed.
-                    mEndEffectObj.transform.position = mSpine[mSpine.Length - 1];
+                    mEndEffectObj.transform.position = transform.TransformPoint(mSpine[mSpine.Length - 1]);
                 }
             }
         }

@@ -223,6 +223,19 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AnArcAwayFromTheOriginPutsItsEndEffectAtItsEnd()
+	{
+		cDude d = FirstMonster("Arc");
+		cArc a = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Effects/Arc"), new Vector3(2, 1, 0), Quaternion.identity).GetComponent<cArc>();
+		a.mStart = cPlayer.Instance.mDude.transform;
+		a.mEnd = d.transform;
+		a.mEndEffectObj = Resources.Load<GameObject>("Effects/Hit");
+		a.GenerateMesh();
+		Play.Frames(2);
+		Assert.True((a.mEndEffectObj.transform.position - d.transform.position).magnitude < 0.01f);
+	}
+
+	[Fact]
 	public void AQuestIsLostWhenThePlayersHealthRunsOutAndTheHubShowsTheDefeat()
 	{
 		Play.Veteran("Loser");
