@@ -919,8 +919,8 @@ public class cDude : MonoBehaviour
         {
             if (status.mType == zEffect.mType)
             {
-                // Strengths of 990 or more mark a resistance that always fails, whatever the roll.
-                if (zEffect.mStrength >= 990f)
+                // A resist entry of 990 or more makes the dude immune, whatever the roll.
+                if (status.mStrength >= 990f)
                 {
                     bResist = true;
                 }
