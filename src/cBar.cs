@@ -138,7 +138,7 @@ public class cBar : MonoBehaviour
 
 			if (mTargetValue < zValue)
 			{
-				SetBarScale(mBarBack, lScale);
+				SetBarScale(mBarBack, zValue / mMaxValue);
 			}
 			else if (mTargetValue > zValue)
 			{
