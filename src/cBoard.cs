@@ -317,6 +317,7 @@ public class cBoard : MonoBehaviour {
 					if (replaceGlyphStart >= zGlyphList.Count) {
 						replaceGlyphStart = 0;
 					}
+					replaceGlyphRoot = zGlyphList [replaceGlyphStart];
 				}
 			}
 			if (newGlyph != null) {
