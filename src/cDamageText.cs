@@ -81,7 +81,7 @@ public class cDamageText : MonoBehaviour {
         zColor.r /= 4f;
         zColor.g /= 4f;
         zColor.b /= 4f;
-        mFadeColour = mTargetColour;
+        mFadeColour = zColor;
         mFadeColour.a = 0;
         mIcon.gameObject.SetActive(false);
     }
