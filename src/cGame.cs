@@ -573,7 +573,7 @@ public class cGame : MonoBehaviour
                                 glyph.SetState(cGlyph.eState.selected);
                                 
                                 // if we reach the player's max spell length, restrict movement to connected glyphs
-                                if(mCastList.Count == cPlayer.Instance.mSpellLength)
+                                if(mCastList.Count == mMaxSpellLength)
                                 {
                                     cBoard.Instance.GreyOutGlyphs(true);
                                 }
