@@ -140,7 +140,7 @@ public class cMessageManager : MonoBehaviour
         string lString = mStatusString[(int)zType];
         // For countdown the floating text shows the dude's remaining turns instead of the status
         // name.
-        if (zType == cStatusEffect.eType.countdown && !zbApply)
+        if (zType == cStatusEffect.eType.countdown)
         {
             int lDuration = zDude.GetStatusDuration(cStatusEffect.eType.countdown);
             if (zbApply)
