@@ -76,7 +76,7 @@ public class cSlash : MonoBehaviour
 						// ratio and appear together.
 						float vRatio = (float)( i / 2 ) / (float)mSegments;
 
-						if( vRatio < mAppear )
+						if( vRatio <= mAppear )
 						{
 							mVert[i] = mVertTarget[i];
 						}
@@ -209,7 +209,7 @@ public class cSlash : MonoBehaviour
 		Vector3 vLastPoint = mStart.position;
 
 		// Editor preview of the arc only, drawn in world space.
-		for( int i = 1; i < mSegments - 1; i++ )
+		for( int i = 1; i < mSegments; i++ )
 		{
 			float vRatio = (float)i / (float)mSegments;
 			Gizmos.color = Color.Lerp( Color.red, Color.yellow, vRatio );
