@@ -635,6 +635,9 @@ public class cWorkshop : MonoBehaviour
     /// </summary>
     public void AddMaterial(int zIndex)
     {
+        // A unit that Cancel already refunded lands with nothing left in transit and adds nothing.
+        if (mMaterialsInTransit[zIndex] <= 0)
+            return;
         cPlayer.Instance.mEquipUpgradeState[mGear.mGlobalIndex,zIndex] ++;
         mMaterialsInTransit[zIndex] --;
         UpdateMaterials();

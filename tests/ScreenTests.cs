@@ -62,6 +62,12 @@ public class ScreenTests
 		Play.Frames(30);
 		Play.Press("cWorkshop.Cancel");
 		Assert.Equal(2, P.mMaterials[(int)cMaterial.eType.scales]);
+		// A second scale still flying when Cancel is pressed is refunded once, not also put in the slot.
+		Play.Press("cWorkshop.UseMaterial", 0);
+		Host.Press("cWorkshop", "UseMaterial", 0);
+		Play.Press("cWorkshop.Cancel");
+		Assert.Equal(2, P.mMaterials[(int)cMaterial.eType.scales]);
+		Assert.Equal(0, P.mEquipUpgradeState[cGearManager.Instance.GetGear(cGear.eType.helm, 2).mGlobalIndex, 0]);
 		foreach (int slot in new[] { 0, 0, 1 }) Play.Press("cWorkshop.UseMaterial", slot);
 		Play.Frames(30);
 		Play.Press("cWorkshop.UpgradeGear");
