@@ -339,8 +339,10 @@ public class cPlayerScreen : MonoBehaviour
 		{
 			mGearAnimator.SetTrigger(mAppearHash);
 			mTotalGearStatAnimator.SetTrigger(mDisappearHash);
-			// The slot is stored before UpdateGearInfo, which reads it.
+			// The slot is stored before UpdateGearInfo, which reads it; Equip keeps the slot's worn
+			// gear until a card is picked.
 			mCurrentGearSlot = zSlot;
+			mGearIndex = cPlayer.Instance.mGearIndex[zSlot];
 			mbGearInfo = true;
 			UpdateGearInfo();
 			if(zSlot == 0)
@@ -566,7 +568,7 @@ public class cPlayerScreen : MonoBehaviour
 	public void EquipButton()
 	{
 		// Stores the last card picked in SelectGear as this slot's gear; if no card was picked
-		// since the screen opened, index 0 is stored.
+		// since the slot was opened, its worn gear is stored.
 		cPlayer.Instance.mGearIndex[mCurrentGearSlot] = mGearIndex;
 		cPlayer.Instance.SavePlayerData();
 		cText.Instance.SetString(mEquipButtonText, cText.Instance.Translate("playerEquipped"));

@@ -46,6 +46,8 @@ public class ScreenTests
 		Assert.False(cPlayerScreen.Instance.mEquipButton.interactable);
 		Play.Press("cPlayerScreen.StyleUp");
 		Play.Press("cPlayerScreen.SelectGearSlot", 2);
+		Play.Press("cPlayerScreen.EquipButton");
+		Assert.Equal(0, P.mGearIndex[(int)cGear.eType.staff]);
 		Play.Press("cPlayerScreen.CloseGearInfo");
 		Go("cPlayerScreen.BackButton", "Obvitix");
 		Assert.Equal(1, P.mGearIndex[(int)cGear.eType.helm]);
