@@ -456,6 +456,9 @@ public class cPlayerScreen : MonoBehaviour
 	public void SelectGear(int zIndex)
 	{
 		mGearIndex = zIndex;
+		// A picked card can be equipped, whatever was equipped before it.
+		mEquipButton.interactable = true;
+		cText.Instance.SetString(mEquipButtonText, cText.Instance.Translate("playerEquip"));
 		cGear gear = cGearManager.Instance.GetGear((cGear.eType)mCurrentGearSlot, zIndex);
 
 		gear.ApplyToAvatar(mAvatar);

@@ -48,6 +48,8 @@ public class ScreenTests
 		Play.Press("cPlayerScreen.SelectGearSlot", 2);
 		Play.Press("cPlayerScreen.EquipButton");
 		Assert.Equal(0, P.mGearIndex[(int)cGear.eType.staff]);
+		Card(cGear.eType.staff, 0);
+		Assert.True(cPlayerScreen.Instance.mEquipButton.interactable);
 		Play.Press("cPlayerScreen.CloseGearInfo");
 		Go("cPlayerScreen.BackButton", "Obvitix");
 		Assert.Equal(1, P.mGearIndex[(int)cGear.eType.helm]);
