@@ -328,6 +328,10 @@ public class cMenagerie : MonoBehaviour
     public void Buy()
     {
         int zLevel = cPlayer.Instance.mFamiliarLevel[(int)mFamiliarType];
+        // A familiar at the maximum level takes no more food, though the buy button shows after
+        // the initial delay.
+        if (zLevel >= cConstants.MaxFamiliarLevel)
+            return;
         // Counts familiars owned before this purchase, for progress tracking.
         int zOwned = 0;
         for (int a = 0; a < cPlayer.Instance.mFamiliarLevel.Length; a++)

@@ -194,6 +194,18 @@ public class ScreenTests
 	}
 
 	[Fact]
+	public void AFamiliarAtTheMaximumLevelTakesNoMoreGoldOrFood()
+	{
+		Town(6, 3000, 0, "playerFamiliar=0", "playerFamiliarLevel00=5", "playerMaterial02=10");
+		Go("cObvitix.ToMenagerie", "Menagerie");
+		Play.Frames(60);
+		Play.Press("cMenagerie.Buy");
+		Assert.Equal(5, Level(cFamiliar.eType.cat));
+		Assert.Equal(new[] { 3000, 10 }, new[] { P.mGold, P.mMaterials[(int)cMaterial.eType.pelt] });
+		Play.NoExceptions();
+	}
+
+	[Fact]
 	public void SpellUpgradesCostGemsByLevelAndTierAndShortGemsAreRefused()
 	{
 		Town(6, 0, 5, "playerSpellDiscovery004=2");
