@@ -157,7 +157,7 @@ public class cPurchaseEffect : MonoBehaviour
 		GameObject effect = Instantiate(mMaterialObj) as GameObject;
 		cMaterial material = effect.GetComponent<cMaterial>();
 
-		material.Init( (cMaterial.eType)Random.Range(0, 9), this );
+		material.Init( mMaterials[zIndex], this );
 	}
     public void StartSpawningMaterials()
     {

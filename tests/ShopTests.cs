@@ -200,6 +200,10 @@ public class ShopTests
 		Shop(cItem.ePremiumType.materialChest);
 		Play.Press("cStore.Buy");
 		Assert.Equal(5, cPlayer.Instance.mGems);
+		// Each of the 50 falling materials shows the type it credits; the last ten come unshown.
+		List<cMaterial> lShown = new List<cMaterial>();
+		Play.Until(() => { foreach (cMaterial m in Host.FindAll<cMaterial>()) if (!lShown.Contains(m)) lShown.Add(m); return lShown.Count == 50; }, 600);
+		for (int t = 0; t < 9; t++) Assert.Equal(cPlayer.Instance.mMaterials[t], lShown.FindAll(m => (int)m.mType == t).Count);
 		Play.Until(() => Materials() == 60 && SavedMaterials() == 60, 1200);
 		Shop(cItem.ePremiumType.goldSack);
 		Play.Press("cStore.Buy");
