@@ -55,14 +55,14 @@ public class cMenagerieButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reads the level again after the effects, so call this after the player's level has been
-	/// raised.
+	/// Reads the level again before the effects, so a first level shows the badge its particles
+	/// sit under; call this after the player's level has been raised.
 	/// </summary>
 	public void Upgrade()
 	{
+		UpdateInfo();
 		mUpgradeParticles.Play();
 		cAudio.Instance.PlayClip(cAudio.eSound.create);
-		UpdateInfo();
 	}
 
 	/// <summary>
