@@ -104,9 +104,9 @@ public class cNavTab : MonoBehaviour
             cAudio.Instance.PlayClip(cAudio.eSound.shopOut);
             CloudPrefs.SetFloat("shopPos", cStore.Instance.mScrollRect.verticalNormalizedPosition);
         }
-
-        // Always plays shopOut, even after one of the branches above has already played a sound.
-        cAudio.Instance.PlayClip(cAudio.eSound.shopOut);
+        // Any other screen plays shopOut; each branch above has played its own sound.
+        else
+            cAudio.Instance.PlayClip(cAudio.eSound.shopOut);
 
         cTransitionManager.Instance.LoadLevel("Obvitix");
     }
