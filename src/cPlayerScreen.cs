@@ -151,6 +151,9 @@ public class cPlayerScreen : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{		
+		// Awake has only asked for the bootstrap scene, which replaces this one.
+		if(cPlayer.Instance == null)
+			return;
 		mLevel = cPlayer.Instance.mLevel;
 		UpdateGearAffinity();
 		DisplayAvatar();
