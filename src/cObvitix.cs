@@ -64,6 +64,9 @@ public class cObvitix : MonoBehaviour
     void Start()
     {
 
+        // Awake has only asked for the bootstrap scene, which replaces this one.
+        if (cPlayer.Instance == null)
+            return;
         UpdateShopSigns();
         mTipTimer = Random.Range(5.0f, 10.0f);
         cTouch.Instance.Reset();
@@ -123,6 +126,8 @@ public class cObvitix : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (cPlayer.Instance == null)
+            return;
         // After login, the first frame hides the login button and the next frame shows cloud save,
         // because this is an else-if.
         if (FB.IsLoggedIn && mFacebookButton.gameObject.activeSelf)
