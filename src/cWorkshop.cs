@@ -560,7 +560,6 @@ public class cWorkshop : MonoBehaviour
                 cText.Instance.SetString(mEquipText,cText.Instance.Translate("playerEquip"));
                 mEquipGearButton.interactable = true;
             }
-			mEquipGearButton.interactable = true;
         }
         
         else
