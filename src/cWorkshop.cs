@@ -1078,6 +1078,7 @@ public class cWorkshop : MonoBehaviour
             {
                 cPlayer.Instance.mMaterials[mTargetMaterialIndex] ++;
                 cPlayer.Instance.mMaterials[mSelectedMaterialIndex] -= cConstants.TransmuteAmount;
+                cPlayer.Instance.mGold -= cConstants.TransmuteCost;
 
                 cAudio.Instance.PlayClip(cAudio.eSound.button,false);
     
@@ -1095,7 +1096,6 @@ public class cWorkshop : MonoBehaviour
                 UpdateGearCards();
                 UpdateMaterialButtons();
                 UpdateTransmuteButton();
-                cPlayer.Instance.mGold -= cConstants.TransmuteCost;
                 cPlayer.Instance.SavePlayerInventory();
                 
                 cProgressManager.Instance.Alchemy();
