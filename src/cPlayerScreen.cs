@@ -151,6 +151,9 @@ public class cPlayerScreen : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{		
+		// Awake has only asked for the bootstrap scene, which replaces this one.
+		if(cPlayer.Instance == null)
+			return;
 		mLevel = cPlayer.Instance.mLevel;
 		UpdateGearAffinity();
 		DisplayAvatar();
@@ -339,8 +342,10 @@ public class cPlayerScreen : MonoBehaviour
 		{
 			mGearAnimator.SetTrigger(mAppearHash);
 			mTotalGearStatAnimator.SetTrigger(mDisappearHash);
-			// The slot is stored before UpdateGearInfo, which reads it.
+			// The slot is stored before UpdateGearInfo, which reads it; Equip keeps the slot's worn
+			// gear until a card is picked.
 			mCurrentGearSlot = zSlot;
+			mGearIndex = cPlayer.Instance.mGearIndex[zSlot];
 			mbGearInfo = true;
 			UpdateGearInfo();
 			if(zSlot == 0)
@@ -454,6 +459,9 @@ public class cPlayerScreen : MonoBehaviour
 	public void SelectGear(int zIndex)
 	{
 		mGearIndex = zIndex;
+		// A picked card can be equipped, whatever was equipped before it.
+		mEquipButton.interactable = true;
+		cText.Instance.SetString(mEquipButtonText, cText.Instance.Translate("playerEquip"));
 		cGear gear = cGearManager.Instance.GetGear((cGear.eType)mCurrentGearSlot, zIndex);
 
 		gear.ApplyToAvatar(mAvatar);
@@ -566,7 +574,7 @@ public class cPlayerScreen : MonoBehaviour
 	public void EquipButton()
 	{
 		// Stores the last card picked in SelectGear as this slot's gear; if no card was picked
-		// since the screen opened, index 0 is stored.
+		// since the slot was opened, its worn gear is stored.
 		cPlayer.Instance.mGearIndex[mCurrentGearSlot] = mGearIndex;
 		cPlayer.Instance.SavePlayerData();
 		cText.Instance.SetString(mEquipButtonText, cText.Instance.Translate("playerEquipped"));

@@ -560,7 +560,6 @@ public class cWorkshop : MonoBehaviour
                 cText.Instance.SetString(mEquipText,cText.Instance.Translate("playerEquip"));
                 mEquipGearButton.interactable = true;
             }
-			mEquipGearButton.interactable = true;
         }
         
         else
@@ -635,6 +634,9 @@ public class cWorkshop : MonoBehaviour
     /// </summary>
     public void AddMaterial(int zIndex)
     {
+        // A unit that Cancel already refunded lands with nothing left in transit and adds nothing.
+        if (mMaterialsInTransit[zIndex] <= 0)
+            return;
         cPlayer.Instance.mEquipUpgradeState[mGear.mGlobalIndex,zIndex] ++;
         mMaterialsInTransit[zIndex] --;
         UpdateMaterials();
@@ -1076,6 +1078,7 @@ public class cWorkshop : MonoBehaviour
             {
                 cPlayer.Instance.mMaterials[mTargetMaterialIndex] ++;
                 cPlayer.Instance.mMaterials[mSelectedMaterialIndex] -= cConstants.TransmuteAmount;
+                cPlayer.Instance.mGold -= cConstants.TransmuteCost;
 
                 cAudio.Instance.PlayClip(cAudio.eSound.button,false);
     
@@ -1093,7 +1096,6 @@ public class cWorkshop : MonoBehaviour
                 UpdateGearCards();
                 UpdateMaterialButtons();
                 UpdateTransmuteButton();
-                cPlayer.Instance.mGold -= cConstants.TransmuteCost;
                 cPlayer.Instance.SavePlayerInventory();
                 
                 cProgressManager.Instance.Alchemy();

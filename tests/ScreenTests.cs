@@ -46,6 +46,10 @@ public class ScreenTests
 		Assert.False(cPlayerScreen.Instance.mEquipButton.interactable);
 		Play.Press("cPlayerScreen.StyleUp");
 		Play.Press("cPlayerScreen.SelectGearSlot", 2);
+		Play.Press("cPlayerScreen.EquipButton");
+		Assert.Equal(0, P.mGearIndex[(int)cGear.eType.staff]);
+		Card(cGear.eType.staff, 0);
+		Assert.True(cPlayerScreen.Instance.mEquipButton.interactable);
 		Play.Press("cPlayerScreen.CloseGearInfo");
 		Go("cPlayerScreen.BackButton", "Obvitix");
 		Assert.Equal(1, P.mGearIndex[(int)cGear.eType.helm]);
@@ -62,6 +66,12 @@ public class ScreenTests
 		Play.Frames(30);
 		Play.Press("cWorkshop.Cancel");
 		Assert.Equal(2, P.mMaterials[(int)cMaterial.eType.scales]);
+		// A second scale still flying when Cancel is pressed is refunded once, not also put in the slot.
+		Play.Press("cWorkshop.UseMaterial", 0);
+		Host.Press("cWorkshop", "UseMaterial", 0);
+		Play.Press("cWorkshop.Cancel");
+		Assert.Equal(2, P.mMaterials[(int)cMaterial.eType.scales]);
+		Assert.Equal(0, P.mEquipUpgradeState[cGearManager.Instance.GetGear(cGear.eType.helm, 2).mGlobalIndex, 0]);
 		foreach (int slot in new[] { 0, 0, 1 }) Play.Press("cWorkshop.UseMaterial", slot);
 		Play.Frames(30);
 		Play.Press("cWorkshop.UpgradeGear");
@@ -180,6 +190,18 @@ public class ScreenTests
 		Assert.False(P.mbToGold);
 		Assert.Equal(3, Level(cFamiliar.eType.catsith));
 		Assert.Equal(cFamiliar.eType.owl, P.mFamiliarType);
+		Play.NoExceptions();
+	}
+
+	[Fact]
+	public void AFamiliarAtTheMaximumLevelTakesNoMoreGoldOrFood()
+	{
+		Town(6, 3000, 0, "playerFamiliar=0", "playerFamiliarLevel00=5", "playerMaterial02=10");
+		Go("cObvitix.ToMenagerie", "Menagerie");
+		Play.Frames(60);
+		Play.Press("cMenagerie.Buy");
+		Assert.Equal(5, Level(cFamiliar.eType.cat));
+		Assert.Equal(new[] { 3000, 10 }, new[] { P.mGold, P.mMaterials[(int)cMaterial.eType.pelt] });
 		Play.NoExceptions();
 	}
 
