@@ -283,4 +283,12 @@ public class CloudTests
 		Play.Start(false);
 		Assert.False(cOptions.Instance.mbSFX);
 	}
+
+	[Fact]
+	public void AHeroNamedWithAQuoteIsStillSavedAfterARestart()
+	{
+		Play.Veteran("Al\"x");
+		Play.Start(false);
+		Assert.Equal("Al\"x", cPlayer.Instance.mName);
+	}
 }

@@ -37,12 +37,17 @@ namespace TinyJson {
 			if (type == typeof(string))
 			{
 				stringBuilder.Append('"');
-				stringBuilder.Append(((string)item).Replace("\\", "\\\\"));
+				foreach (char c in (string)item)
+				{
+					// Quotes, backslashes and control characters are escaped, as JSON requires.
+					int j = "\"\\\n\r\t\b\f".IndexOf(c);
+					stringBuilder.Append(j >= 0 ? "\\" + "\"\\nrtbf"[j] : c < ' ' ? "\\u" + ((int)c).ToString("X4") : c.ToString());
+				}
 				stringBuilder.Append('"');
 			}
 			else if (type == typeof(int) || type == typeof(float) || type == typeof(double) || type == typeof(long))
 			{
-				stringBuilder.Append(item.ToString());
+				stringBuilder.Append(((IFormattable)item).ToString(null, System.Globalization.CultureInfo.InvariantCulture));
 			}
 			else if (type == typeof(bool))
 			{
@@ -86,9 +91,8 @@ namespace TinyJson {
 						{
 							stringBuilder.Append(',');
 						}
-						stringBuilder.Append('"');
-						stringBuilder.Append((string)item2);
-						stringBuilder.Append("\":");
+						AppendValue(stringBuilder, (string)item2);
+						stringBuilder.Append(':');
 						AppendValue(stringBuilder, dictionary[item2]);
 						flag = false;
 					}
