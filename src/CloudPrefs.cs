@@ -7,7 +7,7 @@ using UnityEngine.Analytics;
 
 /// <summary>
 /// Key/value store that replaces PlayerPrefs for progress data. It is loaded lazily on the first
-/// GetString, kept in memory, and written to disk only when SaveIfChanged runs and something has
+/// GetString, HasKey or delete, kept in memory, and written to disk only when SaveIfChanged runs and something has
 /// changed.
 /// </summary>
 public static class CloudPrefs
@@ -19,8 +19,8 @@ public static class CloudPrefs
     };
 
     /// <summary>
-    /// Set by every setter and by the delete methods. It is cleared before writing, so a failed
-    /// write is not retried until the next change.
+    /// Set by every setter and by the delete methods. It is cleared once both files are written, so
+    /// a failed write is tried again on the next SaveIfChanged.
     /// </summary>
     static bool profileChanged = false;
     static bool isLoaded = false;
@@ -48,8 +48,6 @@ public static class CloudPrefs
     {
         if (profileChanged)
         {
-            // This is cleared before the try, so an exception leaves the profile marked as saved.
-            profileChanged = false;
             Debug.Log("Saving profile because profile changed to\n" + publicProfilePath + "\n" + privateProfilePath);
             try
             {
@@ -57,6 +55,7 @@ public static class CloudPrefs
                 File.WriteAllBytes(publicProfilePath, publicData);
                 var privateData = cServerProfiles.CompressProfile(profile.mPrivateProfile);
                 File.WriteAllBytes(privateProfilePath, privateData);
+                profileChanged = false;
 
                 var eventData = new Dictionary<string, object>();
                 eventData.Add("Size", publicData.Length + privateData.Length);
@@ -75,7 +74,7 @@ public static class CloudPrefs
     }
 
     /// <summary>
-    /// Runs once from GetString. Profiles left in legacy PlayerPrefs are migrated: they are loaded,
+    /// Runs once, from the first GetString, HasKey or delete. Profiles left in legacy PlayerPrefs are migrated: they are loaded,
     /// written to files, and then the PlayerPrefs keys are deleted. Otherwise the two files are
     /// read if they exist.
     /// </summary>
@@ -104,14 +103,16 @@ public static class CloudPrefs
                 }
                 Debug.LogWarning("Old player prefs profile loaded!");
                 // The PlayerPrefs copy is saved to file before the keys are deleted. If the save
-                // threw, SaveIfChanged would swallow the exception and the old keys would still be
-                // removed.
+                // failed, the profile is still marked as changed and the old keys are kept.
                 profileChanged = true;
                 SaveIfChanged();
-                Debug.LogWarning("Deleting player prefs profile!");
-                PlayerPrefs.DeleteKey("PublicProfile");
-                PlayerPrefs.DeleteKey("PrivateProfile");
-                PlayerPrefs.Save();
+                if (!profileChanged)
+                {
+                    Debug.LogWarning("Deleting player prefs profile!");
+                    PlayerPrefs.DeleteKey("PublicProfile");
+                    PlayerPrefs.DeleteKey("PrivateProfile");
+                    PlayerPrefs.Save();
+                }
             }
             else
             {
@@ -125,9 +126,6 @@ public static class CloudPrefs
                     profile.mPublicProfile = cServerProfiles.DecompressProfile(File.ReadAllBytes(publicProfilePath));
                 }
             }
-            // This is only reached without an exception. After a failed load, the next GetString
-            // tries to load again and replaces any in-memory changes.
-            isLoaded = true;
         }
         catch (System.Exception e)
         {
@@ -138,6 +136,9 @@ public static class CloudPrefs
             eventData.Add("StackTrace", e.StackTrace);
             Analytics.CustomEvent("LoadException", eventData);
         }
+        // Set after a failed load too, so the next GetString keeps any in-memory changes instead
+        // of loading again.
+        isLoaded = true;
         if (profile.mPrivateProfile == null)
         {
             profile.mPrivateProfile = new Dictionary<string, string>();
@@ -365,6 +366,10 @@ public static class CloudPrefs
     /// </summary>
     public static void DeleteKey(string key)
     {
+        if (!isLoaded)
+        {
+            Load();
+        }
         profile.mPrivateProfile.Remove(key);
         profile.mPublicProfile.Remove(key);
         Debug.Log("Deleting Key: " + key);
@@ -373,6 +378,10 @@ public static class CloudPrefs
 
     public static void DeleteAll()
     {
+        if (!isLoaded)
+        {
+            Load();
+        }
         profile.mPublicProfile.Clear();
         profile.mPrivateProfile.Clear();
         Debug.Log("Deleting All");
@@ -380,10 +389,14 @@ public static class CloudPrefs
     }
 
     /// <summary>
-    /// Unlike GetString, this does not trigger Load and ignores PlayerPrefs.
+    /// Like GetString, this loads the profile first; unlike it, PlayerPrefs is ignored.
     /// </summary>
     public static bool HasKey(string key)
     {
+        if (!isLoaded)
+        {
+            Load();
+        }
         return profile.mPrivateProfile.ContainsKey(key) || profile.mPublicProfile.ContainsKey(key);
     }
 }

@@ -291,4 +291,28 @@ public class CloudTests
 		Play.Start(false);
 		Assert.Equal("Al\"x", cPlayer.Instance.mName);
 	}
+
+	[Fact]
+	public void AfterACorruptSaveFileTheNewSaveKeepsEveryOptionSetAtBoot()
+	{
+		Play.Start();
+		File.WriteAllText(Path.Combine(Play.SaveDir, "PrivateProfile.bat"), "not a profile");
+		Play.Start(false);
+		Assert.Equal("1", SavedPrivate()["optionsSFX"]);
+	}
+
+	[Fact]
+	public void OldPlayerPrefsProgressIsKeptUntilItsSaveFilesAreWritten()
+	{
+		Play.Start();
+		PlayerPrefs.SetString("PrivateProfile", Convert.ToBase64String(cServerProfiles.CompressProfile(new Dictionary<string, string> { { "optionsLanguage", "3" } })));
+		string lPublic = Path.Combine(Play.SaveDir, "PublicProfile.bat");
+		File.Delete(lPublic);
+		File.Delete(Path.Combine(Play.SaveDir, "PrivateProfile.bat"));
+		Directory.CreateDirectory(lPublic);		// the save file can't be written
+		Play.Start(false);
+		Directory.Delete(lPublic);
+		Play.Start(false);
+		Assert.Equal(cText.eLanguage.italian, cOptions.Instance.mLanguage);
+	}
 }
