@@ -878,7 +878,8 @@ public class cPlayer : MonoBehaviour {
         }
         // Every partial save stamps the time in raw ticks, so mSaveTime ordering against the cloud
         // reflects the latest write.
-        CloudPrefs.SetString("playerSaveTime", System.DateTime.Now.ToFileTime().ToString());
+        mSaveTime = System.DateTime.Now.ToFileTime();
+        CloudPrefs.SetString("playerSaveTime", mSaveTime.ToString());
     }
 
     /// Saves just bag of holding
@@ -887,7 +888,8 @@ public class cPlayer : MonoBehaviour {
         CloudPrefs.SetInt("playerBOHGems", mBOHGems);
         CloudPrefs.SetInt("playerBOHGold", mBOHGold);
         CloudPrefs.SetInt("playerBOHMaterials", mBOHMaterials);
-        CloudPrefs.SetString("playerSaveTime", System.DateTime.Now.ToFileTime().ToString());
+        mSaveTime = System.DateTime.Now.ToFileTime();
+        CloudPrefs.SetString("playerSaveTime", mSaveTime.ToString());
     }
 
     /// Saves just the mana status
@@ -895,7 +897,8 @@ public class cPlayer : MonoBehaviour {
     {
         CloudPrefs.SetInt("playerBonusMana", mBonusMana);
         CloudPrefs.SetFloat("playerMana", mMana);
-        CloudPrefs.SetString("playerSaveTime", System.DateTime.Now.ToFileTime().ToString());
+        mSaveTime = System.DateTime.Now.ToFileTime();
+        CloudPrefs.SetString("playerSaveTime", mSaveTime.ToString());
     }
 
     /// Resets all player data
@@ -1542,6 +1545,7 @@ public class cPlayer : MonoBehaviour {
         {
             privateData.Add("playerMaterial" + i.ToString("D2"), mMaterials[i].ToString());
         }
+        privateData.Add("playerStamps", mStamps.ToString());
         // progress
         for (int i = 0; i < mbMonsterDiscovery.Length; i++)
         {
@@ -1635,9 +1639,14 @@ public class cPlayer : MonoBehaviour {
         }
         // daily environment
         privateData.Add("playerEnvironment", ((int)mDailyEnvironment).ToString());
+        // bag of holding
+        privateData.Add("playerBOHGems", mBOHGems.ToString());
+        privateData.Add("playerBOHGold", mBOHGold.ToString());
+        privateData.Add("playerBOHMaterials", mBOHMaterials.ToString());
         // interstitial
         privateData.Add("playerInterstitial", mInterstitial.ToString());
         privateData.Add("playerAdCount", mAdCount.ToString());
+        privateData.Add("playerRefillCancelCount", mRefillCancelCount.ToString());
 
         // bonus mana
         privateData.Add("playerBonusMana", mBonusMana.ToString());
@@ -1801,6 +1810,7 @@ public class cPlayer : MonoBehaviour {
             {
                 int.TryParse(zProfile.mPrivateProfile["playerFamiliarLevel" + i.ToString("D2")], out mFamiliarLevel[i]);
                 float.TryParse(zProfile.mPrivateProfile["playerFamiliarBreak" + i.ToString("D2")], out mFamiliarBreak[i]);
+                mFamiliarName[i] = zProfile.mPrivateProfile["playerFamiliarName" + i.ToString("D2")];
             }
             int.TryParse(zProfile.mPrivateProfile["playerPatronMode"], out temp);
             if (temp == 1)
@@ -1839,7 +1849,7 @@ public class cPlayer : MonoBehaviour {
             mDailyEnvironment = (cMonsterManual.eMonsterEnvironment)temp;
             int.TryParse(zProfile.mPrivateProfile["playerBOHGems"], out mBOHGems);
             int.TryParse(zProfile.mPrivateProfile["playerBOHGold"], out mBOHGold);
-            int.TryParse(zProfile.mPrivateProfile["playerBOHMaterals"], out mBOHMaterials);
+            int.TryParse(zProfile.mPrivateProfile["playerBOHMaterials"], out mBOHMaterials);
             int.TryParse(zProfile.mPrivateProfile["playerInterstitial"], out mInterstitial);
             int.TryParse(zProfile.mPrivateProfile["playerAdCount"], out mAdCount);
             int.TryParse(zProfile.mPrivateProfile["playerRefillCancelCount"], out mRefillCancelCount);

@@ -148,7 +148,7 @@ public class CloudTests
 	}
 
 	[Fact]
-	public void TheSKeyUploadsASave()
+	public void TheSKeyUploadsASaveThatDownloadsBackWhole()
 	{
 		using GameServer s = Server();
 		try
@@ -157,9 +157,20 @@ public class CloudTests
 			Play.Press("cTitleScreen.FacebookButton");
 			ToHub();
 			Play.Until(() => Status == S.idle);
+			cPlayer p = cPlayer.Instance;
+			p.mStamps = 4;
+			p.SavePlayerData();
 			Input.PressKey(KeyCode.S);
 			Play.Frames(2);
 			Assert.Equal(S.uploadSuccess, Settled());
+			cServerProfile lCloud = null;
+			cServerManager.Instance.Profiles.DownloadProfile(c => lCloud = c);
+			Play.Until(() => lCloud != null);
+			Assert.Equal(CloudPrefs.GetString("playerSaveTime"), lCloud.mPublicProfile["playerSaveTime"]);
+			p.mStamps = 0;
+			p.OnDownloaded(lCloud);
+			Assert.Equal(4, p.mStamps);
+			Assert.Equal(S.downloadSuccess, Status);
 		}
 		finally { ClearEnv(); }
 	}
