@@ -104,9 +104,8 @@ public class cOptions : MonoBehaviour {
 			// DEFAULT
 			mLanguage = cText.eLanguage.english;
 		}
-		// Stores 1 rather than the detected language, which only marks the options as existing;
-		// the real value is written on the next save.
-		CloudPrefs.SetInt("optionsLanguage",1);
+		// Stores the detected language, which is never 0, so it also marks the options as existing.
+		CloudPrefs.SetInt("optionsLanguage",(int)mLanguage);
 		
 		// SFX
 		mbSFX = true;

@@ -61,6 +61,19 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void TheDevicesLanguageChosenAtFirstLaunchIsKeptAfterARestart()
+	{
+		try
+		{
+			Application.systemLanguage = SystemLanguage.French;
+			Play.Start();
+			Play.Start(false);
+			Assert.Equal(cText.eLanguage.french, cOptions.Instance.mLanguage);
+		}
+		finally { Application.systemLanguage = SystemLanguage.English; }
+	}
+
+	[Fact]
 	public void CreditsCloseBeforeThePanelFeedbackOpensTheHelpPageAndRestoreIsAskedOnce()
 	{
 		Play.Start();
