@@ -175,18 +175,16 @@ public class cTutorial : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
-		// Allocated in Awake so other objects can call HasViewed or AddTutorial from their Start
-		// before LoadProgress runs here.
+		// Allocated and loaded in Awake so other objects can call HasViewed or AddTutorial from
+		// their Start and find the saved progress.
 		mbViewed = new bool[(int)eType.numTutorials];
+		LoadProgress();
 	}
 
 	//-----------------------------------------------------------
 	// Use this for initialization
 	//-----------------------------------------------------------
 	void Start () {
-		// Loading waits for Start, after every Awake, so CloudPrefs lookups happen once all
-		// objects exist.
-		LoadProgress();
 	}
 
 	//-----------------------------------------------------------
