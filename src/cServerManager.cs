@@ -319,7 +319,11 @@ public class cServerManager : MonoBehaviour
                     Sprite sprite = Sprite.Create(result.Texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                     profilePicCache[FBID] = sprite;
                     image.sprite = sprite;
-                    cPlayer.Instance.mProfilePic = sprite;
+                    // The debug panel can ask before any player exists.
+                    if (cPlayer.Instance != null)
+                    {
+                        cPlayer.Instance.mProfilePic = sprite;
+                    }
                 }
                 else
                 {
