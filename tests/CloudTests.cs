@@ -148,7 +148,7 @@ public class CloudTests
 	}
 
 	[Fact]
-	public void TheSKeyUploadsASave()
+	public void TheSKeyUploadsASaveThatDownloadsBackWhole()
 	{
 		using GameServer s = Server();
 		try
@@ -157,9 +157,20 @@ public class CloudTests
 			Play.Press("cTitleScreen.FacebookButton");
 			ToHub();
 			Play.Until(() => Status == S.idle);
+			cPlayer p = cPlayer.Instance;
+			p.mStamps = 4;
+			p.SavePlayerData();
 			Input.PressKey(KeyCode.S);
 			Play.Frames(2);
 			Assert.Equal(S.uploadSuccess, Settled());
+			cServerProfile lCloud = null;
+			cServerManager.Instance.Profiles.DownloadProfile(c => lCloud = c);
+			Play.Until(() => lCloud != null);
+			Assert.Equal(CloudPrefs.GetString("playerSaveTime"), lCloud.mPublicProfile["playerSaveTime"]);
+			p.mStamps = 0;
+			p.OnDownloaded(lCloud);
+			Assert.Equal(4, p.mStamps);
+			Assert.Equal(S.downloadSuccess, Status);
 		}
 		finally { ClearEnv(); }
 	}
@@ -282,5 +293,37 @@ public class CloudTests
 		Assert.Empty(cServerProfiles.DecompressProfile(File.ReadAllBytes(lPublic)));
 		Play.Start(false);
 		Assert.False(cOptions.Instance.mbSFX);
+	}
+
+	[Fact]
+	public void AHeroNamedWithAQuoteIsStillSavedAfterARestart()
+	{
+		Play.Veteran("Al\"x");
+		Play.Start(false);
+		Assert.Equal("Al\"x", cPlayer.Instance.mName);
+	}
+
+	[Fact]
+	public void AfterACorruptSaveFileTheNewSaveKeepsEveryOptionSetAtBoot()
+	{
+		Play.Start();
+		File.WriteAllText(Path.Combine(Play.SaveDir, "PrivateProfile.bat"), "not a profile");
+		Play.Start(false);
+		Assert.Equal("1", SavedPrivate()["optionsSFX"]);
+	}
+
+	[Fact]
+	public void OldPlayerPrefsProgressIsKeptUntilItsSaveFilesAreWritten()
+	{
+		Play.Start();
+		PlayerPrefs.SetString("PrivateProfile", Convert.ToBase64String(cServerProfiles.CompressProfile(new Dictionary<string, string> { { "optionsLanguage", "3" } })));
+		string lPublic = Path.Combine(Play.SaveDir, "PublicProfile.bat");
+		File.Delete(lPublic);
+		File.Delete(Path.Combine(Play.SaveDir, "PrivateProfile.bat"));
+		Directory.CreateDirectory(lPublic);		// the save file can't be written
+		Play.Start(false);
+		Directory.Delete(lPublic);
+		Play.Start(false);
+		Assert.Equal(cText.eLanguage.italian, cOptions.Instance.mLanguage);
 	}
 }
