@@ -233,7 +233,7 @@ public class cResultsScreen : MonoBehaviour
 					}
 					else if (cPlayer.Instance.mQuestGold == 0)
 					{
-						SetPhase(ePhase.wait);
+						SetPhase(cPlayer.Instance.HasQuestMaterials() ? ePhase.addDiscoveries : ePhase.addStamps);
 					}
 					else
 					{
@@ -327,7 +327,8 @@ public class cResultsScreen : MonoBehaviour
 						// The level is only applied here after the display, so the stats shown
 						// were computed from the old level plus one.
 						cPlayer.Instance.LevelUp();
-						cPlayer.Instance.CalculateXPToNextLevel();
+						mXPToNextLevel = cPlayer.Instance.CalculateXPToNextLevel();
+						mXPBar.Init(mXPToNextLevel, cPlayer.Instance.mXP);
 
 						// After levelling, play returns to addXP so any leftover quest XP keeps
 						// filling the new bar.
