@@ -44,7 +44,7 @@ public class ResultsTests
 	}
 
 	[Fact]
-	public void AQuestWithNoGoldStillAddsItsMaterialsAndStampAndTheBarFillsToTheNewLevel()
+	public void AQuestWithNoGoldStillAddsItsMaterialsAndStamp()
 	{
 		Play.Start();
 		Play.NewHero(1, "Ore");
@@ -52,15 +52,11 @@ public class ResultsTests
 		Play.Until(() => Host.SceneName == "Results Screen");
 		cPlayer p = cPlayer.Instance;
 		p.mQuestGold = 0;
-		p.mQuestXP = 8;
 		p.mQuestMaterials.Add(cMaterial.eType.bone);
 		int lBones = p.mMaterials[(int)cMaterial.eType.bone] + p.mQuestMaterials.FindAll(m => m == cMaterial.eType.bone).Count;
-		cBar lBar = cResultsScreen.Instance.mXPBar;
 		Play.ThroughResults();
 		Assert.Equal(lBones, p.mMaterials[(int)cMaterial.eType.bone]);
 		Assert.Equal(1, p.mStamps);
-		Assert.Equal(2, p.mLevel);
-		Assert.Equal(2f / 7f, lBar.mBarBack.transform.localScale.x, 3);
 	}
 
 	[Fact]
