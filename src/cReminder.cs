@@ -105,13 +105,12 @@ public class cReminder : MonoBehaviour {
                     cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.adventurerMike], cTutorial.eType.numTutorials); ;
                 mReminderCount[(int)cReminder.eReminderType.Achievements] = 0;
             }
-            // The dialogue is queued only while the player is below level 15, so a loyalty or
-            // daily-dungeon reminder chosen above is dropped at higher levels, yet its counter has
-            // already been reset to 0.
-            if (DialogueData != null)
-            {
-                cMessageManager.Instance.AddDialogue(DialogueData);
-            }
+        }
+        // Queued at any level, so a loyalty or daily-dungeon reminder chosen above also shows
+        // from level 15.
+        if (DialogueData != null)
+        {
+            cMessageManager.Instance.AddDialogue(DialogueData);
         }
         
         

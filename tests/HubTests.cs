@@ -136,7 +136,7 @@ public class HubTests
 	}
 
 	[Fact]
-	public void AReminderComesAfterFourStartsBelowLevelFifteen()
+	public void AReminderComesAfterFourStartsBelowLevelFifteenAndTheLoyaltyOneAtAnyLevel()
 	{
 		Hub(cConstants.UnlockQuests[4] + 1);
 		int[] lCount = Reminders();
@@ -155,6 +155,10 @@ public class HubTests
 		cPlayer.Instance.mLevel = 15;
 		Play.Load("Obvitix");
 		Assert.Empty(Lines);
+		lCount[(int)cReminder.eReminderType.UpgradeLoyalty] = 4;
+		cPlayer.Instance.mStamps = cConstants.MaxStamps / 2 + 1;
+		Play.Load("Obvitix");
+		Assert.Equal(string.Format(cText.Instance.Translate("reminderLoyaltyCard"), "Vet"), Dialogue());
 		Play.NoExceptions();
 	}
 
