@@ -779,6 +779,7 @@ public class cMessageDisplay : MonoBehaviour
         mNameInputField.characterLimit = 15;
 
         string name = string.Copy(zName);
+        mNameInputField.text = name;
         cText.Instance.SetString(mNameInputText, name);
         mNameInputField.ForceLabelUpdate();
     }

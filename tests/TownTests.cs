@@ -31,6 +31,21 @@ public class TownTests
 	}
 
 	[Fact]
+	public void TheNameEntryShowsTheHerosNameAndConfirmingKeepsIt()
+	{
+		Play.Start();
+		Play.Press("cTitleScreen.StartGame");
+		Play.Reach("Character Select");
+		Play.CloseDialogues();
+		Play.Press("cCharSelect.SelectChar", 1);
+		Play.Press("cCharSelect.Next");
+		Play.Press("cMessageDisplay.RequesterYes");
+		Assert.Equal("Mystic", Host.FindAll<UnityEngine.UI.InputField>()[0].textComponent.text);
+		Play.Press("cMessageDisplay.EnterName");
+		Assert.Equal("Mystic", cPlayer.Instance.mName);
+	}
+
+	[Fact]
 	public void AnEmptyNameTakesTheHerosNameAndResetClearsTheSave()
 	{
 		Play.Start();
