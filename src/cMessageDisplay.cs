@@ -565,7 +565,8 @@ public class cMessageDisplay : MonoBehaviour
 
     /// <summary>
     /// The requester is closed before its action runs, because the watchAd path can call
-    /// AddRequester again and would be ignored while mbRequester is still set.
+    /// AddRequester again and would be ignored while mbRequester is still set. The input blocker
+    /// stays while that new requester or a dialogue the action opened is showing.
     /// </summary>
     public void RequesterYes()
     {
@@ -679,12 +680,15 @@ public class cMessageDisplay : MonoBehaviour
                 break;
         }
 
-        BlockInput(false);
+        if (!IsPopUp())
+        {
+            BlockInput(false);
+        }
     }
 
     /// <summary>
     /// No can chain into a new requester, so the mana path offers an ad after the player declines
-    /// to buy.
+    /// to buy; the input blocker then stays for it.
     /// </summary>
     public void RequesterNo()
     {
@@ -763,7 +767,10 @@ public class cMessageDisplay : MonoBehaviour
                 break;
         }
 
-        BlockInput(false);
+        if (!IsPopUp())
+        {
+            BlockInput(false);
+        }
     }
 
     /// <summary>

@@ -156,6 +156,7 @@ public class MapTests
 				Start(0);
 				Play.Press("cMessageDisplay.RequesterNo");
 				Assert.True(cMessageDisplay.Instance.mbRequester);
+				Assert.True(cMessageDisplay.Instance.mInputBlocker.activeSelf);
 				Play.Press("cMessageDisplay.RequesterYes");
 				Assert.Equal(r == ShowResult.Finished ? 1 : 0, cPlayer.Instance.mMana, 2);
 			}
