@@ -45,8 +45,9 @@ public class cScroller : MonoBehaviour {
 
 		Vector2 zPos = mAnchor.anchoredPosition;
 
-		// Velocity still applies after release or deactivation, so the list coasts to a stop.
-		zPos.y += mVel;
+		// Velocity still applies after release or deactivation, so the list coasts to a stop. It is
+		// a move per physics step, as the decay is, so the coast is the same at any frame rate.
+		zPos.y += mVel * Time.deltaTime / Time.fixedDeltaTime;
 
 		mAnchor.anchoredPosition = zPos;
 	}

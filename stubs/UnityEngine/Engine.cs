@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public static float deltaTime = 1f / 60f, unscaledDeltaTime = 1f / 60f, timeScale = 1f, time, unscaledTime;
+		public static float deltaTime = 1f / 60f, unscaledDeltaTime = 1f / 60f, fixedDeltaTime = 1f / 60f, timeScale = 1f, time, unscaledTime;
 	}
 
 	public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
