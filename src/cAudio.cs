@@ -279,6 +279,7 @@ public class cAudio : MonoBehaviour
                 mMusicAudioSource[1].volume = 1.0f;
                 mTargetMusicVolume[1] = 1.0f;
                 mMusicAudioSource[1].Play();
+                mTitleLoopDelay = 2.9f;
             }
             // This runs for every track, and plays the clip assigned above or in the branch.
             mMusicAudioSource[0].Play();
@@ -376,8 +377,8 @@ public class cAudio : MonoBehaviour
         else
         {
             //Play a sound from the dummy audio source
-            Instance.PlayClip(eSound.lowSwoosh);
             cOptions.Instance.mbSFX = true;
+            Instance.PlayClip(eSound.lowSwoosh);
         }
         cOptions.Instance.mSFXVolume = zVolume;
     }
