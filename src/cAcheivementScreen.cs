@@ -39,6 +39,10 @@ public class cAcheivementScreen : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
+		// Nothing is built while the bootstrap scene is on its way.
+		if (cPlayer.Instance == null) {
+			return;
+		}
 			// Create Buttons
 			CreateButtons();
 

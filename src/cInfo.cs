@@ -23,6 +23,11 @@ public class cInfo : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
+		// Nothing is built while the _Bootstrap scene is on its way.
+		if(cMonsterManual.Instance == null)
+		{
+			return;
+		}
 		mTerrainText = new Text[(int)cMonsterManual.eMonsterEnvironment.numEnvironments];
 
 		// The first header cell sits over the row-label column, so each terrain name lines up with
