@@ -475,7 +475,7 @@ public class cMapScreen : MonoBehaviour {
 				else {
 					cMessageManager.Instance.AddRequester(cMessageDisplay.eRequesterType.manaRestore);
 				}
-
+				return;
 			}
 		}
 
