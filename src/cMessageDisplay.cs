@@ -496,9 +496,10 @@ public class cMessageDisplay : MonoBehaviour
         cAudio.Instance.PlayClip(cAudio.eSound.menuIn);
 
         // Default Yes and No labels are set first, and manaRestore overrides them. Without this
-        // reset, a mana requester's price label would carry over to later requesters.
+        // reset, a mana requester's price label and red colour would carry over to later requesters.
         cText.Instance.SetString(mRequesterNoText, cText.Instance.Translate("requesterNo"));
         cText.Instance.SetString(mRequesterYesText, cText.Instance.Translate("requesterYes"));
+        cText.Instance.SetTextColour(mRequesterYesText, Color.white);
 
         switch (mRequesterType)
         {
