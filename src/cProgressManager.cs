@@ -580,7 +580,7 @@ public class cProgressManager : MonoBehaviour
     }
     if (mAlchemy >= 25 && UnlockAchievement(eAchievementType.achievementAlchemist))
     {
-      cMessageManager.Instance.AddAchievement(cText.Instance.Translate("achievementAlchemist"), cText.Instance.Translate("achievementAlchemyInfo"), mGemValue[(int)eAchievementType.achievementAlchemist]);
+      cMessageManager.Instance.AddAchievement(cText.Instance.Translate("achievementAlchemist"), cText.Instance.Translate("achievementAlchemistInfo"), mGemValue[(int)eAchievementType.achievementAlchemist]);
     }
   }
 
@@ -1120,7 +1120,7 @@ public class cProgressManager : MonoBehaviour
 
       achievement.mBar.Init(1f, percent);
       achievement.mRewardIcon.gameObject.SetActive(false);
-      if (percent < 1f && bComplete == false)
+      if ((percent < 1f && bComplete == false) || mAchievement[ii] == 0)
       {
         achievement.mComplete.SetActive(false);
         if (mGemValue[ii] > 0)
