@@ -85,8 +85,7 @@ public class cText : MonoBehaviour {
 		zText.font = mFont[(int) cOptions.Instance.mLanguage - 1];
 	}
 	//-------------------------
-	public void SetString(string zText, string zString){
-		// This only reassigns the local parameter, so the caller sees no change.
+	public void SetString(ref string zText, string zString){
 		zText = string.Copy(zString);
 	}
 	//-------------------------
