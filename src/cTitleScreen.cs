@@ -89,7 +89,6 @@ public class cTitleScreen : MonoBehaviour
 		cAudio.Instance.PlayClip(cAudio.eSound.button);
 		cPlayer.Instance.mbDebug = false;
 		cPlayer.Instance.mbDemo = false;
-		cAudio.Instance.PlayClip(cAudio.eSound.button);
 		cMonsterManual.Instance.GetEnvironmentStrings();
 
 		// When logged in, the scene change waits for the cloud download; ProfileLoaded has to be
