@@ -724,8 +724,8 @@ public class cMessageDisplay : MonoBehaviour
 
                 long diff = (currentTime - adTime);
 
-                // The division is integer division, so the multiplier is 0 until AdManaTime has
-                // fully passed, then 1. Doubling therefore does not shorten the wait.
+                // AdManaTime is a float, so the multiplier is the share of AdManaTime passed, up to
+                // 1, and doubling it halves the wait.
                 float multiplier = Mathf.Clamp01(diff / cConstants.AdManaTime);
 
                 if (cPlayer.Instance.mbCoinDoubler || cPlayer.Instance.mbLoyaltyCard)
