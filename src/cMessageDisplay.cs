@@ -496,9 +496,10 @@ public class cMessageDisplay : MonoBehaviour
         cAudio.Instance.PlayClip(cAudio.eSound.menuIn);
 
         // Default Yes and No labels are set first, and manaRestore overrides them. Without this
-        // reset, a mana requester's price label would carry over to later requesters.
+        // reset, a mana requester's price label and red colour would carry over to later requesters.
         cText.Instance.SetString(mRequesterNoText, cText.Instance.Translate("requesterNo"));
         cText.Instance.SetString(mRequesterYesText, cText.Instance.Translate("requesterYes"));
+        cText.Instance.SetTextColour(mRequesterYesText, Color.white);
 
         switch (mRequesterType)
         {
@@ -565,7 +566,8 @@ public class cMessageDisplay : MonoBehaviour
 
     /// <summary>
     /// The requester is closed before its action runs, because the watchAd path can call
-    /// AddRequester again and would be ignored while mbRequester is still set.
+    /// AddRequester again and would be ignored while mbRequester is still set. The input blocker
+    /// stays while that new requester or a dialogue the action opened is showing.
     /// </summary>
     public void RequesterYes()
     {
@@ -679,12 +681,15 @@ public class cMessageDisplay : MonoBehaviour
                 break;
         }
 
-        BlockInput(false);
+        if (!IsPopUp())
+        {
+            BlockInput(false);
+        }
     }
 
     /// <summary>
     /// No can chain into a new requester, so the mana path offers an ad after the player declines
-    /// to buy.
+    /// to buy; the input blocker then stays for it.
     /// </summary>
     public void RequesterNo()
     {
@@ -719,8 +724,8 @@ public class cMessageDisplay : MonoBehaviour
 
                 long diff = (currentTime - adTime);
 
-                // The division is integer division, so the multiplier is 0 until AdManaTime has
-                // fully passed, then 1. Doubling therefore does not shorten the wait.
+                // AdManaTime is a float, so the multiplier is the share of AdManaTime passed, up to
+                // 1, and doubling it halves the wait.
                 float multiplier = Mathf.Clamp01(diff / cConstants.AdManaTime);
 
                 if (cPlayer.Instance.mbCoinDoubler || cPlayer.Instance.mbLoyaltyCard)
@@ -763,7 +768,10 @@ public class cMessageDisplay : MonoBehaviour
                 break;
         }
 
-        BlockInput(false);
+        if (!IsPopUp())
+        {
+            BlockInput(false);
+        }
     }
 
     /// <summary>
@@ -779,6 +787,7 @@ public class cMessageDisplay : MonoBehaviour
         mNameInputField.characterLimit = 15;
 
         string name = string.Copy(zName);
+        mNameInputField.text = name;
         cText.Instance.SetString(mNameInputText, name);
         mNameInputField.ForceLabelUpdate();
     }

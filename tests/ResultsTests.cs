@@ -44,6 +44,22 @@ public class ResultsTests
 	}
 
 	[Fact]
+	public void AQuestWithNoGoldStillAddsItsMaterialsAndStamp()
+	{
+		Play.Start();
+		Play.NewHero(1, "Ore");
+		Play.Battle();
+		Play.Until(() => Host.SceneName == "Results Screen");
+		cPlayer p = cPlayer.Instance;
+		p.mQuestGold = 0;
+		p.mQuestMaterials.Add(cMaterial.eType.bone);
+		int lBones = p.mMaterials[(int)cMaterial.eType.bone] + p.mQuestMaterials.FindAll(m => m == cMaterial.eType.bone).Count;
+		Play.ThroughResults();
+		Assert.Equal(lBones, p.mMaterials[(int)cMaterial.eType.bone]);
+		Assert.Equal(1, p.mStamps);
+	}
+
+	[Fact]
 	public void LevelsNeedOneMoreXPEachUnlockLongerSpellsAndStopAtFifty()
 	{
 		Play.Start();
