@@ -41,7 +41,12 @@ namespace TinyJson {
 				{
 					// Quotes, backslashes and control characters are escaped, as JSON requires.
 					int j = "\"\\\n\r\t\b\f".IndexOf(c);
-					stringBuilder.Append(j >= 0 ? "\\" + "\"\\nrtbf"[j] : c < ' ' ? "\\u" + ((int)c).ToString("X4") : c.ToString());
+					if (j >= 0)
+						stringBuilder.Append('\\').Append("\"\\nrtbf"[j]);
+					else if (c < ' ')
+						stringBuilder.Append("\\u").Append(((int)c).ToString("X4"));
+					else
+						stringBuilder.Append(c);
 				}
 				stringBuilder.Append('"');
 			}
