@@ -201,6 +201,12 @@ public class BattleTests
 		List<cGlyph> l = Host.FindAll<cGlyph>().GetRange(0, 2);
 		foreach (cGlyph x in l) x.SetType(l[0].mType);
 		Play.Until(() => cBoard.Instance.IsBoardReady());
+		// A shorter hint sequence set while a longer one has moved on starts from its first glyph.
+		g.HighlightGlyphs(Host.FindAll<cGlyph>().GetRange(0, 3), true);
+		Play.Frames(70);
+		g.HighlightGlyphs(l.GetRange(0, 1), true);
+		Play.Frames(70);
+		Play.NoExceptions();
 		Play.Drag(l.ToArray());
 		Play.Until(() => g.mPhase != cGame.ePhase.playerInput, 600);
 	}
