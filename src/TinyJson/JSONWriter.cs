@@ -61,27 +61,27 @@ namespace TinyJson {
 			else if (item is IList)
 			{
 				stringBuilder.Append('[');
-				// flag marks the first item, so commas go only between items. An empty list gives
+				// isFirst marks the first item, so commas go only between items. An empty list gives
 				// [].
-				bool flag = true;
+				bool isFirst = true;
 				IList list = item as IList;
 				for (int i = 0; i < list.Count; i++)
 				{
-					if (!flag)
+					if (!isFirst)
 					{
 						stringBuilder.Append(',');
 					}
 					AppendValue(stringBuilder, list[i]);
-					flag = false;
+					isFirst = false;
 				}
 				stringBuilder.Append(']');
 			}
 			else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
 			{
-				Type type2 = type.GetGenericArguments()[0];
+				Type keyType = type.GetGenericArguments()[0];
 				// Only dictionaries with string keys are written. Any other key type becomes {}
 				// and its contents are dropped.
-				if (type2 != typeof(string))
+				if (keyType != typeof(string))
 				{
 					stringBuilder.Append("{}");
 				}
@@ -89,17 +89,17 @@ namespace TinyJson {
 				{
 					stringBuilder.Append('{');
 					IDictionary dictionary = item as IDictionary;
-					bool flag = true;
-					foreach (object item2 in dictionary.Keys)
+					bool isFirst = true;
+					foreach (object key in dictionary.Keys)
 					{
-						if (!flag)
+						if (!isFirst)
 						{
 							stringBuilder.Append(',');
 						}
-						AppendValue(stringBuilder, (string)item2);
+						AppendValue(stringBuilder, (string)key);
 						stringBuilder.Append(':');
-						AppendValue(stringBuilder, dictionary[item2]);
-						flag = false;
+						AppendValue(stringBuilder, dictionary[key]);
+						isFirst = false;
 					}
 					stringBuilder.Append('}');
 				}
@@ -107,48 +107,48 @@ namespace TinyJson {
 			else if (type.IsClass)
 			{
 				stringBuilder.Append('{');
-				bool flag = true;
+				bool isFirst = true;
 				// GetFields() also returns public static fields, so the IsStatic check keeps
 				// output to instance data.
-				FieldInfo[] array = type.GetFields();
-				for (int j = 0; j < array.Length; j++)
+				FieldInfo[] fields = type.GetFields();
+				for (int j = 0; j < fields.Length; j++)
 				{
-					if (array[j].IsPublic && !array[j].IsStatic)
+					if (fields[j].IsPublic && !fields[j].IsStatic)
 					{
-						object value = array[j].GetValue(item);
+						object value = fields[j].GetValue(item);
 						// Null members are left out entirely rather than written as null.
 						if (value != null)
 						{
-							if (!flag)
+							if (!isFirst)
 							{
 								stringBuilder.Append(',');
 							}
 							stringBuilder.Append('"');
-							stringBuilder.Append(array[j].Name);
+							stringBuilder.Append(fields[j].Name);
 							stringBuilder.Append("\":");
 							AppendValue(stringBuilder, value);
-							flag = false;
+							isFirst = false;
 						}
 					}
 				}
 				// Properties are written after all fields, each with its own name as the key.
-				PropertyInfo[] array2 = type.GetProperties();
-				for (int k = 0; k < array2.Length; k++)
+				PropertyInfo[] properties = type.GetProperties();
+				for (int k = 0; k < properties.Length; k++)
 				{
-					if (array2[k].CanRead)
+					if (properties[k].CanRead)
 					{
-						object value = array2[k].GetValue(item, null);
+						object value = properties[k].GetValue(item, null);
 						if (value != null)
 						{
-							if (!flag)
+							if (!isFirst)
 							{
 								stringBuilder.Append(',');
 							}
 							stringBuilder.Append('"');
-							stringBuilder.Append(array2[k].Name);
+							stringBuilder.Append(properties[k].Name);
 							stringBuilder.Append("\":");
 							AppendValue(stringBuilder, value);
-							flag = false;
+							isFirst = false;
 						}
 					}
 				}
