@@ -93,13 +93,11 @@ public static class CloudPrefs
                 Debug.LogWarning("Loading old player prefs profile!");
                 if (!string.IsNullOrEmpty(loadedPublicProfile))
                 {
-                    var loadedPublicDic = cServerProfiles.DecompressProfile(System.Convert.FromBase64String(loadedPublicProfile));
-                    profile.mPublicProfile = loadedPublicDic;
+                    profile.mPublicProfile = cServerProfiles.DecompressProfile(System.Convert.FromBase64String(loadedPublicProfile));
                 }
                 if (!string.IsNullOrEmpty(loadedPrivateProfile))
                 {
-                    var loadedPrivateDic = cServerProfiles.DecompressProfile(System.Convert.FromBase64String(loadedPrivateProfile));
-                    profile.mPrivateProfile = loadedPrivateDic;
+                    profile.mPrivateProfile = cServerProfiles.DecompressProfile(System.Convert.FromBase64String(loadedPrivateProfile));
                 }
                 Debug.LogWarning("Old player prefs profile loaded!");
                 // The PlayerPrefs copy is saved to file before the keys are deleted. If the save
@@ -282,10 +280,10 @@ public static class CloudPrefs
     public static long GetLong(string key)
     {
         string stringValue = GetString(key);
-        long intValue;
-        if (!string.IsNullOrEmpty(stringValue) && long.TryParse(stringValue, out intValue))
+        long longValue;
+        if (!string.IsNullOrEmpty(stringValue) && long.TryParse(stringValue, out longValue))
         {
-            return intValue;
+            return longValue;
         }
         // Unlike the int and float getters, there is no PlayerPrefs fallback here; the default is
         // 0.
