@@ -230,7 +230,7 @@ public class cServerManager : MonoBehaviour
             return;
         }
         // The reply body is ignored; a non-null parse only means the request succeeded.
-        MakeWebRequest<PostLeaderboardRequest, EmptyRequest>(ServerURL + "leaderboard/newScore", new PostLeaderboardRequest
+        MakeWebRequest<PostLeaderboardRequest, EmptyResponse>(ServerURL + "leaderboard/newScore", new PostLeaderboardRequest
         {
             LBID = leaderboardName,
             FBID = AccessToken.CurrentAccessToken.UserId,
@@ -435,7 +435,7 @@ public class cServerManager : MonoBehaviour
         public long Score;
     }
 
-    private class EmptyRequest
+    private class EmptyResponse
     {
     }
 
