@@ -1271,9 +1271,8 @@ public class cPlayer : MonoBehaviour {
     /// Matches the currently proceeding quest's pouch with what the player has in his / her glyph pouch
     public void SetGlyphPouch()
     {
-        // Slot 1 of mGearIndex is read as the helm's index. The pouch replaces the whole element
-        // list.
-        cGear gear = cGearManager.Instance.GetGear(cGear.eType.helm, mGearIndex[1]);
+        // The pouch of the worn helm replaces the whole element list.
+        cGear gear = cGearManager.Instance.GetGear(cGear.eType.helm, mGearIndex[(int)cGear.eType.helm]);
         mElementList.Clear();
         foreach (cGlyph.eType glyph in gear.mPouch)
         {
