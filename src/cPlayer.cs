@@ -1035,7 +1035,7 @@ public class cPlayer : MonoBehaviour {
         mTimeToDailyQuest = current - journey;
         // Gives the fraction of the wait that has elapsed, clamped to 0–1. Half of DailyQuestTime
         // gone gives 0.5. A clock set backwards gives 0.
-        mDailyQuestRatio = Mathf.Clamp01(mTimeToDailyQuest / (float)cConstants.DailyQuestTime);
+        mDailyQuestRatio = Mathf.Clamp01(mTimeToDailyQuest / cConstants.DailyQuestTime);
     }
 
     /// Checks timer to see if bag of holding is ready
@@ -1045,7 +1045,7 @@ public class cPlayer : MonoBehaviour {
         long journey = mBOHTime;
         mTimeToBOH = current - journey;
         // Same rule as the daily quest: elapsed seconds over BOHTime, clamped to 0–1.
-        mBOHRatio = Mathf.Clamp01(mTimeToBOH / (float)cConstants.BOHTime);
+        mBOHRatio = Mathf.Clamp01(mTimeToBOH / cConstants.BOHTime);
     }
 
     /// Gets an item using an index between 0 and total number of items
