@@ -66,7 +66,7 @@ public class cProgressManager : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
-    mUseGlyphs = new int[8];
+    mUseGlyphs = new int[cConstants.NumGlyphs];
     mComboType = new int[cSpellBook.Instance.mComboSpell.Length];
     mPanelList = new List<cAchievementPanel>();
     mClaimableList = new List<cAchievementPanel>();
@@ -349,7 +349,7 @@ public class cProgressManager : MonoBehaviour
   {
     foreach (cGlyph glyph in zGlyphList)
     {
-      if ((int)glyph.mType < 8)
+      if ((int)glyph.mType < cConstants.NumGlyphs)
       {
         mUseGlyphs[(int)glyph.mType]++;
       }
