@@ -17,8 +17,8 @@ namespace TinyJson
 	// - A JSON null, or a value whose kind does not fit its target (an array where an object is
 	//   wanted, a fraction for an int, ...), gives the target's default: null for reference types.
 	//   At the root that makes the result default(T); text that is not valid JSON does the same.
-	// - An empty or whitespace-only body throws ArgumentException: shared/gaps/services.md 1.1
-	//   records that the original throws there, and a reply handler then never runs.
+	// - An empty or whitespace-only body throws ArgumentException, and a reply handler then never
+	//   runs.
 	public static class JSONParser
 	{
 		public static T FromJson<T>(this string json)
