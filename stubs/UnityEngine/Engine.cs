@@ -340,12 +340,12 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> sPrefs;
-		static string File_ { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+		static string PrefsFile { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 		static Dictionary<string, string> Prefs
 		{
 			get
 			{
-				if (sPrefs == null) sPrefs = File.Exists(File_) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(File_)) : new Dictionary<string, string>();
+				if (sPrefs == null) sPrefs = File.Exists(PrefsFile) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(PrefsFile)) : new Dictionary<string, string>();
 				return sPrefs;
 			}
 		}
@@ -361,7 +361,7 @@ namespace UnityEngine
 		public static bool HasKey(string zKey) { return Prefs.ContainsKey(zKey); }
 		public static void DeleteKey(string zKey) { Prefs.Remove(zKey); Save(); }
 		public static void DeleteAll() { Prefs.Clear(); Save(); }
-		public static void Save() { File.WriteAllText(File_, JsonSerializer.Serialize(Prefs)); }
+		public static void Save() { File.WriteAllText(PrefsFile, JsonSerializer.Serialize(Prefs)); }
 	}
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight }
