@@ -919,8 +919,8 @@ public class cGame : MonoBehaviour
                     }
                 }
 
-                // clear the miss turn status effect
-                cPlayer.Instance.mDude.mStatusEffects[18] = 0;
+                // clear the theft status effect
+                cPlayer.Instance.mDude.mStatusEffects[(int)cStatusEffect.eType.theft] = 0;
                 break;
 
             // status: monster alternating turns can only update once no monster effects are being played
@@ -1116,8 +1116,8 @@ public class cGame : MonoBehaviour
             cTutorial.Instance.AddTutorial(cTutorial.eType.PowerUp);
         }
 
-        // directly check for dot and miss turn status effect
-        if (cPlayer.Instance.mDude.mStatusEffects[9] > 0 || cPlayer.Instance.mDude.mStatusEffects[8] > 0)
+        // directly check for the bleed and poison status effects
+        if (cPlayer.Instance.mDude.mStatusEffects[(int)cStatusEffect.eType.bleed] > 0 || cPlayer.Instance.mDude.mStatusEffects[(int)cStatusEffect.eType.poison] > 0)
         {
             cTutorial.Instance.AddTutorial(cTutorial.eType.StatusEffectDoT);
         }
