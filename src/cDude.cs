@@ -89,9 +89,8 @@ public class cDude : MonoBehaviour
     {
         SetState(eState.appear);
         mDeathSprites = GetComponentsInChildren<SpriteRenderer>();
-        // Sized to 20 slots and indexed by cStatusEffect.eType, so every enum value used as an
-        // index must stay below 20.
-        mStatusEffects = new int[20];
+        // One slot per cStatusEffect.eType, indexed by the enum value.
+        mStatusEffects = new int[(int)cStatusEffect.eType.numStatusEffects];
         foreach (cStatusEffect effect in mDefaultStatusEffects)
         {
             // Default effects use a duration of 999. The decrement happens once per status phase,
@@ -571,7 +570,7 @@ public class cDude : MonoBehaviour
         {
             for (int i = 0; i < zDamage.mDamage.Length; i++)
             {
-                bool bNormal = false;
+                bool bModified = false;
                 // Only positive components check strengths and weaknesses, so heals (negative
                 // values) always pass through unchanged.
                 if (zDamage.mDamage[i] > 0f)
@@ -583,7 +582,7 @@ public class cDude : MonoBehaviour
                         if ((int)type == i)
                         {
                             damage += zDamage.mDamage[i] * cConstants.ElementalResistance;
-                            bNormal = true;
+                            bModified = true;
                         }
                     }
                     foreach (cDamage.eType type in mWeak)
@@ -597,11 +596,11 @@ public class cDude : MonoBehaviour
                                 resist = cConstants.ElementalWeakness * 0.66f;
                             }
                             damage += zDamage.mDamage[i] * resist;
-                            bNormal = true;
+                            bModified = true;
                         }
                     }
                 }
-                if (bNormal == false)
+                if (bModified == false)
                 {
                     damage += zDamage.mDamage[i];
                 }
