@@ -198,20 +198,20 @@ public class cMonsterManual : MonoBehaviour
         mSpawnedList = new List<cDude>();
     }
 
-    public void SpawnMonster(eMonsterType zType, int zIndex, int mLevel, bool zbReinforcement = false, bool zbBoss = false, bool zbSpawnOnDeath = false)
+    public void SpawnMonster(eMonsterType zType, int zIndex, int zLevel, bool zbReinforcement = false, bool zbBoss = false, bool zbSpawnOnDeath = false)
     {
         // GetGround(false) yields null when no ground is free, and then nothing spawns.
         cGround lGround = cBoard.Instance.GetGround(false);
         if (lGround != null)
         {
             GameObject lObj = GetMonsterByType(zType).gameObject;
-            GameObject lGameObj = (GameObject)Instantiate(lObj, lGround.transform.position, Quaternion.identity) as GameObject;
+            GameObject lGameObj = (GameObject)Instantiate(lObj, lGround.transform.position, Quaternion.identity);
             cDude lDude = lGameObj.GetComponent<cDude>();
             lDude.SetGround(lGround);
             mMonsterList.Add(lDude);
             // The name combines type and index, for example wolf2.
             lDude.name = lDude.mMonsterType.ToString() + zIndex;
-            lDude.Init(mLevel, zbReinforcement, zbBoss, zbSpawnOnDeath);
+            lDude.Init(zLevel, zbReinforcement, zbBoss, zbSpawnOnDeath);
             if (zbBoss)
             {
                 cGame.Instance.BossFightIntro();
@@ -226,7 +226,7 @@ public class cMonsterManual : MonoBehaviour
     public cDude SpawnMonster(eMonsterType zType)
     {
         GameObject lObj = GetMonsterByType(zType).gameObject;
-        GameObject lGameObj = (GameObject)Instantiate(lObj, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject lGameObj = (GameObject)Instantiate(lObj, Vector3.zero, Quaternion.identity);
         return lGameObj.GetComponent<cDude>();
     }
 
@@ -358,8 +358,7 @@ public class cMonsterManual : MonoBehaviour
         int[] lEnvironmentCounts = new int[(int)eMonsterEnvironment.numEnvironments];
         string[] lMonstersPerEnvironment = new string[lEnvironmentCounts.Length];
 
-        // Sized 9, so every material enum value used in the catalogue must be below 9.
-        int[] lMaterialCounts = new int[9];
+        int[] lMaterialCounts = new int[(int)cMaterial.eType.numMaterials];
         foreach(cDudeInfo lInfo in mAllMonsters)
         {
             if(lInfo.mEnvironment.Length == 0)
@@ -406,7 +405,7 @@ public class cMonsterManual : MonoBehaviour
     public cDude GetRandomMonster(int zLevel, eMonsterEnvironment zEnvironment, bool zbEndless = false)
     {
         List<cDude> lList = new List<cDude>();
-        float lRand = 0;
+        float lTotalRarity = 0;
         foreach(cDudeInfo lInfo in mAllMonsters)
         {
             if (lInfo.mbTest)
@@ -415,7 +414,7 @@ public class cMonsterManual : MonoBehaviour
                 if (!mUniqueMonsters.Contains(lInfo.mMonsterType))
                 {
                     lList.Add(lInfo.LoadMonster());
-                    lRand += lInfo.mRarity * (mSpawnedList.Contains(lInfo.LoadMonster()) && !zbEndless ? .5f : 1f);
+                    lTotalRarity += lInfo.mRarity * (mSpawnedList.Contains(lInfo.LoadMonster()) && !zbEndless ? .5f : 1f);
                 }
             }
             else if (lInfo.mMinLevel <= zLevel)
@@ -428,7 +427,7 @@ public class cMonsterManual : MonoBehaviour
                         if (zEnvironment == eMonsterEnvironment.test)
                         {
                             lList.Add(lInfo.LoadMonster());
-                            lRand += lInfo.mRarity * (mSpawnedList.Contains(lInfo.LoadMonster()) && !zbEndless ? .5f : 1f);
+                            lTotalRarity += lInfo.mRarity * (mSpawnedList.Contains(lInfo.LoadMonster()) && !zbEndless ? .5f : 1f);
                         }
                         else
                         {
@@ -443,7 +442,7 @@ public class cMonsterManual : MonoBehaviour
                                     {
                                         lRarity *= .5f;
                                     }
-                                    lRand += lRarity;
+                                    lTotalRarity += lRarity;
                                     // The break means a monster that lists the same environment
                                     // twice is added only once.
                                     break;
@@ -457,7 +456,7 @@ public class cMonsterManual : MonoBehaviour
         Debug.Log(lList.Count.ToString() + " possible monsters");
         // Float Random.Range includes both ends. When nothing is eligible the total is 0 and no
         // entry is returned, so the result is null.
-        float lPick = Random.Range(0, lRand);
+        float lPick = Random.Range(0, lTotalRarity);
         for(int i = 0; i < lList.Count; i++)
         {
             float lRarity = lList[i].mRarity;
