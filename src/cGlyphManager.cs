@@ -51,8 +51,8 @@ public class cGlyphManager : MonoBehaviour {
 	public cGlyph.eType GetOppositeType(cGlyph.eType zType){
 		int vType = (int)zType + 4;
 
-		if (vType >= 8)
-			vType -= 8;
+		if (vType >= (int)cGlyph.eType.numElementTypes)
+			vType -= (int)cGlyph.eType.numElementTypes;
 
 		return (cGlyph.eType)vType;
 	}
