@@ -41,7 +41,7 @@ public class cSpellBook : MonoBehaviour {
 		mCastList = new List<cSpell>();
 		// Eight slots, one per element. IsBackfire and IsReversal find an element's opposite by
 		// adding 4 and wrapping at 8.
-		mElements = new int[8];
+		mElements = new int[(int)cGlyph.eType.numElementTypes];
 
 		mPrevElement = new cGlyph.eType[2];
 		// numElementTypes marks "no previous element", so the first spell of a game can't chain or
@@ -288,17 +288,17 @@ public class cSpellBook : MonoBehaviour {
 		Debug.Log("Checking backfire");
 		for(int first = 0; first < zGlyphList.Count - 1; first ++){
 			for(int second = first; second < zGlyphList.Count; second ++){
-				int lInt1 = (int) zGlyphList[first].mType;
-				int lInt2 = (lInt1 + 4);
+				int lFirstType = (int) zGlyphList[first].mType;
+				int lOppositeType = (lFirstType + 4);
 				// For example, type 6 pairs with 6 + 4 - 8 = 2.
-				if(lInt2 >= 8){
-					lInt2 -= 8;
+				if(lOppositeType >= (int) cGlyph.eType.numElementTypes){
+					lOppositeType -= (int) cGlyph.eType.numElementTypes;
 				}
-				int lInt3 = (int) zGlyphList[second].mType;
-				if(lInt2 == lInt3){
-					Debug.Log("Contains " + (cGlyph.eType) lInt1 + " and " + (cGlyph.eType) lInt3);
-					mBackfireElement[0] = (cGlyph.eType) lInt1;
-					mBackfireElement[1] = (cGlyph.eType) lInt3;
+				int lSecondType = (int) zGlyphList[second].mType;
+				if(lOppositeType == lSecondType){
+					Debug.Log("Contains " + (cGlyph.eType) lFirstType + " and " + (cGlyph.eType) lSecondType);
+					mBackfireElement[0] = (cGlyph.eType) lFirstType;
+					mBackfireElement[1] = (cGlyph.eType) lSecondType;
 					return true;
 				}
 			}
@@ -326,12 +326,12 @@ public class cSpellBook : MonoBehaviour {
 		}
 		for(int i = 0; i < mPrevElement.Length; i++){
 			// A numElementTypes entry gives a value that no spell element should equal.
-			int lInt = (int) mPrevElement[i] + 4;
-			if(lInt >= 8){
-				lInt -= 8;
+			int lOppositeType = (int) mPrevElement[i] + 4;
+			if(lOppositeType >= (int) cGlyph.eType.numElementTypes){
+				lOppositeType -= (int) cGlyph.eType.numElementTypes;
 			}
 			for(int j = 0; j < mCast.mElement.Length; j++){
-				if((int) mCast.mElement[j] == lInt){
+				if((int) mCast.mElement[j] == lOppositeType){
 					return true;
 				}
 			}
