@@ -22,9 +22,8 @@ public class cAvatar : MonoBehaviour
 		eyeLeft, eyeRight, lashes, hairTailL, hairTailR, numBodyParts };
 
 	/// <summary>
-	/// The order of these values must match mGearSprite and mGearImage, and the numbers written in
-	/// the Equip methods depend on it: staff is 9, offHand is 5, helmFront is 14, helmBack is 15,
-	/// helmSideR is 22 and helmSideL is 23.
+	/// The order of these values must match mGearSprite and mGearImage, because they are used
+	/// directly as array indexes.
 	/// </summary>
 	public enum eGearPart { skirt, bootL, skirtSideL, bootR, skirtSideR, offHand, bracerL, armSleeveL, bracerR,
 		staff, armSleeveR, top, cape, neck, helmFront, helmBack, neckMid, neckL, neckR, capeMid, capeSideL, capeSideR,
@@ -74,8 +73,7 @@ public class cAvatar : MonoBehaviour
 		// don't print weapons
 		for (int i=0;i<mGearSprite.Length;i++)
 		{
-			// 9 = staff, 5 = offhand, 15,14,23,22 = helm
-			if (i != 9 && i != 5 && i != 15 && i != 14 && i != 23 && i != 22)
+			if (i != (int)eGearPart.staff && i != (int)eGearPart.offHand && i != (int)eGearPart.helmBack && i != (int)eGearPart.helmFront && i != (int)eGearPart.helmSideL && i != (int)eGearPart.helmSideR)
 			{
 				if (mbCard)
 				{
@@ -95,11 +93,11 @@ public class cAvatar : MonoBehaviour
 	{
 		if (mbCard)
 		{
-			mGearImage[9].sprite = zTarget.mGearSprite[9].sprite;	// staff
+			mGearImage[(int)eGearPart.staff].sprite = zTarget.mGearSprite[(int)eGearPart.staff].sprite;
 		}
 		else
 		{
-			mGearSprite[9].sprite = zTarget.mGearSprite[9].sprite;	// staff
+			mGearSprite[(int)eGearPart.staff].sprite = zTarget.mGearSprite[(int)eGearPart.staff].sprite;
 		}
 	}
 
@@ -107,30 +105,29 @@ public class cAvatar : MonoBehaviour
 	{
 		if (mbCard)
 		{
-			mGearImage[5].sprite = zTarget.mGearSprite[5].sprite;	// off hand
+			mGearImage[(int)eGearPart.offHand].sprite = zTarget.mGearSprite[(int)eGearPart.offHand].sprite;
 		}
 		else
 		{
-			mGearSprite[5].sprite = zTarget.mGearSprite[5].sprite;	// off hand
+			mGearSprite[(int)eGearPart.offHand].sprite = zTarget.mGearSprite[(int)eGearPart.offHand].sprite;
 		}
 	}
 
 	public void EquipHelm(cAvatar zTarget)
 	{
-		// 15 helm back, 14 helm front, 23 helm side L, 22 helm side R
 		if (mbCard)
 		{	
-			mGearImage[15].sprite = zTarget.mGearSprite[15].sprite;	// helm back
-			mGearImage[14].sprite = zTarget.mGearSprite[14].sprite;	// helm front
-			mGearImage[23].sprite = zTarget.mGearSprite[23].sprite;	// helm side L
-			mGearImage[22].sprite = zTarget.mGearSprite[22].sprite;	// helm side R
+			mGearImage[(int)eGearPart.helmBack].sprite = zTarget.mGearSprite[(int)eGearPart.helmBack].sprite;
+			mGearImage[(int)eGearPart.helmFront].sprite = zTarget.mGearSprite[(int)eGearPart.helmFront].sprite;
+			mGearImage[(int)eGearPart.helmSideL].sprite = zTarget.mGearSprite[(int)eGearPart.helmSideL].sprite;
+			mGearImage[(int)eGearPart.helmSideR].sprite = zTarget.mGearSprite[(int)eGearPart.helmSideR].sprite;
 		}
 		else
 		{
-			mGearSprite[15].sprite = zTarget.mGearSprite[15].sprite;	// helm back
-			mGearSprite[14].sprite = zTarget.mGearSprite[14].sprite;	// helm front
-			mGearSprite[23].sprite = zTarget.mGearSprite[23].sprite;	// helm side L
-			mGearSprite[22].sprite = zTarget.mGearSprite[22].sprite;	// helm side R
+			mGearSprite[(int)eGearPart.helmBack].sprite = zTarget.mGearSprite[(int)eGearPart.helmBack].sprite;
+			mGearSprite[(int)eGearPart.helmFront].sprite = zTarget.mGearSprite[(int)eGearPart.helmFront].sprite;
+			mGearSprite[(int)eGearPart.helmSideL].sprite = zTarget.mGearSprite[(int)eGearPart.helmSideL].sprite;
+			mGearSprite[(int)eGearPart.helmSideR].sprite = zTarget.mGearSprite[(int)eGearPart.helmSideR].sprite;
 		}
 	}
 
