@@ -117,7 +117,7 @@ public class cItemManager : MonoBehaviour {
             }
             else if (cQuestManager.Instance.mQuest.mbDaily)
             {
-                for (int i = 0; i < 9; i++)
+                for (int i = 0; i < (int)cMaterial.eType.numMaterials; i++)
                 {
                     vMonsterMaterialList.Add((cMaterial.eType)i);
                     vMaxRarity += mMaterialRarity[i];
@@ -126,7 +126,7 @@ public class cItemManager : MonoBehaviour {
         }
         else
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < (int)cMaterial.eType.numMaterials; i++)
             {
                 vMonsterMaterialList.Add((cMaterial.eType)i);
                 vMaxRarity += mMaterialRarity[i];
@@ -166,6 +166,6 @@ public class cItemManager : MonoBehaviour {
     public cMaterial.eType GetRandomMaterial()
     {
         // The upper bound is exclusive, so this gives types 0-8, matching the nine used above.
-        return (cMaterial.eType)Random.Range(0, 9);
+        return (cMaterial.eType)Random.Range(0, (int)cMaterial.eType.numMaterials);
     }
 }
