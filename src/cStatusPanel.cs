@@ -58,8 +58,7 @@ public class cStatusPanel : MonoBehaviour
             cPlayer.Instance.UpdateMana();
             cText.Instance.SetString(mManaBarText, string.Empty);
             mXPBar.Init(cPlayer.Instance.mXPToNextLevel, cPlayer.Instance.mXP);
-            // The mana bar holds 4 units.
-            mManaBar.Init(4, cPlayer.Instance.mMana);
+            mManaBar.Init(cConstants.MaxMana, cPlayer.Instance.mMana);
         }
         // Runs after the XP bar is initialised. UpdateXP re-reads mXPToNextLevel every frame, so
         // the bar's maximum catches up.
