@@ -252,7 +252,7 @@ public class cAttack : MonoBehaviour
         }
         if(mBoardEffectObj != null)
         {
-            GameObject bEffect = (GameObject)Instantiate(mBoardEffectObj, cBoard.Instance.mAnchorObj.transform.position, Quaternion.identity);
+            Instantiate(mBoardEffectObj, cBoard.Instance.mAnchorObj.transform.position, Quaternion.identity);
         }
         // Calling this for several defenders re-enters the hit state each time, which only repeats
         // reinforcement and cure work.
