@@ -32,8 +32,6 @@ public class cDamageText : MonoBehaviour {
         mTimer -= Time.deltaTime;
 
         if (mbFade) {
-            // Computed but never applied; only fLerp below drives the fade.
-            float fAlpha = Mathf.Clamp01((mTimer - 0.5f) * 2.0f);
             // Over the one second fade, fLerp runs from 1 down to 0 once the timer is under 0.5,
             // so colour holds, then fades out in the last half second.
             float fLerp = Mathf.Clamp(mTimer, 0f, 0.5f) * 2.0f;
