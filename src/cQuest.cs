@@ -30,9 +30,9 @@ public class cQuest
 
 		// Wave count grows linearly with level and is truncated to an int; it is reused below as
 		// the monster array length.
-		float vTotalHealthEstimate = cConstants.WaveBase + cConstants.WavePerLevel * zLevel;
+		float vWaves = cConstants.WaveBase + cConstants.WavePerLevel * zLevel;
 
-		mWaves = (int)vTotalHealthEstimate;
+		mWaves = (int)vWaves;
 
 
 		if ( mbMob )
@@ -97,8 +97,8 @@ public class cQuest
 		{
 			// Daily quests are sized one level above the player but use the player's own level for
 			// monster choice.
-			float vTotalHealthEstimate = cConstants.WaveBase + cConstants.WavePerLevel * (cPlayer.Instance.mLevel + 1);
-			mWaves = (int)vTotalHealthEstimate;
+			float vWaves = cConstants.WaveBase + cConstants.WavePerLevel * (cPlayer.Instance.mLevel + 1);
+			mWaves = (int)vWaves;
 			mMonsters = new cDude[ mWaves ];
 			mLevel = cPlayer.Instance.mLevel;
 
