@@ -86,7 +86,7 @@ public class cRing : MonoBehaviour
 		mMeshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 		mMeshRenderer.receiveShadows = false;
 
-		float vDiv = (float)(Mathf.PI * 2f/(float)mNumSegments);
+		float vDiv = Mathf.PI * 2f/(float)mNumSegments;
 
 		mVertsBase = new Vector3[mNumSegments + 1];
 		for( int i = 0; i < mVertsBase.Length; i++ )
@@ -129,7 +129,7 @@ public class cRing : MonoBehaviour
 		}
 
 		// e.g. mTile 2 with 16 segments steps u by 0.125, ending at 2 on the seam vertex.
-		float vUVDiv = (float)mTile/(float)mNumSegments;
+		float vUVDiv = mTile/(float)mNumSegments;
 		float vUVX = 0;
 		for( int i = 0; i < mVerts.Length; i+=2 )
 		{
