@@ -25,7 +25,7 @@ public class cFrame : MonoBehaviour
         int tIndex = (int)zLocation;
         if( mLocation.Length > tIndex )
         {
-            return mLocation[(int)zLocation];
+            return mLocation[tIndex];
         }
         return transform.root.gameObject;
     }
