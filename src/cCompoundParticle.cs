@@ -22,9 +22,9 @@ public class cCompoundParticle : MonoBehaviour {
 	
 	public void Play()
 	{
-		foreach(ParticleSystem zParticle in mParticle)
+		foreach(ParticleSystem particle in mParticle)
 		{
-			zParticle.Play();
+			particle.Play();
 		}
 		
 		// Only records the last call, not whether particles are still emitting.
@@ -33,9 +33,9 @@ public class cCompoundParticle : MonoBehaviour {
 	
 	public void Stop()
 	{
-		foreach(ParticleSystem zParticle in mParticle)
+		foreach(ParticleSystem particle in mParticle)
 		{
-			zParticle.Stop();
+			particle.Stop();
 		}
 		
 		mbIsPlaying = false;

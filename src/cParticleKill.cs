@@ -12,9 +12,9 @@ public class cParticleKill : MonoBehaviour {
 	void Update () {
 		// Returns on the first system still alive. The object is destroyed only once all have
 		// finished.
-		foreach(ParticleSystem zPS in mParticle)
+		foreach(ParticleSystem particle in mParticle)
 		{
-			if(zPS.IsAlive())
+			if(particle.IsAlive())
 				return;
 		}
 
