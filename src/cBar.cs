@@ -127,8 +127,8 @@ public class cBar : MonoBehaviour
 		if (mbInstantBar)
 		{
 			SetBarScale(mBarFront, lScale);
-			float lScale1 = Mathf.Clamp01(zValue / mMaxValue);
-			SetBarScale(mBarBack, lScale1);
+			float lBackScale = Mathf.Clamp01(zValue / mMaxValue);
+			SetBarScale(mBarBack, lBackScale);
 		}
 		else
 		{
