@@ -38,9 +38,7 @@ public class cFamiliarManager : MonoBehaviour {
 		// Indexes mLimitBreak by the enum value, so that array must follow the eType order with
 		// one entry per type.
 		GameObject vObj = (GameObject)Instantiate (mLimitBreak [(int)zType].gameObject);
-		cAttack vLimitBreak = vObj.GetComponent<cAttack> ();
-
-		return vLimitBreak;
+		return vObj.GetComponent<cAttack> ();
 	}
 	public Sprite GetIcon(cFamiliar.eType zType){
 		// Types fall into three icon groups; any type outside the first two groups uses mIcon[2].
