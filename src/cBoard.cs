@@ -625,9 +625,9 @@ public class cBoard : MonoBehaviour {
 		if (glyph != null) {
 			int linkIndex = Random.Range (0, glyph.mLinks.Count);
 			for (int i = 0; i < glyph.mLinks.Count; i++) {
-				cGlyph pGlyph = glyph.mLinks [linkIndex];
-				if (pGlyph.mInvalid == 0) {
-					pGlyph.Petrify ();
+				cGlyph neighbour = glyph.mLinks [linkIndex];
+				if (neighbour.mInvalid == 0) {
+					neighbour.Petrify ();
 					break;
 				} else {
 					linkIndex++;
@@ -650,9 +650,9 @@ public class cBoard : MonoBehaviour {
 		if (glyph != null) {
 			int linkIndex = Random.Range (0, glyph.mLinks.Count);
 			for (int i = 0; i < glyph.mLinks.Count; i++) {
-				cGlyph pGlyph = glyph.mLinks [linkIndex];
-				if (pGlyph.mInvalid == 0) {
-					pGlyph.Freeze ();
+				cGlyph neighbour = glyph.mLinks [linkIndex];
+				if (neighbour.mInvalid == 0) {
+					neighbour.Freeze ();
 					break;
 				} else {
 					linkIndex++;
