@@ -312,11 +312,11 @@ public class cInventory : MonoBehaviour
 		}
 
 		// Analytics!
-		string test = "PurchaseItem";
+		string customEventName = "PurchaseItem";
 		System.Collections.Generic.Dictionary<string,object> parameters = new System.Collections.Generic.Dictionary<string, object>();
 		parameters.Add("Item", mDeliveryItem.mName);
 		parameters.Add("Delivery", false);
-		Analytics.CustomEvent(test,parameters);
+		Analytics.CustomEvent(customEventName,parameters);
 	}
 
 	/// <summary>
@@ -368,16 +368,16 @@ public class cInventory : MonoBehaviour
 
 		if (cPlayer.Instance.mNumItems < cPlayer.Instance.mPackSize)
 		{
-			foreach (Button bbb in mDeliveryItemButton)
+			foreach (Button button in mDeliveryItemButton)
 			{
-				bbb.interactable = true;
+				button.interactable = true;
 			}
 		}
 		else
 		{
-			foreach (Button bbb in mDeliveryItemButton)
+			foreach (Button button in mDeliveryItemButton)
 			{
-				bbb.interactable = false;
+				button.interactable = false;
 			}
 		}
 
