@@ -168,7 +168,7 @@ public class cStore : MonoBehaviour
 	{
 		// The shop tutorial takes precedence; the bag tutorial can only be queued on a later
 		// frame, after mbFirstShop has been cleared.
-		if (!cTutorial.Instance.mbViewed[7] && mbFirstShop)
+		if (!cTutorial.Instance.mbViewed[(int)cTutorial.eType.Shop01] && mbFirstShop)
 		{
 			cTutorial.Instance.AddTutorial(cTutorial.eType.Shop01);
 			cTutorial.Instance.AddTutorial(cTutorial.eType.Shop02);
@@ -176,7 +176,7 @@ public class cStore : MonoBehaviour
 			cTutorial.Instance.AddTutorial(cTutorial.eType.Shop04);
 			mbFirstShop = false;
 		}
-		else if(!cTutorial.Instance.mbViewed[124] && mbBagOfHolding)
+		else if(!cTutorial.Instance.mbViewed[(int)cTutorial.eType.BagOfHolding02] && mbBagOfHolding)
 		{
 			cTutorial.Instance.AddTutorial(cTutorial.eType.BagOfHolding02);
 			cTutorial.Instance.AddTutorial(cTutorial.eType.BagOfHolding03);
