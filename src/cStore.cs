@@ -259,8 +259,8 @@ public class cStore : MonoBehaviour
 			item.transform.SetParent(mItemMenuBase, false);
 			cShopButton shopButton = item.GetComponent<cShopButton>();
 			
-			cItem mItem = cItemManager.Instance.mItem[i];
-			shopButton.SetItem(mItem);
+			cItem shopItem = cItemManager.Instance.mItem[i];
+			shopButton.SetItem(shopItem);
 			
 			mItemButtonList.Add(shopButton);
 			mAllButtons.Add(shopButton);
@@ -273,8 +273,8 @@ public class cStore : MonoBehaviour
 			item.transform.SetParent(mPremiumMenuBase, false);
 			cShopButton shopButton = item.GetComponent<cShopButton>();
 
-			cItem mItem = cItemManager.Instance.mPremiumItem[i];
-			shopButton.SetItem(mItem);
+			cItem shopItem = cItemManager.Instance.mPremiumItem[i];
+			shopButton.SetItem(shopItem);
 
 			mPremiumButtonList.Add(shopButton);
 			mAllButtons.Add(shopButton);
