@@ -97,7 +97,7 @@ public class cObvitix : MonoBehaviour
             if (cPlayer.Instance.mLevel >= cConstants.UnlockQuests[i] || cPlayer.Instance.mbCheatMode)
             {
                 // The shop sign stays hidden during the first quest even if it is unlocked.
-                if (i == 1)
+                if (i == (int)eIconType.shop)
                 {
                     if (cProgressManager.Instance.mQuestsStarted == 1)
                     {
@@ -192,7 +192,7 @@ public class cObvitix : MonoBehaviour
                 mRatAnimator.SetTrigger(mAppearHash);
                 // The upper bound is exclusive, so tips 01 to 21 are chosen.
                 mRatTip.mName = cText.Instance.Translate("tipGeneral" + (Random.Range(1, 22).ToString("D2")));
-                mRatTip.mObj = cNPCManager.Instance.mCharacterObj[10];
+                mRatTip.mObj = cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.tipRatJeff];
             }
         }
     }
