@@ -27,9 +27,8 @@ public class cGearUpgradeDemo : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		// One level per gear type, indexed by cGear.eType; four matches robe, helm, staff and
-		// offhand.
-		mGearLevel = new int[4];
+		// One level per gear type, indexed by cGear.eType.
+		mGearLevel = new int[(int)cGear.eType.numGearTypes];
 
 		foreach (cGear gear in mGearBase)
 		{
