@@ -132,7 +132,7 @@ public class cPlayerScreen : MonoBehaviour
 			cText.Instance.SetString(mNameText, cPlayer.Instance.mName);
 
 			mGlyphIcon = mGlyphIcons.GetComponentsInChildren<Image>();
-			mCurrentGear = new int[4];
+			mCurrentGear = new int[(int)cGear.eType.numGearTypes];
 			// Copies the worn gear per slot; this array holds four slots, so the player's gear
 			// list must not be longer than four.
 			for(int i=0; i<cPlayer.Instance.mGearIndex.Length; ++i)
@@ -296,7 +296,7 @@ public class cPlayerScreen : MonoBehaviour
 				// "15%".
 				float resist = (mTotalResist[i]+mFamiliarResist[i]) * cConstants.GearResist;
 
-				GameObject iconObj = cGearManager.Instance.CreateGearStatIcon(sprite, ((int)(resist*100)).ToString() + "%", mResistIcons, cText.Instance.Translate("tipStatus" + ((int)(i)).ToString("D2")), true);
+				GameObject iconObj = cGearManager.Instance.CreateGearStatIcon(sprite, ((int)(resist*100)).ToString() + "%", mResistIcons, cText.Instance.Translate("tipStatus" + i.ToString("D2")), true);
 			}
 		}
 
