@@ -958,9 +958,9 @@ public class cWorkshop : MonoBehaviour
     private void CreateMaterialButtons()
     {
         // One button per material type. The types are cast from the index, so the order follows
-        // cMaterial.eType and must cover nine values.
-        mMaterialSelectButton = new cMaterialSelectButton[9];
-        mMaterialTargetButton = new cMaterialSelectButton[9];
+        // cMaterial.eType.
+        mMaterialSelectButton = new cMaterialSelectButton[(int)cMaterial.eType.numMaterials];
+        mMaterialTargetButton = new cMaterialSelectButton[(int)cMaterial.eType.numMaterials];
         
         for (int i = 0; i < mMaterialSelectButton.Length; i++)
         {
