@@ -297,7 +297,7 @@ public class cSpellScreen : MonoBehaviour
         // The displayed power jumps straight to the chosen spell's current value, so opening
         // another spell never counts up from a stale number. The formula is level * 100 *
         // SpellGemBonusDamage + 100. For example, a bonus of 0.1 at level 3 gives 130%.
-        mSpellPower = (int)(((float)mSpellLevel * 100.0f * cConstants.SpellGemBonusDamage) + 100.0f);
+        mSpellPower = (int)((mSpellLevel * 100.0f * cConstants.SpellGemBonusDamage) + 100.0f);
         UpdateSpellLevelIcons();
     }
 
@@ -406,7 +406,7 @@ public class cSpellScreen : MonoBehaviour
             mUpgradeMaxxedObj.SetActive(false);
         }
 
-        mTargetPower = (int)(((float)mSpellLevel * 100.0f * cConstants.SpellGemBonusDamage) + 100.0f);
+        mTargetPower = (int)((mSpellLevel * 100.0f * cConstants.SpellGemBonusDamage) + 100.0f);
         cText.Instance.SetString(mMultiplierText, mSpellPower.ToString() + "%");
     }
 }
