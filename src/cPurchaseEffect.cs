@@ -119,7 +119,7 @@ public class cPurchaseEffect : MonoBehaviour
             // All visible materials spread over about 2 seconds; 50 materials gives one every 0.04
             // s. With zero materials the delay is infinity, but no timer restarts because the
             // array is empty.
-            mSpawnDelay = 2.0f / (float)mNumMaterials;
+            mSpawnDelay = 2.0f / mNumMaterials;
         }
         gameObject.SetActive(true);
     }
