@@ -312,15 +312,15 @@ public class cBestiary : MonoBehaviour
 				}
 
 				// elements
-				int _n = 0;
+				int _nIndex = 0;
 				// Icons beyond the monster's strong elements are hidden; elements beyond the icon
 				// count are not shown.
 				foreach (Image _image in mStrongIcon)
 				{
-					if (_n < mDude.mStrong.Count)
+					if (_nIndex < mDude.mStrong.Count)
 					{
 						// The element enum value indexes the glyph sprite array directly.
-						_image.sprite = cGlyphManager.Instance.mGlyphSprite[((int)mDude.mStrong[_n])];
+						_image.sprite = cGlyphManager.Instance.mGlyphSprite[((int)mDude.mStrong[_nIndex])];
 						_image.gameObject.SetActive(true);
 					}
 					else
@@ -328,7 +328,7 @@ public class cBestiary : MonoBehaviour
 						_image.gameObject.SetActive(false);
 					}
 
-					_n++;
+					_nIndex++;
 				}
 			}
 			else
@@ -355,12 +355,12 @@ public class cBestiary : MonoBehaviour
 				}
 
 				// elements
-				int _n = 0;
+				int _nIndex = 0;
 				foreach (Image _image in mWeakIcon)
 				{
-					if (_n < mDude.mWeak.Count)
+					if (_nIndex < mDude.mWeak.Count)
 					{
-						_image.sprite = cGlyphManager.Instance.mGlyphSprite[((int)mDude.mWeak[_n])];
+						_image.sprite = cGlyphManager.Instance.mGlyphSprite[((int)mDude.mWeak[_nIndex])];
 						_image.gameObject.SetActive(true);
 					}
 					else
@@ -368,7 +368,7 @@ public class cBestiary : MonoBehaviour
 						_image.gameObject.SetActive(false);
 					}
 
-					_n++;
+					_nIndex++;
 				}
 			}
 			else
@@ -569,9 +569,9 @@ public class cBestiary : MonoBehaviour
 
 					cText.Instance.SetString(mAttackInfoText[i], _sName);
 
-					// The first eight glyph types are checked; each with positive base damage adds
+					// Every glyph type is checked; each with positive base damage adds
 					// one icon, and tip keys are 1-based: glyph 0 uses "tipGlyph01".
-					for (int j = 0; j < 8; j++)
+					for (int j = 0; j < cConstants.NumGlyphs; j++)
 					{
 						if (at.mDamageBase[j] > 0.0f)
 						{
