@@ -96,7 +96,7 @@ public class cCharSelect : MonoBehaviour
 
         // Sized for eight heroes; CreateAvatars and CreateGrounds index into it with values from 0
         // to 7.
-        mDude = new cDude[8];
+        mDude = new cDude[cConstants.MaxCharacters];
 
         mAvatar = mCharSelectBase.GetComponentsInChildren<cAvatar>();
         
@@ -425,10 +425,10 @@ public class cCharSelect : MonoBehaviour
             iIndex = 0;
         }
 
-        cGear cGear = cGearManager.Instance.GetGear(cGear.eType.helm, iIndex);
-        for (int i = 0; i < cGear.mMaterials.Length; i++)
+        cGear cHelm = cGearManager.Instance.GetGear(cGear.eType.helm, iIndex);
+        for (int i = 0; i < cHelm.mMaterials.Length; i++)
         {
-            cPlayer.Instance.mMaterials[(int)cGear.mMaterials[i].mMaterial] += cGear.mMaterials[i].mAmount;
+            cPlayer.Instance.mMaterials[(int)cHelm.mMaterials[i].mMaterial] += cHelm.mMaterials[i].mAmount;
         }
 
         cQuestManager.Instance.Embark();
