@@ -101,10 +101,10 @@ public class cMenagerie : MonoBehaviour
 
         mAppearHash = Animator.StringToHash("Appear");
         mDisappearHash = Animator.StringToHash("Disappear");
-        mBuyButtonAppearHash = Animator.StringToHash("Buy Button Appear"); ;
-        mBuyButtonDisappearHash = Animator.StringToHash("Buy Button Disappear"); ;
-        mSelectButtonAppearHash = Animator.StringToHash("Select Button Appear"); ;
-        mSelectButtonDisappearHash = Animator.StringToHash("Select Button Disappear"); ;
+        mBuyButtonAppearHash = Animator.StringToHash("Buy Button Appear");
+        mBuyButtonDisappearHash = Animator.StringToHash("Buy Button Disappear");
+        mSelectButtonAppearHash = Animator.StringToHash("Select Button Appear");
+        mSelectButtonDisappearHash = Animator.StringToHash("Select Button Disappear");
         mFoodAppearHash = Animator.StringToHash("Food Appear");
         mFoodDisappearHash = Animator.StringToHash("Food Disappear");
 
