@@ -43,14 +43,14 @@ public class cGear : MonoBehaviour
 		if (cPlayer.Instance.mDude == null)
 			return;
 
-		cDude Dude = cPlayer.Instance.mDude;
+		cDude dude = cPlayer.Instance.mDude;
 		foreach (cDamage.eType type in mDefend)
 		{
-			Dude.mStrong.Add(type);
+			dude.mStrong.Add(type);
 		}
 		foreach (cDamage.eType type in mWeak)
 		{
-			Dude.mWeak.Add(type);
+			dude.mWeak.Add(type);
 		}
 	}
 
