@@ -90,7 +90,6 @@ public class cGearManager : MonoBehaviour
     /// </summary>
     public cGear GetGear(cGear.eType zType, int zIndex)
     {
-        cGear vGear = null;
         cGear[] vGearType = null;
         int vLevel = 0;
         switch (zType)
@@ -112,8 +111,7 @@ public class cGearManager : MonoBehaviour
                 vLevel = mStaffLevel[zIndex];
                 break;
         }
-        vGear = vGearType[zIndex];
-        return vGear;
+        return vGearType[zIndex];
     }
     public bool IsCrafted(cGear.eType zType, int zIndex)
     {
@@ -426,11 +424,11 @@ public class cGearManager : MonoBehaviour
             vGear = mRobeLevel;
         else if (zType == cGear.eType.staff)
             vGear = mStaffLevel;
-        int vTotalGear = 0;
+        int vTotalLevel = 0;
         for (int i = 0; i < vGear.Length; i++)
-            vTotalGear += vGear[i];
+            vTotalLevel += vGear[i];
         // Sums levels rather than counting items, so one piece at level 2 also passes.
-        if (vTotalGear > 1)
+        if (vTotalLevel > 1)
             return true;
         return false;
     }
