@@ -168,7 +168,7 @@ public class cStore : MonoBehaviour
 	{
 		// The shop tutorial takes precedence; the bag tutorial can only be queued on a later
 		// frame, after mbFirstShop has been cleared.
-		if (!cTutorial.Instance.mbViewed[7] && mbFirstShop)
+		if (!cTutorial.Instance.mbViewed[(int)cTutorial.eType.Shop01] && mbFirstShop)
 		{
 			cTutorial.Instance.AddTutorial(cTutorial.eType.Shop01);
 			cTutorial.Instance.AddTutorial(cTutorial.eType.Shop02);
@@ -176,7 +176,7 @@ public class cStore : MonoBehaviour
 			cTutorial.Instance.AddTutorial(cTutorial.eType.Shop04);
 			mbFirstShop = false;
 		}
-		else if(!cTutorial.Instance.mbViewed[124] && mbBagOfHolding)
+		else if(!cTutorial.Instance.mbViewed[(int)cTutorial.eType.BagOfHolding02] && mbBagOfHolding)
 		{
 			cTutorial.Instance.AddTutorial(cTutorial.eType.BagOfHolding02);
 			cTutorial.Instance.AddTutorial(cTutorial.eType.BagOfHolding03);
@@ -259,8 +259,8 @@ public class cStore : MonoBehaviour
 			item.transform.SetParent(mItemMenuBase, false);
 			cShopButton shopButton = item.GetComponent<cShopButton>();
 			
-			cItem mItem = cItemManager.Instance.mItem[i];
-			shopButton.SetItem(mItem);
+			cItem shopItem = cItemManager.Instance.mItem[i];
+			shopButton.SetItem(shopItem);
 			
 			mItemButtonList.Add(shopButton);
 			mAllButtons.Add(shopButton);
@@ -273,8 +273,8 @@ public class cStore : MonoBehaviour
 			item.transform.SetParent(mPremiumMenuBase, false);
 			cShopButton shopButton = item.GetComponent<cShopButton>();
 
-			cItem mItem = cItemManager.Instance.mPremiumItem[i];
-			shopButton.SetItem(mItem);
+			cItem shopItem = cItemManager.Instance.mPremiumItem[i];
+			shopButton.SetItem(shopItem);
 
 			mPremiumButtonList.Add(shopButton);
 			mAllButtons.Add(shopButton);
