@@ -208,18 +208,18 @@ public class cTutorial : MonoBehaviour
 			Debug.Log("Adding tutorial string: " + tutorialString);
 
 			if (zType == eType.Boss) {
-				cItem itemData = cItemManager.Instance.mItem[6];
+				cItem itemData = cItemManager.Instance.mItem[(int)cItem.eType.antidote];
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), itemData.mIcon, itemData.mType, zType));
 			} else if (zType == eType.Defeat || zType == eType.NoPotions02) {
 
-				cItem itemData = cItemManager.Instance.mItem[1];
+				cItem itemData = cItemManager.Instance.mItem[(int)cItem.eType.healthPotion];
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), itemData.mIcon, itemData.mType, zType));
 
 			} else if (zType == eType.NoPotions01) {
 
-				Sprite icon = cItemManager.Instance.mItem[1].mIcon;
+				Sprite icon = cItemManager.Instance.mItem[(int)cItem.eType.healthPotion].mIcon;
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), icon, zType));
 
@@ -273,8 +273,8 @@ public class cTutorial : MonoBehaviour
 
 			} else if (zType == eType.ShopUnlock || zType == eType.BestiaryUnlock || zType == eType.CraftingUnlock || zType == eType.MenagerieUnlock || zType == eType.SpellUnlock) {
 
-				// Starts at 1 so ShopUnlock, which has no case of its own, uses icon 1.
-				int obviTixIndex = 1;
+				// Starts at the shop icon, so ShopUnlock, which has no case of its own, uses it.
+				int obviTixIndex = (int)cObvitix.eIconType.shop;
 				switch (zType) {
 					case eType.BestiaryUnlock: obviTixIndex = (int)cObvitix.eIconType.bestiary;		break;
 					case eType.CraftingUnlock: obviTixIndex = (int)cObvitix.eIconType.crafting;		break;
@@ -316,12 +316,12 @@ public class cTutorial : MonoBehaviour
 
 			} else if (zType == eType.Obvitix02) {
 
-				Sprite icon = cObvitix.Instance.mIconSprite[0];
+				Sprite icon = cObvitix.Instance.mIconSprite[(int)cObvitix.eIconType.inn];
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), icon, zType));
 
 			} else if (zType == eType.Obvitix03) {
 
-				Sprite icon = cObvitix.Instance.mIconSprite[6];
+				Sprite icon = cObvitix.Instance.mIconSprite[(int)cObvitix.eIconType.map];
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), icon, zType));
 
 			} else if (zType == eType.Map02) {
@@ -411,11 +411,11 @@ public class cTutorial : MonoBehaviour
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), mInventorySprite, zType));
 			} else if (zType == eType.StatusEffectDoT) {
 
-				Sprite icon = cItemManager.Instance.mItem[6].mIcon;
+				Sprite icon = cItemManager.Instance.mItem[(int)cItem.eType.antidote].mIcon;
 
 				// Switches to a different item icon while the player has a bleed effect running.
 				if (cPlayer.Instance.mDude.GetStatusDuration(cStatusEffect.eType.bleed) > 0) {
-					icon = cItemManager.Instance.mItem[4].mIcon;
+					icon = cItemManager.Instance.mItem[(int)cItem.eType.bandages].mIcon;
 				}
 
 				cMessageManager.Instance.AddDialogue(new cDialogueData(cText.Instance.Translate(tutorialString), icon, zType));
