@@ -523,13 +523,13 @@ public class cMessageDisplay : MonoBehaviour
             case eRequesterType.buyGems:
                 cText.Instance.SetString(mRequesterText, cText.Instance.Translate("requesterGems"));
                 mRequesterCurrencyIcon.gameObject.SetActive(false);
-                mRequesterIcon.sprite = cItemManager.Instance.mCurrencySprite[5];
+                mRequesterIcon.sprite = cItemManager.Instance.mCurrencySprite[(int)cConstants.eCurrency.gems];
                 mRequesterIcon.color = Color.white;
                 break;
             case eRequesterType.buyGold:
                 cText.Instance.SetString(mRequesterText, cText.Instance.Translate("requesterGold"));
                 mRequesterCurrencyIcon.gameObject.SetActive(false);
-                mRequesterIcon.sprite = cItemManager.Instance.mCurrencySprite[4];
+                mRequesterIcon.sprite = cItemManager.Instance.mCurrencySprite[(int)cConstants.eCurrency.gold];
                 mRequesterIcon.color = Color.white;
                 break;
             case eRequesterType.confirmChar:
