@@ -610,10 +610,9 @@ public class cMessageDisplay : MonoBehaviour
 
                     cPlayer.Instance.SavePlayerData();
 
-                    string refillMana = "RefillMana";
                     var refillManaDictionary = new Dictionary<string, object>();
                     refillManaDictionary.Add("Gems", true);
-                    Analytics.CustomEvent(refillMana, refillManaDictionary);
+                    Analytics.CustomEvent("RefillMana", refillManaDictionary);
                 }
                 break;
             case eRequesterType.buyGems:
@@ -659,12 +658,11 @@ public class cMessageDisplay : MonoBehaviour
                 break;
             case eRequesterType.watchAd:
                 cPlayer.Instance.mbInterstitial = false;
-                string refillMana2 = "RefillMana";
-                var refillManaDictionary2 = new Dictionary<string, object>();
-                refillManaDictionary2.Add("Gems", false);
-                refillManaDictionary2.Add("WatchAd", true);
+                var watchAdDictionary = new Dictionary<string, object>();
+                watchAdDictionary.Add("Gems", false);
+                watchAdDictionary.Add("WatchAd", true);
 
-                Analytics.CustomEvent(refillMana2, refillManaDictionary2);
+                Analytics.CustomEvent("RefillMana", watchAdDictionary);
 
                 cAdManager.Instance.ShowAdPlacement(false);
                 cMapScreen.Instance.SelectAdventure();
@@ -741,13 +739,11 @@ public class cMessageDisplay : MonoBehaviour
                 {
                     Debug.Log("Too soon to watch advert");
 
-                    string refillMana = "RefillMana";
-
                     var refillManaDictionary = new Dictionary<string, object>();
                     refillManaDictionary.Add("Gems", false);
                     refillManaDictionary.Add("NoAd", true);
 
-                    Analytics.CustomEvent(refillMana, refillManaDictionary);
+                    Analytics.CustomEvent("RefillMana", refillManaDictionary);
                 }
 
                 break;
@@ -756,13 +752,11 @@ public class cMessageDisplay : MonoBehaviour
                 cStore.Instance.Buy();
                 break;
             case eRequesterType.watchAd:
-                string refillMana2 = "RefillMana";
+                var watchAdDictionary = new Dictionary<string, object>();
+                watchAdDictionary.Add("Gems", false);
+                watchAdDictionary.Add("WatchAd", false);
 
-                var refillManaDictionary2 = new Dictionary<string, object>();
-                refillManaDictionary2.Add("Gems", false);
-                refillManaDictionary2.Add("WatchAd", false);
-
-                Analytics.CustomEvent(refillMana2, refillManaDictionary2);
+                Analytics.CustomEvent("RefillMana", watchAdDictionary);
                 break;
             case eRequesterType.connectToAdServer:
                 break;
