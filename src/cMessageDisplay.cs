@@ -370,7 +370,6 @@ public class cMessageDisplay : MonoBehaviour
             if(cMessageManager.Instance.mDialogueList[0].mItem != cItem.eType.numItemTypes)
             {
                 cPlayer.Instance.AddItem(cMessageManager.Instance.mDialogueList[0].mItem);
-                cItem item = cItemManager.Instance.mItem[(int)cMessageManager.Instance.mDialogueList[0].mItem];
             }
 
             if(cMessageManager.Instance.mDialogueList[0].mTutorial != cTutorial.eType.numTutorials)
@@ -834,8 +833,7 @@ public class cMessageDisplay : MonoBehaviour
         if (effect != null)
         {
             effect.transform.SetParent(this.transform, false);
-            cPurchaseEffect component = effect.GetComponent<cPurchaseEffect>();
-            return component;
+            return effect.GetComponent<cPurchaseEffect>();
         }
 
         return null;
