@@ -206,10 +206,9 @@ public class cMessageManager : MonoBehaviour
 
     public void GetStatusStrings()
     {
-        // The fixed size of 20 covers status enum values 0 to 19. Slots with no matching case stay
-        // null.
-        mStatusString = new string[20];
-        for (int i = 0; i < 20; i++)
+        // One slot per status type. Slots with no matching case stay null.
+        mStatusString = new string[(int)cStatusEffect.eType.numStatusEffects];
+        for (int i = 0; i < (int)cStatusEffect.eType.numStatusEffects; i++)
         {
             switch ((cStatusEffect.eType)i)
             {
