@@ -211,7 +211,7 @@ public class cResultsScreen : MonoBehaviour
 				{
 					// Pitch rises from 1.0 to 1.4 as the bar fills; the tick timer is added to
 					// rather than reset so the 0.1 second rhythm holds under uneven frame times.
-					float tPercent = Mathf.Clamp01((float)cPlayer.Instance.mXP / (float)mXPToNextLevel);
+					float tPercent = Mathf.Clamp01(cPlayer.Instance.mXP / mXPToNextLevel);
 					cAudio.Instance.PlayClip(cAudio.eSound.xp,1.0f + (0.4f * tPercent));
 					mAudioTickTimer += 0.1f;
 				}
