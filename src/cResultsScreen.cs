@@ -701,7 +701,7 @@ public class cResultsScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Appears to be called from the info panel animation when it swaps content for gold or
+	/// Called from the info panel animation when it swaps content for gold or
 	/// materials.
 	/// </summary>
 	public void NextInfo()
