@@ -311,12 +311,12 @@ public class cMapScreen : MonoBehaviour {
 
 			tButton.mButton.image.sprite = cMonsterManual.Instance.mEnvironmentButton[(int)mCurrentAdventure.mQuests[i].mEnvironment];
 
-			SpriteState tState2								= tButton.mButton.spriteState;
-			tState2.disabledSprite							= tButton.mButton.image.sprite;
-			tState2.highlightedSprite						= tButton.mButton.image.sprite;
+			SpriteState tSpriteState						= tButton.mButton.spriteState;
+			tSpriteState.disabledSprite						= tButton.mButton.image.sprite;
+			tSpriteState.highlightedSprite					= tButton.mButton.image.sprite;
 
-			tState2.pressedSprite							= cMonsterManual.Instance.mEnvironmentButtonPressed[(int)mCurrentAdventure.mQuests[i].mEnvironment];
-			tButton.mButton.spriteState						= tState2;
+			tSpriteState.pressedSprite						= cMonsterManual.Instance.mEnvironmentButtonPressed[(int)mCurrentAdventure.mQuests[i].mEnvironment];
+			tButton.mButton.spriteState						= tSpriteState;
 
 
 			string tName = cQuestName.Instance.GetRandomQuestName((cQuestName.eType)mCurrentAdventure.mQuests[i].mEnvironment, mCurrentAdventure.mQuests[i].mLevel);
@@ -377,9 +377,9 @@ public class cMapScreen : MonoBehaviour {
 				for (int i=0; i<5; i++) {
 					// Keys are built from the one-based adventure and line numbers, e.g. adventure
 					// index 0, line 0 gives "adventure001Start01".
-					string title = "adventure" + (mAdventureIndex + 1).ToString("D3") + "Start" + (i + 1).ToString("D2");
+					string key = "adventure" + (mAdventureIndex + 1).ToString("D3") + "Start" + (i + 1).ToString("D2");
 
-					string character = cText.Instance.Translate(title);								
+					string text = cText.Instance.Translate(key);								
 					if (cText.Instance.mbValidString) {
 						cAdventure lAdventure = mAdventure[mAdventureIndex];
 						// Lines beyond the adventure's list of start characters are shown with no
@@ -388,14 +388,14 @@ public class cMapScreen : MonoBehaviour {
 							string name = cText.Instance.Translate(lAdventure.mCharacterStart[i].ToString());
 							int index = (int)lAdventure.mCharacterStart[i];
 							if (cNPCManager.Instance.mCharacterObj[index] != null) {
-								cMessageManager.Instance.AddDialogue(new cDialogueData(character, name, cNPCManager.Instance.mCharacterObj[index]));
+								cMessageManager.Instance.AddDialogue(new cDialogueData(text, name, cNPCManager.Instance.mCharacterObj[index]));
 							}
 							else {
-								cMessageManager.Instance.AddDialogue(new cDialogueData(character, name, cNPCManager.Instance.GetSprite(mAdventure[mAdventureIndex].mCharacterStart[i])));
+								cMessageManager.Instance.AddDialogue(new cDialogueData(text, name, cNPCManager.Instance.GetSprite(mAdventure[mAdventureIndex].mCharacterStart[i])));
 							}
 						}
 						else {
-							cMessageManager.Instance.AddDialogue(new cDialogueData(character));
+							cMessageManager.Instance.AddDialogue(new cDialogueData(text));
 						}
 					}
 					else {
@@ -406,17 +406,17 @@ public class cMapScreen : MonoBehaviour {
 		}
 		else {
 			if (mAdventureIndex == cPlayer.Instance.mCurrentAdventure) {
-				byte tByte = cPlayer.Instance.GetAdventureState(mAdventureIndex);
+				byte tAdventureState = cPlayer.Instance.GetAdventureState(mAdventureIndex);
 
 				// Bit 16 is the completion flag for quest 4, the boss slot checked on the next
 				// line.
-				int tState2 = tByte & 16;
+				int tBossState = tAdventureState & 16;
 
-				Debug.Log(tState2);
+				Debug.Log(tBossState);
 
 				// Marking the adventure as 2 happens only once, when the boss quest of the current
 				// adventure is finished and the stored value is not already 2.
-				if ((tState2 == 16) && mAdventure[mAdventureIndex].mQuests[4].mbBoss && (CloudPrefs.GetInt("playerAdventureStarted" + zAdventure.ToString("D3")) != 2)) {
+				if ((tBossState == 16) && mAdventure[mAdventureIndex].mQuests[4].mbBoss && (CloudPrefs.GetInt("playerAdventureStarted" + zAdventure.ToString("D3")) != 2)) {
 					CloudPrefs.SetInt("playerAdventureStarted" + zAdventure.ToString("D3"), 2);
 				}
 			}
@@ -522,12 +522,12 @@ public class cMapScreen : MonoBehaviour {
 		}
 	}
 
-	void GetQuestDifficulty(cQuestData lQuestData) {
+	void GetQuestDifficulty(cQuestData zQuestData) {
 		float[] tDamageList = new float[(int)cDamage.eType.numDamageTypes];
 		float[] tAilmentList = new float[(int)cStatusEffect.eType.numStatusEffects];
 		float[] tWeakList = new float[(int)cDamage.eType.numDamageTypes];
 
-		List<cDude> tMonsterList = cMonsterManual.Instance.GetMonsterList(lQuestData.mLevel, lQuestData.mEnvironment);
+		List<cDude> tMonsterList = cMonsterManual.Instance.GetMonsterList(zQuestData.mLevel, zQuestData.mEnvironment);
 
 		Debug.Log("Potential Monsters: " + tMonsterList.Count);
 		foreach (cDude tMonster in tMonsterList) {
