@@ -18,9 +18,8 @@ public class cDebugSelect : MonoBehaviour
     void Start()
     {
         mEnvironmentSelect.options.Clear();
-        // Fills the dropdown with the first 14 environment names; enum values past 13 are never
-        // listed.
-        for (int i = 0; i < 14; i++)
+        // Fills the dropdown with every environment name.
+        for (int i = 0; i < (int)cMonsterManual.eMonsterEnvironment.numEnvironments; i++)
         {
             mEnvironmentSelect.options.Add(new Dropdown.OptionData(((cMonsterManual.eMonsterEnvironment)i).ToString()));
         }
