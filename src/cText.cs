@@ -42,8 +42,8 @@ public class cText : MonoBehaviour {
 		mTagToLanguageStrings = new Dictionary<string, string[]>();
 		// Each line is tag, tab, then one column per language. A literal backslash-n in a cell
 		// becomes a newline.
-		string[] lStringPairs = csvFile.text.Split('\n');
-		foreach(string line in lStringPairs){
+		string[] lLines = csvFile.text.Split('\n');
+		foreach(string line in lLines){
 			string[] lEntry = line.Split('\t');
 			string[] lStrings = new string[lEntry.Length - 1];
 			for(int i = 1; i < lEntry.Length; i++){
