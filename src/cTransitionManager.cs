@@ -75,10 +75,10 @@ public class cTransitionManager : MonoBehaviour {
 
 		CreateFadeObject();
 
-		Color lTemp = mFadeImage.color;
+		Color lColour = mFadeImage.color;
 		// Starts the overlay transparent so the fade-out begins from clear.
-		lTemp.a = 0;
-		mFadeImage.color = lTemp;
+		lColour.a = 0;
+		mFadeImage.color = lColour;
 	}
 	//-------------------------
 	private void CreateFadeObject(){
