@@ -85,11 +85,11 @@ public class cOrientationManager : MonoBehaviour
             mScreenSize.y = Screen.height;
       
             // CHANGE ALL PANELS IN THE ANCHOR LIST
-            foreach(cAnchor zAnchor in mAnchorList)
+            foreach(cAnchor anchor in mAnchorList)
             {
-                if(zAnchor != null)
+                if(anchor != null)
                 {
-                    zAnchor.SetOrientation(mbPortrait);
+                    anchor.SetOrientation(mbPortrait);
                 }
             }           
             
