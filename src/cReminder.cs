@@ -80,9 +80,9 @@ public class cReminder : MonoBehaviour {
                 bool hasPet = false;
                 // Any familiar with level above 0 counts as owning a pet; an empty list means the
                 // no-pet text.
-                foreach (int PatLevel in cPlayer.Instance.mFamiliarLevel)
+                foreach (int familiarLevel in cPlayer.Instance.mFamiliarLevel)
                 {
-                    if (PatLevel > 0) hasPet = true;
+                    if (familiarLevel > 0) hasPet = true;
                 }
                 if (hasPet)
                 {
