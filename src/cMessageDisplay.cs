@@ -370,7 +370,6 @@ public class cMessageDisplay : MonoBehaviour
             if(cMessageManager.Instance.mDialogueList[0].mItem != cItem.eType.numItemTypes)
             {
                 cPlayer.Instance.AddItem(cMessageManager.Instance.mDialogueList[0].mItem);
-                cItem item = cItemManager.Instance.mItem[(int)cMessageManager.Instance.mDialogueList[0].mItem];
             }
 
             if(cMessageManager.Instance.mDialogueList[0].mTutorial != cTutorial.eType.numTutorials)
@@ -523,13 +522,13 @@ public class cMessageDisplay : MonoBehaviour
             case eRequesterType.buyGems:
                 cText.Instance.SetString(mRequesterText, cText.Instance.Translate("requesterGems"));
                 mRequesterCurrencyIcon.gameObject.SetActive(false);
-                mRequesterIcon.sprite = cItemManager.Instance.mCurrencySprite[5];
+                mRequesterIcon.sprite = cItemManager.Instance.mCurrencySprite[(int)cConstants.eCurrency.gems];
                 mRequesterIcon.color = Color.white;
                 break;
             case eRequesterType.buyGold:
                 cText.Instance.SetString(mRequesterText, cText.Instance.Translate("requesterGold"));
                 mRequesterCurrencyIcon.gameObject.SetActive(false);
-                mRequesterIcon.sprite = cItemManager.Instance.mCurrencySprite[4];
+                mRequesterIcon.sprite = cItemManager.Instance.mCurrencySprite[(int)cConstants.eCurrency.gold];
                 mRequesterIcon.color = Color.white;
                 break;
             case eRequesterType.confirmChar:
@@ -610,10 +609,9 @@ public class cMessageDisplay : MonoBehaviour
 
                     cPlayer.Instance.SavePlayerData();
 
-                    string refillMana = "RefillMana";
                     var refillManaDictionary = new Dictionary<string, object>();
                     refillManaDictionary.Add("Gems", true);
-                    Analytics.CustomEvent(refillMana, refillManaDictionary);
+                    Analytics.CustomEvent("RefillMana", refillManaDictionary);
                 }
                 break;
             case eRequesterType.buyGems:
@@ -659,12 +657,11 @@ public class cMessageDisplay : MonoBehaviour
                 break;
             case eRequesterType.watchAd:
                 cPlayer.Instance.mbInterstitial = false;
-                string refillMana2 = "RefillMana";
-                var refillManaDictionary2 = new Dictionary<string, object>();
-                refillManaDictionary2.Add("Gems", false);
-                refillManaDictionary2.Add("WatchAd", true);
+                var watchAdDictionary = new Dictionary<string, object>();
+                watchAdDictionary.Add("Gems", false);
+                watchAdDictionary.Add("WatchAd", true);
 
-                Analytics.CustomEvent(refillMana2, refillManaDictionary2);
+                Analytics.CustomEvent("RefillMana", watchAdDictionary);
 
                 cAdManager.Instance.ShowAdPlacement(false);
                 cMapScreen.Instance.SelectAdventure();
@@ -741,13 +738,11 @@ public class cMessageDisplay : MonoBehaviour
                 {
                     Debug.Log("Too soon to watch advert");
 
-                    string refillMana = "RefillMana";
-
                     var refillManaDictionary = new Dictionary<string, object>();
                     refillManaDictionary.Add("Gems", false);
                     refillManaDictionary.Add("NoAd", true);
 
-                    Analytics.CustomEvent(refillMana, refillManaDictionary);
+                    Analytics.CustomEvent("RefillMana", refillManaDictionary);
                 }
 
                 break;
@@ -756,13 +751,11 @@ public class cMessageDisplay : MonoBehaviour
                 cStore.Instance.Buy();
                 break;
             case eRequesterType.watchAd:
-                string refillMana2 = "RefillMana";
+                var watchAdDictionary = new Dictionary<string, object>();
+                watchAdDictionary.Add("Gems", false);
+                watchAdDictionary.Add("WatchAd", false);
 
-                var refillManaDictionary2 = new Dictionary<string, object>();
-                refillManaDictionary2.Add("Gems", false);
-                refillManaDictionary2.Add("WatchAd", false);
-
-                Analytics.CustomEvent(refillMana2, refillManaDictionary2);
+                Analytics.CustomEvent("RefillMana", watchAdDictionary);
                 break;
             case eRequesterType.connectToAdServer:
                 break;
@@ -840,8 +833,7 @@ public class cMessageDisplay : MonoBehaviour
         if (effect != null)
         {
             effect.transform.SetParent(this.transform, false);
-            cPurchaseEffect component = effect.GetComponent<cPurchaseEffect>();
-            return component;
+            return effect.GetComponent<cPurchaseEffect>();
         }
 
         return null;
