@@ -48,7 +48,6 @@ public class cLeaderboard : MonoBehaviour
     {
         mQuest = zQuest;
         mAdventure = zAdventure;
-        mAdventure = zAdventure;
         List<string> vLeaderboardList = new List<string>();
         if (zAdventure >= 0)
         {
