@@ -102,7 +102,7 @@ public class cReminder : MonoBehaviour {
             else if (mReminderCount[(int)cReminder.eReminderType.Achievements] > 3 && cProgressManager.Instance.UnclaimedAchievements() > 5)
             {
                 DialogueData = new cDialogueData(cText.Instance.Translate("reminderAchievements01"), cText.Instance.Translate("adventurerMike"),
-                    cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.adventurerMike], cTutorial.eType.numTutorials); ;
+                    cNPCManager.Instance.mCharacterObj[(int)cNPCManager.eCharacterName.adventurerMike], cTutorial.eType.numTutorials);
                 mReminderCount[(int)cReminder.eReminderType.Achievements] = 0;
             }
         }
