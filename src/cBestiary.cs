@@ -569,7 +569,7 @@ public class cBestiary : MonoBehaviour
 
 					cText.Instance.SetString(mAttackInfoText[i], _sName);
 
-					// Every glyph type is checked; each with positive base damage adds
+					// Every element glyph type is checked; each with positive base damage adds
 					// one icon, and tip keys are 1-based: glyph 0 uses "tipGlyph01".
 					for (int j = 0; j < cConstants.NumGlyphs; j++)
 					{
